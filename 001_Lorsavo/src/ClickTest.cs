@@ -1,0 +1,14 @@
+/*
+ * Logs each tap that the TapBehaviour base reports for this object, with its name and the frame
+ * count.
+ */
+using Lorsavo.LorveVio.Core.InputController;
+using Lorsavo.LorveVio.Core.Logger;
+
+public class ClickTest : TapBehaviour {
+
+    public override void OnTap (UnityEngine.EventSystems.PointerEventData eventData ) 
+    {
+        Log.Debug ("OnTap: " + gameObject.name + " frame: " + UnityEngine.Time.frameCount);
+    }
+}

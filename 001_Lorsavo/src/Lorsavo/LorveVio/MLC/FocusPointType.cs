@@ -1,0 +1,8 @@
+namespace Lorsavo.LorveVio.MLC
+{
+    public enum FocusPointType
+    {
+        Position = 0,
+        Model = 1
+    }
+}

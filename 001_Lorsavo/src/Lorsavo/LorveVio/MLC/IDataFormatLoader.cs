@@ -1,0 +1,7 @@
+namespace Lorsavo.LorveVio.MLC
+{
+    public interface IDataFormatLoader
+    {
+        LorveVioApp LoadLorveVioApp();
+    }
+}

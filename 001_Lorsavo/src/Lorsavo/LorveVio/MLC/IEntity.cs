@@ -1,0 +1,7 @@
+namespace Lorsavo.LorveVio.MLC
+{
+    public interface IEntity
+    {
+        string Id { get; }
+    }
+}

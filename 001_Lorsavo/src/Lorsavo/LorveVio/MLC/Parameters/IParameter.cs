@@ -1,0 +1,7 @@
+namespace Lorsavo.LorveVio.MLC.Parameters
+{
+    public interface IParameter : IEntity
+    {
+        object Value { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Lorsavo.LorveVio.Core.Repository
+{
+    public static class RepositoryUtils
+    {
+        public static string BundledRepoFolder = "repo";
+    }
+}

@@ -1,0 +1,10 @@
+using Lorsavo.LorveVio.Core;
+using Lorsavo.LorveVio.Core.InputController;
+
+namespace Lorsavo.LorveVio.Experience.Settings
+{
+	public class SettingsWindow : Core.UnityUtils.WindowBehaviour
+	{
+
+	}
+}
