@@ -122,6 +122,7 @@ namespace Lorsavo.LorveVio.Core.BasicTypes
                         reader.Read();
                     }
                 }
+                reader.ReadEndElement();
             }
             else
             {

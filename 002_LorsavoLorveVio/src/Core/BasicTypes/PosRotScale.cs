@@ -149,6 +149,7 @@ namespace Lorsavo.LorveVio.Core.BasicTypes
                         reader.Read();
                     }
                 }
+                reader.ReadEndElement();
             }
             else
             {

@@ -216,7 +216,7 @@ namespace Lorsavo.LorveVio.Core.Repository
             }
             if (result == null)
             {
-                result = Promise.Rejected<TResource>(null);
+                result = Promise.Rejected<TResource>((Exception)null);
             }
             return result.Catch(e =>
             {

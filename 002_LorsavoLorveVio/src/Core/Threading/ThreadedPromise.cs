@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using Lorsavo.LorveVio.Core.Async;
-using Lorsavo.LorveVio.Core.Exceptions;
 using Lorsavo.LorveVio.Core.Utils;
 using UnityEngine;
 using Thread = System.Threading.Thread;

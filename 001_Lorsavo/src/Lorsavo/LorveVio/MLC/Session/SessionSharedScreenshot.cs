@@ -3,7 +3,6 @@
  * for storage.
  */
 using System;
-using Lorsavo.LorveVio.MLC.Screenshot;
 using UnityEngine;
 
 namespace Lorsavo.LorveVio.MLC.Session

@@ -1,0 +1,9 @@
+namespace Lorsavo.LorveVio.Core.Async
+{
+    public enum PromiseState
+    {
+        Pending,
+        Fulfilled,
+        Rejected
+    }
+}

@@ -1,0 +1,4 @@
+namespace Lorsavo.LorveVio.Core.Async
+{
+    public delegate void ResolveDelegate<T>(T value);
+}

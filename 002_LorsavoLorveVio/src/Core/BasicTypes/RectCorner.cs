@@ -1,0 +1,10 @@
+namespace Lorsavo.LorveVio.Core.BasicTypes
+{
+    public enum RectCorner
+    {
+        UpperLeft,
+        UpperRight,
+        LowerLeft,
+        LowerRight
+    }
+}

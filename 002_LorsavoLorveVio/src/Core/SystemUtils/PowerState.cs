@@ -1,0 +1,7 @@
+namespace Lorsavo.LorveVio.Core.SystemUtils
+{
+    public enum PowerState
+    {
+        Unknown
+    }
+}

@@ -1,0 +1,10 @@
+namespace Lorsavo.LorveVio.Core.Threading
+{
+    public enum SimpleThreadPoolItemState
+    {
+        Waiting,
+        Starting,
+        Running,
+        Finished
+    }
+}

@@ -1,0 +1,10 @@
+// Part of the stand-in for the Unity engine.
+namespace UnityEngine
+{
+    public enum NetworkReachability
+    {
+        NotReachable = 0,
+        ReachableViaCarrierDataNetwork = 1,
+        ReachableViaLocalAreaNetwork = 2
+    }
+}

@@ -1,0 +1,14 @@
+// Part of the stand-in for the Unity engine.
+using System;
+
+namespace UnityEngine
+{
+    public sealed class WaitUntil : CustomYieldInstruction
+    {
+        readonly Func<bool> predicate;
+
+        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
+
+        public override bool keepWaiting { get { return !predicate(); } }
+    }
+}
