@@ -63,6 +63,7 @@ namespace Lorsavo.LorveVio.MLC.Session.Json {
 			session.StartTimestamp = jsonSession.StartTimestamp;
 			session.EndTimestamp = jsonSession.EndTimestamp;
 			session.SessionEntriesId = jsonSession.SessionEntriesId;
+			session.SessionDialogId = jsonSession.SessionDialogId;
 
 			// A null Annotations or SharedScreenshots list in the record makes these loops throw a
 			// NullReferenceException.

@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using Lorsavo.LorveVio.Core.Async;
+using Lorsavo.LorveVio.Core.IoC;
+using Lorsavo.LorveVio.Core.SystemUtils;
+using Lorsavo.LorveVio.Core.Threading;
+using Lorsavo.LorveVio.Core.UnityUtils;
+using UnityEngine;
+using Xunit;
+
+namespace Lorsavo.LorveVio.Tests.Core
+{
+    public class ThreadingTests : EngineTest
+    {
+        class HostBehaviour : MonoBehaviour { }
+
+        [Fact]
+        public void DispatcherRunsQueuedActionsOnTheCallingThread()
+        {
+            var dispatcher = new Dispatcher();
+            var threads = new List<int>();
+            var worker = new Thread(() => dispatcher.Dispatch(() => threads.Add(Thread.CurrentThread.ManagedThreadId)));
+            worker.Start();
+            worker.Join();
+
+            Assert.Empty(threads);
+            dispatcher.ExecuteQueue();
+            dispatcher.ExecuteQueue();
+
+            Assert.Equal(new[] { Thread.CurrentThread.ManagedThreadId }, threads);
+        }
+
+        [Fact]
+        public void ThreadPoolRunsTasksAndReportsFinishedAndFailed()
+        {
+            var pool = new SimpleThreadPool(2);
+            var sum = 0;
+            var todos = new List<long>();
+            SimpleThreadPoolItem failed = null;
+            pool.PoolItemFinishedEvent += (s, todo) => { lock (todos) todos.Add(todo); };
+            pool.PoolItemFailedEvent += (s, item) => failed = item;
+            pool.EnqueueTask(d => Interlocked.Add(ref sum, (int)d), 1);
+            pool.EnqueueTask(d => Interlocked.Add(ref sum, (int)d), 2);
+            pool.EnqueueTask(d => { throw new InvalidOperationException("task"); });
+
+            pool.Start();
+            pool.WaitAll();
+            pool.Stop();
+
+            Assert.Equal(3, sum);
+            Assert.Equal(0, pool.ItemsTodo);
+            Assert.Contains(0L, todos);
+            Assert.Equal("task", failed.Exception.Message);
+            Assert.True(pool.HadAnyException());
+            pool.ClearFinished();
+            Assert.Equal(0, pool.Finished);
+        }
+
+        [Fact]
+        public void ThreadedPromisesSettleOnTheWorkerOrThroughTheDispatcher()
+        {
+            var onWorker = ThreadedPromise<int>.CreateThreaded((resolve, reject) => resolve(Thread.CurrentThread.ManagedThreadId));
+            SpinWait.SpinUntil(() => onWorker.IsDone, 5000);
+            Assert.NotEqual(Thread.CurrentThread.ManagedThreadId, onWorker.Data);
+
+            var provider = UnityProvider.Create(new GameObject("host").AddComponent<HostBehaviour>());
+            IoCContainer.Initialize(c => c.Register<IUnityProvider>(provider));
+            var resolvedOn = -1;
+            var onMain = ThreadedUnityPromise<string>.CreateThreaded((resolve, reject) => resolve("done"));
+            var failing = ThreadedUnityPromise<string>.CreateThreaded((resolve, reject) => { throw new Exception("worker"); });
+            onMain.OnResolved(v => resolvedOn = Thread.CurrentThread.ManagedThreadId);
+            Thread.Sleep(200);
+            Assert.False(onMain.IsDone);
+
+            Host.Step();
+
+            Assert.Equal("done", onMain.Data);
+            Assert.Equal(Thread.CurrentThread.ManagedThreadId, resolvedOn);
+            Assert.Equal("worker", failing.Error.Message);
+        }
+
+        [Fact]
+        public void DeviceInfoReportsUnknownPowerAndNoBundle()
+        {
+            var provider = UnityProvider.Create(new GameObject("host").AddComponent<HostBehaviour>());
+            IDeviceInfo info = new DeviceInfo(provider);
+            var changes = 0;
+            EventHandler<PowerStateEventArgs> handler = (s, e) => changes++;
+
+            info.PowerStateEvent += handler;
+            Host.Step(3);
+            info.PowerStateEvent -= handler;
+
+            Assert.Equal(0, changes);
+            Assert.Equal(PowerState.Unknown, info.PowerState);
+            Assert.Equal("bundle version not available", info.BundleVersion);
+            Assert.Equal("bundle identifier not available", info.BundleIdentifier);
+        }
+    }
+}
