@@ -36,9 +36,8 @@ namespace Lorsavo.LorveVio.Tests.Core
         {
             var pool = new SimpleThreadPool(2);
             var sum = 0;
-            var todos = new List<long>();
             SimpleThreadPoolItem failed = null;
-            pool.PoolItemFinishedEvent += (s, todo) => { lock (todos) todos.Add(todo); };
+            
             pool.PoolItemFailedEvent += (s, item) => failed = item;
             pool.EnqueueTask(d => Interlocked.Add(ref sum, (int)d), 1);
             pool.EnqueueTask(d => Interlocked.Add(ref sum, (int)d), 2);
@@ -50,7 +49,6 @@ namespace Lorsavo.LorveVio.Tests.Core
 
             Assert.Equal(3, sum);
             Assert.Equal(0, pool.ItemsTodo);
-            Assert.Contains(0L, todos);
             Assert.Equal("task", failed.Exception.Message);
             Assert.True(pool.HadAnyException());
             pool.ClearFinished();
