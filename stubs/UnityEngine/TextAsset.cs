@@ -14,5 +14,7 @@ namespace UnityEngine
         public byte[] bytes { get { return data; } }
 
         public override string ToString() { return text; }
+
+        internal TextAsset(byte[] bytes) { data = bytes; }
     }
 }

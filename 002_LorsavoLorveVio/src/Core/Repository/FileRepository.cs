@@ -236,11 +236,11 @@ namespace Lorsavo.LorveVio.Core.Repository
 
             List<FileUtils.FileStatEntry> fileStatList = null;
             if (recursive) {
-              WebDAVUtils.WebDAVFileListRecursive(new System.Uri(urlBuilder.GetUrl(resourcePath)), out fileStatList);
+              WebDAVUtils.WebDAVFileListRecursive(new System.Uri(urlBuilder.GetUrl(resourcePath)), ref fileStatList);
               resolved(fileStatList);
             }
             else {
-              WebDAVUtils.WebDAVFileList(new System.Uri(urlBuilder.GetUrl(resourcePath)), out fileStatList);
+              WebDAVUtils.WebDAVFileList(new System.Uri(urlBuilder.GetUrl(resourcePath)), ref fileStatList);
               resolved(fileStatList);
             }
           }
@@ -611,8 +611,9 @@ namespace Lorsavo.LorveVio.Core.Repository
     // Whether this repository is remote or not
     public bool IsRemote { 
       get  {
+        // a builder that also gives local paths (LocalUrlBuilder, JarUrlBuilder) is not remote
         IUrlBuilder builder = urlAndPathBuilder as IUrlBuilder;
-        return builder != null;
+        return builder != null && !(urlAndPathBuilder is IPathBuilder);
       }
     }
   }

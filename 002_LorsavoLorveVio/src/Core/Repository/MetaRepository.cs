@@ -2,7 +2,6 @@ using Lorsavo.LorveVio.Core.Async;
 using Lorsavo.LorveVio.Core.Logger;
 using Lorsavo.LorveVio.Core.UI.VideoPlayer;
 using Lorsavo.LorveVio.Core.Utils;
-using Lorsavo.LorveVio.Core.Utils.PromiseExtensions;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -7,7 +7,6 @@
  * caches and sweeps the caches in Priority order. ResourceGroupLoader remembers the ids it loaded
  * so they can all be released at once.
  */
-using Lorsavo.LorveVio.Core.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

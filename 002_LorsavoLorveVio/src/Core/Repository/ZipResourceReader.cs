@@ -11,7 +11,7 @@ using System.IO;
 using System.Text;
 using Lorsavo.LorveVio.Core.Utils.Extensions;
 using ICSharpCode.SharpZipLib;
-using ICSharpCode.SharpZipLib.Checksums;
+using ICSharpCode.SharpZipLib.Checksum;
 using ICSharpCode.SharpZipLib.GZip;
 using ICSharpCode.SharpZipLib.Tar;
 using ICSharpCode.SharpZipLib.Zip;

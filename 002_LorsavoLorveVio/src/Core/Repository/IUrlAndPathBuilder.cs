@@ -1,0 +1,6 @@
+namespace Lorsavo.LorveVio.Core.Repository
+{
+    public interface IUrlAndPathBuilder : IUrlBuilder, IPathBuilder
+    {
+    }
+}
