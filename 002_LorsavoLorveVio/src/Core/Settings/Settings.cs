@@ -67,6 +67,7 @@ namespace Lorsavo.LorveVio.Core.Settings
 			Log.Info ("Save settings: " + resourceId);
 			using (StreamWriter sw = new StreamWriter (new MemoryStream (), Encoding.UTF8)) {
 				sw.Write (properties.DumpToString ());
+				sw.Flush ();
 				sw.BaseStream.Position = 0;
 				repository.SaveStream (resourceId, sw.BaseStream);
 			}
