@@ -63,5 +63,40 @@ namespace UnityEngine
             for (int i = 0; i < count; i++) value = (value << 8) | data[offset + i];
             return value;
         }
+
+        Color32[] pixels;
+
+        // Pixels, row 0 at the bottom as in Unity; a PNG or JPEG given to LoadImage is decoded on first use.
+        public Color32[] GetPixels32()
+        {
+            if (pixels == null)
+            {
+                pixels = new Color32[width * height];
+                if (data != null && data.Length > 4 && (data[0] == 0x89 || data[0] == 0xFF)) ImageConversion.Decode(data, pixels, width, height);
+            }
+            return (Color32[])pixels.Clone();
+        }
+
+        public void SetPixels32(Color32[] colors) { pixels = (Color32[])colors.Clone(); }
+
+        public Color[] GetPixels() { return GetPixels(0, 0, width, height); }
+
+        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+        {
+            Color32[] all = GetPixels32();
+            var result = new Color[blockWidth * blockHeight];
+            for (int row = 0; row < blockHeight; row++)
+                for (int col = 0; col < blockWidth; col++)
+                    result[row * blockWidth + col] = all[(y + row) * width + x + col];
+            return result;
+        }
+
+        public void SetPixels(Color[] colors)
+        {
+            pixels = new Color32[colors.Length];
+            for (int i = 0; i < colors.Length; i++) pixels[i] = colors[i];
+        }
+
+        public void Apply() { }
     }
 }

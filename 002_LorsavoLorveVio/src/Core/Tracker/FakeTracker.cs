@@ -1,6 +1,5 @@
 using System;
 using Lorsavo.LorveVio.Core.BasicTypes;
-using Lorsavo.LorveVio.Core.Crosscutting;
 using Lorsavo.LorveVio.Core.Logger;
 using Lorsavo.LorveVio.Core.Repository;
 using Lorsavo.LorveVio.Core.UnityUtils;

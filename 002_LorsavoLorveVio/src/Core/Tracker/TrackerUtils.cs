@@ -371,6 +371,19 @@ namespace Lorsavo.LorveVio.Core.Tracker {
         }
 
         /// <summary>
+        /// Adjusts a frame mapping (texture offset and scale) made for the source orientation to the
+        /// destination orientation: the y axis is flipped when the orientations differ, and nothing
+        /// changes when they are the same.
+        /// </summary>
+        public static void FlipFrameAxisYForOrientation(ScreenOrientation sourceOrientation, ScreenOrientation destOrientation,
+            ref Vector2 offset, ref Vector2 scale) {
+            if (sourceOrientation != destOrientation) {
+                offset.y += scale.y;
+                scale.y = -scale.y;
+            }
+        }
+
+        /// <summary>
         /// Generic in-place exchange through ref parameters, used above to trade the scaleFactor
         /// axes.
         /// </summary>

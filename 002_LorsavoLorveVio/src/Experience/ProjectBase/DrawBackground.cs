@@ -6,7 +6,6 @@
  * rectangle. The zoomer is either set in the inspector or picked up through a MatchMaker callback
  * when a ScreenSpaceZoom appears; OnDestroy removes that subscription.
  */
-using Lorsavo.LorveVio.Core.Globals;
 using Lorsavo.LorveVio.Core.IoC;
 using Lorsavo.LorveVio.Core.Tracker;
 using Lorsavo.LorveVio.Core.UnityUtils;
@@ -99,9 +98,9 @@ namespace Lorsavo.LorveVio.Experience.ProjectBase
        
         void Update()
         {
-            // While the tracker status is Unknown, the material keeps its previous texture and
+            // While the tracker is not initialized, the material keeps its previous texture and
             // OnPostRender draws nothing.
-            if (this.tracker.TrackerStatus == StatusEnum.Unknown)
+            if (this.tracker.TrackerStatus == TrackerStatus.NotInitialized)
             {
                 return;
             }
@@ -115,7 +114,7 @@ namespace Lorsavo.LorveVio.Experience.ProjectBase
         {
             // Skips rendering for any other camera.
             if (Camera.current != this.BackgroundCamera ||
-                this.tracker.TrackerStatus == StatusEnum.Unknown)
+                this.tracker.TrackerStatus == TrackerStatus.NotInitialized)
             {
                 return;
             }

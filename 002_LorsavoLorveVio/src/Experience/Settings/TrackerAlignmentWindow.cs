@@ -227,7 +227,7 @@ namespace Lorsavo.LorveVio.Experience.Settings
 
         public void ToggleCoordinateSystem() 
         {
-            CoordRef coordRef = (transformGizmo.IsGlobalCoordinateSystem ? CoordRef.Local : CoordRef.Global);
+            CoordRef coordRef = (transformGizmo.IsGlobalCoordinateSystem ? CoordRef.Local : CoordRef.World);
             transformGizmo.SetCoordinateSystem(coordRef);
 
             SetCoordinateSystemText();

@@ -68,8 +68,15 @@ namespace Lorsavo.LorveVio.Experience.Tracker
 
 	public class TargetXml
 	{
-		[XmlAttribute("id")]
+		[XmlIgnore]
 		public int? TargetId;
+
+		[XmlAttribute("id")]
+		public string TargetIdAsString
+		{
+			get { return TargetId.HasValue ? TargetId.Value.ToString() : null; }
+			set { TargetId = string.IsNullOrEmpty(value) ? (int?)null : int.Parse(value); }
+		}
 
 		[XmlAttribute("name")]
 		public string TargetName;

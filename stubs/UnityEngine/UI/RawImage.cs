@@ -1,0 +1,9 @@
+// Part of the stand-in for the Unity engine.
+namespace UnityEngine.UI
+{
+    public class RawImage : MaskableGraphic
+    {
+        public Texture texture { get; set; }
+        public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
+    }
+}
