@@ -3,11 +3,6 @@ namespace Vuforia
 {
     public class GuideView
     {
-        public GuideView(Image image)
-        {
-            Image = image;
-        }
-
-        public Image Image { get; private set; }
+        public Image Image { get; set; }
     }
 }

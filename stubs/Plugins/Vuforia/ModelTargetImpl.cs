@@ -1,19 +1,18 @@
-// Part of the stand-in for the Vuforia AR camera SDK. The host adds the guide views.
-using System.Collections.Generic;
-
+// Part of the stand-in for the Vuforia AR camera SDK. A model target has one guide view, whose
+// image the host sets.
 namespace Vuforia
 {
     public class ModelTargetImpl : ObjectTargetImpl, ModelTarget
     {
+        readonly GuideView guideView = new GuideView();
+
         public ModelTargetImpl(string name) : base(name)
         {
         }
 
-        public List<GuideView> GuideViews { get; } = new List<GuideView>();
-
         public GuideView GetGuideView(int index)
         {
-            return index < GuideViews.Count ? GuideViews[index] : null;
+            return index == 0 ? guideView : null;
         }
     }
 }

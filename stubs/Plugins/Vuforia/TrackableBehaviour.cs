@@ -11,7 +11,6 @@ namespace Vuforia
         {
             NO_POSE,
             LIMITED,
-            DETECTED,
             TRACKED,
             EXTENDED_TRACKED,
             UNKNOWN,
