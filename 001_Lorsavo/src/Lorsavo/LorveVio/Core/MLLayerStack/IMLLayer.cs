@@ -1,3 +1,4 @@
+using LayerStackArgs = Lorsavo.LorveVio.Core.MLLayerStack.MLLayerStack.LayerStackArgs;
 using System;
 using System.Collections.Generic;
 using Lorsavo.LorveVio.Experience.ObjectFader;

@@ -18,6 +18,7 @@ namespace Lorsavo.LorveVio.MLC.UI
         void Hide();
 
         void Initialize(int indexCount);
+        void Initialize(FooterController.FooterMode mode);
         void SetIcon(int index);
 
         void ScrollToIcon(int index);

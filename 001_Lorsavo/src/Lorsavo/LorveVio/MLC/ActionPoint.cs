@@ -1,0 +1,9 @@
+namespace Lorsavo.LorveVio.MLC
+{
+    /// <summary>
+    /// A point of interaction placed in a scene layer.
+    /// </summary>
+    public class ActionPoint
+    {
+    }
+}

@@ -1,0 +1,12 @@
+// Part of the stand-in for the Unity engine.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class Selectable : UIBehaviour
+    {
+        [SerializeField] bool m_Interactable = true;
+
+        public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
+    }
+}
