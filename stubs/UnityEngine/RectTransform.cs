@@ -1,7 +1,14 @@
-// Part of the stand-in for the Unity engine.
+// Part of the stand-in for the Unity engine. Anchors are not modelled yet: the rect is sizeDelta
+// placed around the pivot.
 namespace UnityEngine
 {
     public sealed class RectTransform : Transform
     {
+        [SerializeField] Vector2 m_SizeDelta;
+        [SerializeField] Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
+
+        public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
+        public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
+        public Rect rect { get { return new Rect(-Vector2.Scale(m_Pivot, m_SizeDelta), m_SizeDelta); } }
     }
 }

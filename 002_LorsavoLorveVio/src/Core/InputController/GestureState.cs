@@ -1,0 +1,9 @@
+namespace Lorsavo.LorveVio.Core.InputController
+{
+	public enum GestureState
+	{
+		Began,
+		Updated,
+		Ended
+	}
+}

@@ -1,0 +1,8 @@
+namespace Lorsavo.LorveVio.Core.InputController
+{
+	public enum GestureTriggerType
+	{
+		Drag,
+		Swipe
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine.EventSystems;
+
+namespace Lorsavo.LorveVio.Core.InputController
+{
+	public interface ISwipeGestureHandler : IEventSystemHandler
+	{
+		void OnSwipe(SwipeEventData eventData);
+	}
+}

@@ -1,0 +1,12 @@
+// Part of the stand-in for the Unity engine.
+namespace UnityEngine
+{
+    public enum TouchPhase
+    {
+        Began,
+        Moved,
+        Stationary,
+        Ended,
+        Canceled
+    }
+}
