@@ -509,7 +509,8 @@ namespace Lorsavo.LorveVio.Core.Repository
 
     private IEnumerator LoadStreamDefaultAsyncCoroutine(String resourceId, ResourceType resourceType, ResolveDelegate<Stream> resolve, RejectDelegate reject)
     {
-      string fileUrl = string.Empty;
+      IUrlBuilder urlBuilder = urlAndPathBuilder as IUrlBuilder;
+      string fileUrl = urlBuilder != null ? urlBuilder.GetUrl(resourceId) : string.Empty;
 
       JarUrlBuilder jarBuilder = urlAndPathBuilder as JarUrlBuilder;
       if (jarBuilder != null) {
