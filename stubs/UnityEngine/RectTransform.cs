@@ -10,5 +10,22 @@ namespace UnityEngine
         public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
         public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
         public Rect rect { get { return new Rect(-Vector2.Scale(m_Pivot, m_SizeDelta), m_SizeDelta); } }
+    
+
+        [SerializeField] Vector2 m_AnchoredPosition;
+
+        public Vector2 anchoredPosition { get { return m_AnchoredPosition; } set { m_AnchoredPosition = value; } }
+
+        // The lower-left corner relative to the anchors; setting it moves that corner only, as in Unity.
+        public Vector2 offsetMin
+        {
+            get { return m_AnchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot); }
+            set
+            {
+                Vector2 offset = value - offsetMin;
+                m_SizeDelta -= offset;
+                m_AnchoredPosition += Vector2.Scale(offset, Vector2.one - m_Pivot);
+            }
+        }
     }
 }
