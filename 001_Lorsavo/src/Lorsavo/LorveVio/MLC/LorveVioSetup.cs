@@ -134,17 +134,20 @@ namespace Lorsavo.LorveVio.MLC
             yield return null;
 
             IsInitialized = true;
+            Log.InfoFormat("Initialized (customer {0}, experience {1})", ProjectSettings.CustomerId, ProjectSettings.ExperienceId);
             Raise(InitializedEvent);
         }
 
         public void LoadLorveVioApp(string configResourceId)
         {
+            Log.Info("Load app config: " + configResourceId);
             new XmlIncludeLoader(repository).LoadXMLAsString(configResourceId)
                 .Then(xml =>
                 {
                     LorveVioApp lorveVioApp = new XmlDataFormatLoader(xml, modelFactory, controllerFactory).LoadLorveVioApp();
                     sessionManager.StartSession(lorveVioApp);
                     LorveVioApp = lorveVioApp;
+                    Log.InfoFormat("App loaded: {0} scenes", lorveVioApp.Scenes.Count);
                     Raise(LorveVioAppLoadedEvent);
                     return lorveVioApp;
                 })

@@ -1,0 +1,145 @@
+/*
+ * The objects of the start scene, with their serialized fields set as the scene sets them: the
+ * setup object (LorveVioSetup and LorveVioSetupBehaviour), the login screen, the inactive app scene
+ * object and the loading screen, plus the layer prefabs (main menu, scene) as assets. Start
+ * activates the scene root, so the objects wake in hierarchy order as on scene load.
+ */
+using System;
+using System.Reflection;
+using Kender.uGUI;
+using Lorsavo.LorveVio.Core.MLLayerStack;
+using Lorsavo.LorveVio.MLC;
+using Lorsavo.LorveVio.MLC.Authorization;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Lorsavo.LorveVio.Player
+{
+    public class StartScene
+    {
+        public GameObject Root { get; private set; }
+        public GameObject AppScene { get; private set; }
+        public LorveVioSetup Setup { get; private set; }
+        public LorveVioSetupBehaviour SetupBehaviour { get; private set; }
+        public LoginBehaviour LoginScreen { get; private set; }
+
+        public static StartScene Build(string configResourceId, bool isLoadConfig)
+        {
+            var scene = new StartScene();
+            scene.Root = new GameObject("StartScene");
+            scene.Root.SetActive(false);
+
+            GameObject setupObject = Child("LorveVioSetup", scene.Root.transform);
+            scene.Setup = setupObject.AddComponent<LorveVioSetup>();
+            scene.SetupBehaviour = setupObject.AddComponent<LorveVioSetupBehaviour>();
+            scene.LoginScreen = BuildUI<LoginBehaviour>("LoginScreen", scene.Root.transform);
+            scene.AppScene = Child("LorveVioScene", scene.Root.transform);
+            scene.AppScene.SetActive(false);
+            GameObject loadingScreen = Child("LoadingScreen", scene.Root.transform);
+            loadingScreen.SetActive(false);
+
+            Set(scene.Setup, "loginScreen", scene.LoginScreen);
+            Set(scene.Setup, "loadingScreen", loadingScreen);
+            Set(scene.Setup, "layerPrefabs", new[] { MainMenuLayerPrefab(), LayerPrefab<MLLayerBaseBehaviour>("SceneLayer") });
+
+            Set(scene.SetupBehaviour, "isLoadConfig", isLoadConfig);
+            Set(scene.SetupBehaviour, "configResourceId", configResourceId);
+            Set(scene.SetupBehaviour, "lorveVioSetup", scene.Setup);
+            Set(scene.SetupBehaviour, "lorveVioScene", scene.AppScene);
+            return scene;
+        }
+
+        public void Start()
+        {
+            Root.SetActive(true);
+        }
+
+        private static MLLayerBaseBehaviour MainMenuLayerPrefab()
+        {
+            var prefab = LayerPrefab<MainMenuLayerBehaviour>("MainMenuLayer");
+            Transform container = Child("Buttons", prefab.transform).transform;
+            Button template = Child("SceneButton", prefab.transform).AddComponent<Button>();
+            Child("Label", template.transform).AddComponent<Text>();
+            template.gameObject.SetActive(false);
+            Set(prefab, "buttonTemplate", template);
+            Set(prefab, "buttonContainer", container);
+            return prefab;
+        }
+
+        /// <summary>
+        /// A layer prefab: an inactive object named after its layer type, with one camera.
+        /// </summary>
+        private static T LayerPrefab<T>(string layerName) where T : MLLayerBaseBehaviour
+        {
+            var prefab = new GameObject(layerName);
+            prefab.SetActive(false);
+            Child("Camera", prefab.transform).AddComponent<Camera>();
+            return prefab.AddComponent<T>();
+        }
+
+        /// <summary>
+        /// A UI behaviour whose serialized object and component fields each get a child of their own.
+        /// </summary>
+        private static T BuildUI<T>(string name, Transform parent) where T : Component
+        {
+            T behaviour = Child(name, parent).AddComponent<T>();
+            foreach (FieldInfo field in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+            {
+                if (!field.IsDefined(typeof(SerializeField), false))
+                {
+                    continue;
+                }
+                if (field.FieldType == typeof(AnimationCurve))
+                {
+                    field.SetValue(behaviour, AnimationCurve.EaseInOut(0f, 0f, 1f, 1f));
+                    continue;
+                }
+                GameObject child = Child(field.Name, behaviour.transform);
+                if (field.FieldType == typeof(GameObject) && field.Name != "connectionFormOverlay")
+                {
+                    field.SetValue(behaviour, child);
+                }
+                else if (field.Name == "connectionFormOverlay")
+                {
+                    // The overlay's third child is its login text.
+                    field.SetValue(behaviour, child);
+                    Child("Panel", child.transform);
+                    Child("Spinner", child.transform);
+                    Child("LoginText", child.transform);
+                }
+                else
+                {
+                    field.SetValue(behaviour, child.AddComponent(field.FieldType));
+                }
+            }
+            ComboBox channels = behaviour.GetComponentInChildren<ComboBox>(true);
+            if (channels != null)
+            {
+                channels.AddItems(new ComboBoxItem("Internal"), new ComboBoxItem("Release"), new ComboBoxItem("Test"));
+                channels.SelectedIndex = 1;
+            }
+            return behaviour;
+        }
+
+        private static GameObject Child(string name, Transform parent)
+        {
+            var child = new GameObject(name, typeof(RectTransform));
+            child.transform.SetParent(parent, false);
+            return child;
+        }
+
+        private static void Set(object target, string fieldName, object value)
+        {
+            for (Type type = target.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(fieldName, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (field != null)
+                {
+                    field.SetValue(target, value);
+                    return;
+                }
+            }
+            throw new MissingFieldException(target.GetType().Name, fieldName);
+        }
+    }
+}
