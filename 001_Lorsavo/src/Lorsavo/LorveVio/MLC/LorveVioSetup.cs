@@ -10,6 +10,7 @@ using System.Collections;
 using Lorsavo.LorveVio.Core.IoC;
 using Lorsavo.LorveVio.Core.MLLayerStack;
 using Lorsavo.LorveVio.Core.Repository;
+using Lorsavo.LorveVio.Core.Tracker;
 using Lorsavo.LorveVio.Core.UnityUtils;
 using Lorsavo.LorveVio.MLC.Authorization;
 using Lorsavo.LorveVio.MLC.Session;
@@ -105,6 +106,7 @@ namespace Lorsavo.LorveVio.MLC
             modelFactory = new ModelFactory(sceneManager, sessionManager, new ModelManager(repository), loadingScreen);
             controllerFactory = new ControllerFactory(this, sceneManager, layerStackManager, historyStack);
             var authService = new AuthenticationService();
+            var snapshotsConfiguration = new SnapshotsConfiguration { ConfigurationFile = "snapshots/snapshots.xml" };
 
             IoCContainer.Initialize(container =>
             {
@@ -118,6 +120,9 @@ namespace Lorsavo.LorveVio.MLC
                 container.Register<ISessionManager>(sessionManager);
                 container.Register(authService);
                 container.Register(new UserFileService(unityProvider, this, authService));
+                container.Register<ITracker>(new MetaTracker(unityProvider));
+                container.Register(new SnapshotReader(snapshotsConfiguration, repository));
+                container.Register(new SnapshotWriter(snapshotsConfiguration, repository));
             });
 
             StartCoroutine(InitializeAsync());
