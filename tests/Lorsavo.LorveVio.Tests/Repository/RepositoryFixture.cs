@@ -4,6 +4,7 @@ using System.IO;
 using Lorsavo.LorveVio.Core.Async;
 using Lorsavo.LorveVio.Core.IoC;
 using Lorsavo.LorveVio.Core.Repository;
+using Lorsavo.LorveVio.Core.Serialization;
 using Lorsavo.LorveVio.Core.UnityUtils;
 using UnityEngine;
 using Xunit;
@@ -52,6 +53,8 @@ namespace Lorsavo.LorveVio.Tests.Repository
                 c.Register<IUnityProvider>(unity);
                 c.Register<IRepository>(repository);
                 c.Register<IRepository>(nonLocalized, "non-localized");
+                c.Register(new ConfigProvider(repository));
+                c.Register(new Core.Settings.Settings(nonLocalized, "settings.xml"));
             });
         }
 
