@@ -102,7 +102,15 @@ namespace Lorsavo.LorveVio.MLC
                         // Keys match field names, so {"experienceId": 5} sets experienceId to 5.
                         // Missing keys keep the type defaults, so an absent enableAppUpdate
                         // becomes false, unlike the fallback below.
-                        return JsonUtility.FromJson<ProjectSettings>(projectSettingsJson);
+                        try
+                        {
+                            return JsonUtility.FromJson<ProjectSettings>(projectSettingsJson);
+                        }
+                        catch (ArgumentException e)
+                        {
+                            // A parse error rejects, so the fallback below applies.
+                            throw new PromiseRejectException(e);
+                        }
                     }
                 )
                 .Recover(error =>
