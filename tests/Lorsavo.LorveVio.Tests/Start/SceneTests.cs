@@ -52,6 +52,8 @@ namespace Lorsavo.LorveVio.Tests.Start
             UnityModel car = showroom.Views[0].Models[0].UnityModel;
             HistoryStack history = Resolve<HistoryStack>();
             GameObject layer = showroom.Controller.Layer.LayerGameObject;
+            int unityLayer = layer.layer;
+            Assert.Equal(1 << unityLayer, showroom.Controller.Layer.FirstCamera.cullingMask);
             Assert.Equal(UnityModel.ModelState.Visible, car.State);
             Assert.Same(layer.transform, car.GameObject.transform.parent);
             Assert.Same(showroom.Controller.HideAction, history.Peek());
@@ -67,7 +69,8 @@ namespace Lorsavo.LorveVio.Tests.Start
             Assert.Equal(UnityModel.ModelState.Unloaded, car.State);
             Assert.Null(showroom.Controller.Layer);
             Assert.True(layer == null);
-            Assert.Equal(0, history.Count);
+            Assert.Null(history.Peek());
+            Assert.Equal(new[] { unityLayer }, Resolve<LayerStackManager>().LayerStack.AcquireUnityLayers(1));
 
             var sessions = (SessionManager)Resolve<ISessionManager>();
             sessions.SaveSession();
@@ -129,7 +132,7 @@ namespace Lorsavo.LorveVio.Tests.Start
             history.RemoveHistoryAfter(a);
             Assert.Same(a, history.Peek());
             history.RemoveHistoryAfter(b);
-            Assert.Equal(1, history.Count);
+            Assert.Same(a, history.Peek());
             history.Push(b);
             Assert.Same(b, history.Pop());
             Assert.Empty(executed);

@@ -10,11 +10,6 @@ namespace Lorsavo.LorveVio.MLC
     {
         private readonly List<IExecutable> actions = new List<IExecutable>();
 
-        public int Count
-        {
-            get { return actions.Count; }
-        }
-
         public void Push(IExecutable action)
         {
             actions.Add(action);

@@ -46,11 +46,6 @@ namespace Lorsavo.LorveVio.Core.MLLayerStack
             get { return layers.Count > 0 ? layers[layers.Count - 1] : null; }
         }
 
-        public bool Contains(IMLLayer layer)
-        {
-            return layers.Contains(layer);
-        }
-
         public void Push(IMLLayer layer)
         {
             IMLLayer below = Top;
