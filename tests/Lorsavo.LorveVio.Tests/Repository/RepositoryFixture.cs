@@ -1,67 +1,53 @@
 using System;
-using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using Lorsavo.LorveVio.Core.Async;
 using Lorsavo.LorveVio.Core.IoC;
 using Lorsavo.LorveVio.Core.Repository;
-using Lorsavo.LorveVio.Core.Serialization;
 using Lorsavo.LorveVio.Core.UnityUtils;
+using Lorsavo.LorveVio.MLC;
 using UnityEngine;
 using Xunit;
 
 namespace Lorsavo.LorveVio.Tests.Repository
 {
-    // Temp application folders, the frame loop and the repositories as the setup registers them:
-    // writable local (persistent data), bundled (streaming assets/repo), a meta repository over both.
-    public class RepositoryFixture : IDisposable
+    // Fresh application folders and the services as LorveVioSetup.Initialize registers them; the
+    // user's language is German, so the default repository looks into "de/" first.
+    public class RepositoryFixture : EngineTest
     {
         public static readonly byte[] Png = Convert.FromBase64String(
             "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==");
 
-        protected readonly string root;
+        class Consumer
+        {
+            [Inject] public IRepository Repository;
+            [Inject(Name = "non-localized")] public IRepository NonLocalized;
+            [Inject] public IUnityProvider Unity;
+        }
+
+        readonly CultureInfo culture = Thread.CurrentThread.CurrentUICulture;
         protected readonly IUnityProvider unity;
         protected readonly IRepository repository;
         protected readonly IRepository nonLocalized;
-        protected readonly IRepository writable;
 
         public RepositoryFixture()
         {
-            Host.Reset();
-            root = Path.Combine(Path.GetTempPath(), "lv-test-" + Guid.NewGuid().ToString("N"));
-            Host.SetPaths(root);
+            Thread.CurrentThread.CurrentUICulture = new CultureInfo("de-DE");
             Directory.CreateDirectory(Application.persistentDataPath);
-            Directory.CreateDirectory(Path.Combine(Application.streamingAssetsPath, RepositoryUtils.BundledRepoFolder));
-            unity = UnityProvider.Create(new GameObject("setup").AddComponent<MonoBehaviour>());
-
-            var local = FileRepository.Create(unity, new LocalUrlBuilder(LocalUrlBuilder.RootReference.PersistentDataPath));
-            FileRepository.RegisterLocalWWWLoaders(local);
-            writable = local;
-            var bundled = FileRepository.Create(unity,
-                new LocalUrlBuilder(LocalUrlBuilder.RootReference.StreamingAssetPath, RepositoryUtils.BundledRepoFolder));
-            FileRepository.RegisterLocalWWWLoaders(bundled);
-            var meta = new MetaRepository();
-            meta.Register(local);
-            meta.Register(bundled);
-            var filter = new ResourceIdFilter();
-            filter.AddFilterFunc(ExtensionReplacer.GetFor(ExtensionReplacer.DefaultVideoFrom, ExtensionReplacer.DefaultVideoTo), ResourceType.Video);
-            meta.SetResourceIdFilter(filter);
-            nonLocalized = meta;
-            repository = new ResourceSelector(meta, ResourceType.Text | ResourceType.Texture | ResourceType.Sprite | ResourceType.Video | ResourceType.AssetBundle,
-                new List<Func<string, string>> { id => "de/" + id, id => id });
-            IoCContainer.Initialize(c =>
-            {
-                c.Register<IUnityProvider>(unity);
-                c.Register<IRepository>(repository);
-                c.Register<IRepository>(nonLocalized, "non-localized");
-                c.Register(new ConfigProvider(repository));
-                c.Register(new Core.Settings.Settings(nonLocalized, "settings.xml"));
-            });
+            Directory.CreateDirectory(Bundled(""));
+            new GameObject("LorveVioSetup").AddComponent<LorveVioSetup>().Initialize();
+            var consumer = new Consumer();
+            IoCContainer.Instance.BuildUp(consumer);
+            unity = consumer.Unity;
+            repository = consumer.Repository;
+            nonLocalized = consumer.NonLocalized;
         }
 
-        public virtual void Dispose()
+        public override void Dispose()
         {
-            Host.Reset();
-            try { Directory.Delete(root, true); } catch (IOException) { }
+            Thread.CurrentThread.CurrentUICulture = culture;
+            base.Dispose();
         }
 
         protected static string Local(string id) { return Path.Combine(Application.persistentDataPath, id); }
@@ -78,7 +64,7 @@ namespace Lorsavo.LorveVio.Tests.Repository
 
         protected static T Wait<T>(IPromise<T> promise)
         {
-            for (int i = 0; i < 1000 && !promise.IsDone; i++) { Host.Step(); System.Threading.Thread.Sleep(2); }
+            for (int i = 0; i < 1000 && !promise.IsDone; i++) { Host.Step(); Thread.Sleep(2); }
             Assert.True(promise.IsDone, "promise still pending");
             if (promise.HasError) throw promise.Error;
             return promise.Data;
@@ -86,7 +72,7 @@ namespace Lorsavo.LorveVio.Tests.Repository
 
         protected static Exception WaitError<T>(IPromise<T> promise)
         {
-            for (int i = 0; i < 1000 && !promise.IsDone; i++) { Host.Step(); System.Threading.Thread.Sleep(2); }
+            for (int i = 0; i < 1000 && !promise.IsDone; i++) { Host.Step(); Thread.Sleep(2); }
             Assert.True(promise.HasError, "promise did not reject");
             return promise.Error;
         }

@@ -110,7 +110,7 @@ namespace Lorsavo.LorveVio.Tests.Repository
             Assert.Equal("notes/sub/n3.xml", tree.Children[0].Children.Single().ResourceId);
             Assert.Null(repository.GetFileSystemObject("none"));
 
-            var list = Wait(writable.GetResourceListAsync("notes", false));
+            var list = Wait(FileRepository.Create(unity, new LocalUrlBuilder()).GetResourceListAsync("notes", false));
             Assert.Contains(list, e => e.name == "n1.txt");
             Assert.True(WaitError(repository.GetResourceListAsync("notes", false)) == null);
 

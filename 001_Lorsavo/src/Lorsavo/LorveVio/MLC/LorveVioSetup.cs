@@ -7,10 +7,14 @@
  */
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
 using Lorsavo.LorveVio.Core.IoC;
 using Lorsavo.LorveVio.Core.MLLayerStack;
 using Lorsavo.LorveVio.Core.Repository;
+using Lorsavo.LorveVio.Core.Serialization;
 using Lorsavo.LorveVio.Core.UnityUtils;
+using Lorsavo.LorveVio.Core.Utils;
 using Lorsavo.LorveVio.MLC.Authorization;
 using Lorsavo.LorveVio.MLC.Session;
 using Lorsavo.LorveVio.MLC.Session.Json;
@@ -96,7 +100,13 @@ namespace Lorsavo.LorveVio.MLC
             var metaRepository = new MetaRepository();
             metaRepository.Register(localRepository);
             metaRepository.Register(bundledRepository);
-            repository = metaRepository;
+            var resourceIdFilter = new ResourceIdFilter();
+            resourceIdFilter.AddFilterFunc(ExtensionReplacer.GetFor(ExtensionReplacer.DefaultVideoFrom, ExtensionReplacer.DefaultVideoTo), ResourceType.Video);
+            metaRepository.SetResourceIdFilter(resourceIdFilter);
+            // The default repository looks for a variant in the folder of the user's language first.
+            repository = new ResourceSelector(metaRepository,
+                ResourceType.Text | ResourceType.Texture | ResourceType.Sprite | ResourceType.Video | ResourceType.AssetBundle,
+                new List<Func<string, string>> { id => PathUtils.CombinePathForward(CultureInfo.CurrentUICulture.TwoLetterISOLanguageName, id), id => id });
 
             var sceneManager = new SceneManager();
             var layerStackManager = new LayerStackManager(new MLLayerStack(unityProvider), layerPrefabs);
@@ -111,6 +121,9 @@ namespace Lorsavo.LorveVio.MLC
                 container.Register<ILorveVioSetup>(this);
                 container.Register<IUnityProvider>(unityProvider);
                 container.Register<IRepository>(repository);
+                container.Register<IRepository>(metaRepository, "non-localized");
+                container.Register(new ConfigProvider(repository));
+                container.Register(new Lorsavo.LorveVio.Core.Settings.Settings(metaRepository, "settings.xml"));
                 container.Register(new MatchMaker());
                 container.Register(sceneManager);
                 container.Register(layerStackManager);
