@@ -36,6 +36,7 @@ namespace Lorsavo.LorveVio.Tests.Repository
             Thread.CurrentThread.CurrentUICulture = new CultureInfo("de-DE");
             Directory.CreateDirectory(Application.persistentDataPath);
             Directory.CreateDirectory(Bundled(""));
+            BeforeInitialize();
             new GameObject("LorveVioSetup").AddComponent<LorveVioSetup>().Initialize();
             var consumer = new Consumer();
             IoCContainer.Instance.BuildUp(consumer);
@@ -43,6 +44,9 @@ namespace Lorsavo.LorveVio.Tests.Repository
             repository = consumer.Repository;
             nonLocalized = consumer.NonLocalized;
         }
+
+        // Content that must be in place when the setup starts.
+        protected virtual void BeforeInitialize() { }
 
         public override void Dispose()
         {

@@ -19,12 +19,16 @@ namespace Lorsavo.LorveVio.Tests.Settings
             public void Dim(float value) { dimmed = value; }
         }
 
+        protected override void BeforeInitialize()
+        {
+            Put(Bundled("settings.xml"), "# lamps\nhall.on = 1\nhall.level = 3\nhall.dim = 0.5\nname = lobby\n");
+        }
+
         // Job 32
         [Fact]
         public void SettingsLoadContextualizeNotifyAndSave()
         {
-            Put(Bundled("lamps.properties"), "# lamps\nhall.on = 1\nhall.level = 3\nhall.dim = 0.5\nname = lobby\n");
-            var settings = new SettingsStore(nonLocalized, "lamps.properties");
+            var settings = IoCContainer.Instance.Resolve<SettingsStore>();
             Assert.True(Wait(settings.Initialization));
             Assert.Equal("lobby", settings.GetString("name", null));
 
@@ -48,7 +52,6 @@ namespace Lorsavo.LorveVio.Tests.Settings
             Assert.Equal("3", settings.GetString("level", lamp));
             Assert.Null(settings.GetString("level", null));
 
-            IoCContainer.Initialize(c => c.Register(settings));
             lamp.SetActive(true);
             var l = lamp.GetComponent<Lamp>();
             Assert.True(l.on);
@@ -61,7 +64,7 @@ namespace Lorsavo.LorveVio.Tests.Settings
             Assert.Equal(7, l.Level);
 
             settings.Save();
-            var saved = File.ReadAllText(Local("lamps.properties"));
+            var saved = File.ReadAllText(Local("settings.xml"));
             Assert.Contains("hall.level = 7", saved);
             Assert.Contains("name = 0", saved);
             Assert.Contains(new KeyValuePair<string, string>("hall.level", "7"), settings.GetAllSettings());
