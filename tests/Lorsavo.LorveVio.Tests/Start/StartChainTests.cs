@@ -44,6 +44,18 @@ namespace Lorsavo.LorveVio.Tests.Start
         }
 
         [Fact]
+        public void AConfigThatDoesNotReadIsLoggedAndNothingShows()
+        {
+            File.WriteAllText(Repo("apps/broken.xml"), "<mlc><main-menu><scene-ref id=\"nowhere\"/></main-menu></mlc>");
+
+            Start("apps/broken.xml");
+
+            Assert.Equal(1, Count("Can not load the app config apps/broken.xml"));
+            Assert.Null(App);
+            Assert.False(scene.AppScene.activeSelf);
+        }
+
+        [Fact]
         public void InitializedEventWaitsForTheLoginScreenToWake()
         {
             bool loginAwake = false;

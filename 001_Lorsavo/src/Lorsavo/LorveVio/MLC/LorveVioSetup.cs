@@ -7,6 +7,8 @@
  */
 using System;
 using System.Collections;
+using System.Xml;
+using Lorsavo.LorveVio.Core.Async;
 using Lorsavo.LorveVio.Core.IoC;
 using Lorsavo.LorveVio.Core.MLLayerStack;
 using Lorsavo.LorveVio.Core.Repository;
@@ -144,7 +146,16 @@ namespace Lorsavo.LorveVio.MLC
             new XmlIncludeLoader(repository).LoadXMLAsString(configResourceId)
                 .Then(xml =>
                 {
-                    LorveVioApp lorveVioApp = new XmlDataFormatLoader(xml, modelFactory, controllerFactory).LoadLorveVioApp();
+                    LorveVioApp lorveVioApp;
+                    try
+                    {
+                        lorveVioApp = new XmlDataFormatLoader(xml, modelFactory, controllerFactory).LoadLorveVioApp();
+                    }
+                    catch (Exception e) when (e is XmlException || e is FormatException || e is ArgumentException)
+                    {
+                        // A config that is missing or does not read rejects, and is logged below.
+                        throw new PromiseRejectException(e);
+                    }
                     sessionManager.StartSession(lorveVioApp);
                     LorveVioApp = lorveVioApp;
                     Log.InfoFormat("App loaded: {0} scenes", lorveVioApp.Scenes.Count);
