@@ -10,7 +10,6 @@ namespace UnityEngine
         public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
         public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
         public Rect rect { get { return new Rect(-Vector2.Scale(m_Pivot, m_SizeDelta), m_SizeDelta); } }
-    
 
         [SerializeField] Vector2 m_AnchoredPosition;
 
