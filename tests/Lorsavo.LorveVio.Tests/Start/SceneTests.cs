@@ -118,6 +118,28 @@ namespace Lorsavo.LorveVio.Tests.Start
         }
 
         [Fact]
+        public void ReleasingALayerDuringItsFadeOutStopsTheFade()
+        {
+            Start("apps/two-scenes.xml");
+            var manager = Resolve<LayerStackManager>();
+            SceneLayer layer = manager.AcquireLayer<SceneLayer>();
+            int unityLayer = manager.LayerStack.AcquireUnityLayers(1)[0];
+            manager.LayerStack.ReleaseUnityLayers(new[] { unityLayer });
+            layer.Show(null);
+            Host.Step(40);
+            bool ended = false;
+            layer.FadeOutEndEvent += (o, e) => ended = true;
+            layer.FadeOutNoReturnEvent += (o, e) => manager.Release(layer);
+
+            layer.Hide();
+            Host.Step(40);
+
+            Assert.False(ended);
+            Assert.Equal(new[] { unityLayer }, manager.LayerStack.AcquireUnityLayers(1));
+            Assert.IsType<MainMenuLayer>(manager.LayerStack.Top);
+        }
+
+        [Fact]
         public void HistoryPopOnlyRemovesAndBackExecutes()
         {
             var history = new HistoryStack();

@@ -1,7 +1,8 @@
 /*
  * Hands out the layers of the layer stack. AcquireLayer creates a layer of the asked type on a copy
  * of its prefab (the layer prefab whose game object is named after the layer type) and initializes
- * it; Release gives its Unity layers back and destroys the copy.
+ * it; Release takes it off the stack (stopping its fade), gives its Unity layers back and destroys
+ * the copy.
  */
 using System;
 using Lorsavo.LorveVio.Core.Logger;
@@ -44,6 +45,7 @@ namespace Lorsavo.LorveVio.MLC
 
         public void Release<T>(T layer) where T : MLLayerBase
         {
+            LayerStack.Remove(layer);
             layer.ReleaseLayer();
             UnityEngine.Object.Destroy(layer.LayerGameObject);
         }

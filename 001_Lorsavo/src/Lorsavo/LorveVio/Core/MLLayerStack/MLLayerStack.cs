@@ -68,6 +68,15 @@ namespace Lorsavo.LorveVio.Core.MLLayerStack
         }
 
         /// <summary>
+        /// Takes the layer off the stack at once and stops its fade, as when it is released.
+        /// </summary>
+        public void Remove(IMLLayer layer)
+        {
+            layers.Remove(layer);
+            StopFade(layer);
+        }
+
+        /// <summary>
         /// Returns count free Unity layers, or -1 for each one that is not available.
         /// </summary>
         public int[] AcquireUnityLayers(int count)
@@ -97,13 +106,19 @@ namespace Lorsavo.LorveVio.Core.MLLayerStack
             freeUnityLayers.Sort();
         }
 
-        private void StartFade(IMLLayer layer, IEnumerator fade)
+        private void StopFade(IMLLayer layer)
         {
             Coroutine running;
             if (fades.TryGetValue(layer, out running) && running != null)
             {
                 unityProvider.StopCoroutine(running);
             }
+            fades.Remove(layer);
+        }
+
+        private void StartFade(IMLLayer layer, IEnumerator fade)
+        {
+            StopFade(layer);
             fades[layer] = null;
             Coroutine started = unityProvider.StartCoroutine(fade);
             if (fades.ContainsKey(layer))
