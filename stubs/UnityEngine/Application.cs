@@ -50,7 +50,7 @@ namespace UnityEngine
         public static string persistentDataPath { get { return persistent; } }
         public static string temporaryCachePath { get { return cache; } }
 
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+        public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.LinuxPlayer;
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static bool isMobilePlatform { get { return false; } }
