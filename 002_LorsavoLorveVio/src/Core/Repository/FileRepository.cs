@@ -236,11 +236,11 @@ namespace Lorsavo.LorveVio.Core.Repository
 
             List<FileUtils.FileStatEntry> fileStatList = null;
             if (recursive) {
-              WebDAVUtils.WebDAVFileListRecursive(new System.Uri(urlBuilder.GetUrl(resourcePath)), out fileStatList);
+              WebDAVUtils.WebDAVFileListRecursive(new System.Uri(urlBuilder.GetUrl(resourcePath)), ref fileStatList);
               resolved(fileStatList);
             }
             else {
-              WebDAVUtils.WebDAVFileList(new System.Uri(urlBuilder.GetUrl(resourcePath)), out fileStatList);
+              WebDAVUtils.WebDAVFileList(new System.Uri(urlBuilder.GetUrl(resourcePath)), ref fileStatList);
               resolved(fileStatList);
             }
           }
@@ -509,7 +509,8 @@ namespace Lorsavo.LorveVio.Core.Repository
 
     private IEnumerator LoadStreamDefaultAsyncCoroutine(String resourceId, ResourceType resourceType, ResolveDelegate<Stream> resolve, RejectDelegate reject)
     {
-      string fileUrl = string.Empty;
+      IUrlBuilder urlBuilder = urlAndPathBuilder as IUrlBuilder;
+      string fileUrl = urlBuilder != null ? urlBuilder.GetUrl(resourceId) : string.Empty;
 
       JarUrlBuilder jarBuilder = urlAndPathBuilder as JarUrlBuilder;
       if (jarBuilder != null) {
@@ -611,8 +612,9 @@ namespace Lorsavo.LorveVio.Core.Repository
     // Whether this repository is remote or not
     public bool IsRemote { 
       get  {
+        // a builder that also gives local paths (LocalUrlBuilder, JarUrlBuilder) is not remote
         IUrlBuilder builder = urlAndPathBuilder as IUrlBuilder;
-        return builder != null;
+        return builder != null && !(urlAndPathBuilder is IPathBuilder);
       }
     }
   }

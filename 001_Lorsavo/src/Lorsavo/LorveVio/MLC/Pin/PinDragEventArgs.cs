@@ -1,0 +1,8 @@
+using System;
+
+namespace Lorsavo.LorveVio.MLC.Pin
+{
+    public class PinDragEventArgs : EventArgs
+    {
+    }
+}
