@@ -1,15 +1,18 @@
 /*
  * The objects of the start scene, with their serialized fields set as the scene sets them: the
  * setup object (LorveVioSetup and LorveVioSetupBehaviour), the login screen, the inactive app scene
- * object and the loading screen, plus the layer prefabs (main menu, scene) as assets. Start
- * activates the scene root, so the objects wake in hierarchy order as on scene load.
+ * object, the loading screen and the event system with its gesture input module, plus the layer
+ * prefabs (main menu, scene) as assets. Start activates the scene root, so the objects wake in
+ * hierarchy order as on scene load.
  */
 using System;
 using System.Reflection;
 using Kender.uGUI;
+using Lorsavo.LorveVio.Core.InputController;
 using Lorsavo.LorveVio.Core.MLLayerStack;
 using Lorsavo.LorveVio.MLC;
 using Lorsavo.LorveVio.MLC.Authorization;
+using TouchScript.InputSources;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -37,6 +40,12 @@ namespace Lorsavo.LorveVio.Player
             scene.AppScene.SetActive(false);
             GameObject loadingScreen = Child("LoadingScreen", scene.Root.transform);
             loadingScreen.SetActive(false);
+            GameObject eventSystem = Child("EventSystem", scene.Root.transform);
+            eventSystem.AddComponent<GestureInputModule>();
+            eventSystem.AddComponent<SortedGestureFilter>();
+            var inputSystem = eventSystem.AddComponent<InputSystemBehaviour>();
+            Set(inputSystem, "mouseInput", eventSystem.AddComponent<MouseInput>());
+            Set(inputSystem, "mobileInput", eventSystem.AddComponent<MobileInput>());
 
             Set(scene.Setup, "loginScreen", scene.LoginScreen);
             Set(scene.Setup, "loadingScreen", loadingScreen);

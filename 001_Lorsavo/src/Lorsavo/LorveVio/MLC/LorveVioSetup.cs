@@ -9,6 +9,7 @@ using System;
 using System.Collections;
 using System.Xml;
 using Lorsavo.LorveVio.Core.Async;
+using Lorsavo.LorveVio.Core.InputController;
 using Lorsavo.LorveVio.Core.IoC;
 using Lorsavo.LorveVio.Core.MLLayerStack;
 using Lorsavo.LorveVio.Core.Repository;
@@ -120,6 +121,7 @@ namespace Lorsavo.LorveVio.MLC
                 container.Register<ISessionManager>(sessionManager);
                 container.Register(authService);
                 container.Register(new UserFileService(unityProvider, this, authService));
+                container.Register(new NativeInputController(unityProvider));
             });
 
             StartCoroutine(InitializeAsync());
