@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Xml;
 using Lorsavo.LorveVio.Core.Async;
+using Lorsavo.LorveVio.Core.InputController;
 using Lorsavo.LorveVio.Core.IoC;
 using Lorsavo.LorveVio.Core.MLLayerStack;
 using Lorsavo.LorveVio.Core.Repository;
@@ -138,6 +139,7 @@ namespace Lorsavo.LorveVio.MLC
                 container.Register<ITracker>(new MetaTracker(unityProvider));
                 container.Register(new SnapshotReader(snapshotsConfiguration, repository));
                 container.Register(new SnapshotWriter(snapshotsConfiguration, repository));
+                container.Register(new NativeInputController(unityProvider));
             });
 
             StartCoroutine(InitializeAsync());
