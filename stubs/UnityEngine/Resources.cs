@@ -41,5 +41,10 @@ namespace UnityEngine
             }
             return null;
         }
+
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object
+        {
+            return Host.FindObjects(typeof(T), true).ConvertAll(o => (T)o).ToArray();
+        }
     }
 }

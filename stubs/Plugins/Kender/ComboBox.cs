@@ -1,4 +1,5 @@
-// Stand-in for the Kender.uGUI ComboBox plug-in: a drop-down list of captions with a selected index.
+// Stand-in for the Kender.uGUI ComboBox plug-in: a drop-down list of captions with a selected index;
+// selecting an item (SelectItem, as a user's pick does) calls OnItemSelected.
 // ClearItems replaces the array, so an array read before still holds the old entries.
 using System.Collections.Generic;
 using UnityEngine;
@@ -27,6 +28,19 @@ namespace Kender.uGUI
                 items.Add(item as ComboBoxItem ?? new ComboBoxItem(item.ToString()));
             }
             Items = items.ToArray();
+        }
+
+        public System.Action<int> OnItemSelected;
+
+        public bool Interactable = true;
+
+        public void SelectItem(int index)
+        {
+            SelectedIndex = index;
+            if (OnItemSelected != null)
+            {
+                OnItemSelected(index);
+            }
         }
     }
 }

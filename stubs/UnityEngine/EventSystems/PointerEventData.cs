@@ -24,5 +24,9 @@ namespace UnityEngine.EventSystems
         public bool dragging { get; set; }
 
         public bool IsPointerMoving() { return delta.sqrMagnitude > 0f; }
+
+        // The stand-in's raycasters hit rects in screen pixels, as on a screen-space overlay canvas,
+        // which has no event camera.
+        public Camera pressEventCamera { get { return null; } }
     }
 }

@@ -3,7 +3,7 @@ using Lorsavo.LorveVio.Core.InputController;
 
 namespace Lorsavo.LorveVio.Experience.Settings
 {
-	public class SettingsWindow : Core.UnityUtils.WindowBehaviour
+	public class SettingsWindow : WindowBehaviour
 	{
 
 	}

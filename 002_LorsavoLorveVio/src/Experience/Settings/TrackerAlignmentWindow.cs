@@ -5,7 +5,6 @@ using Lorsavo.LorveVio.Core.BasicTypes;
 using Lorsavo.LorveVio.Core.Tracker;
 using Lorsavo.LorveVio.Core.IoC;
 using Lorsavo.LorveVio.Experience.Tracker;
-using Lorsavo.LorveVio.Experience.Settings.UI;
 
 namespace Lorsavo.LorveVio.Experience.Settings
 {
