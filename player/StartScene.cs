@@ -1,8 +1,9 @@
 /*
  * The objects of the start scene, with their serialized fields set as the scene sets them: the
  * setup object (LorveVioSetup and LorveVioSetupBehaviour), the login screen, the inactive app scene
- * object, the loading screen and the event system with its gesture input module, plus the layer
- * prefabs (main menu, scene) as assets. Start activates the scene root, so the objects wake in
+ * object, the loading screen, the event system with its gesture input module, the settings canvas
+ * (the hidden gesture's controller and its window) and the tracker manager on the sample tracking
+ * config, plus the layer prefabs (main menu, scene) as assets. Start activates the scene root, so the objects wake in
  * hierarchy order as on scene load.
  */
 using System;
@@ -10,11 +11,13 @@ using System.Reflection;
 using Kender.uGUI;
 using Lorsavo.LorveVio.Core.InputController;
 using Lorsavo.LorveVio.Core.MLLayerStack;
+using Lorsavo.LorveVio.Experience.Settings;
 using Lorsavo.LorveVio.MLC;
 using Lorsavo.LorveVio.MLC.Authorization;
 using TouchScript.InputSources;
 using UnityEngine;
 using UnityEngine.UI;
+using VuforiaBehaviour = Vuforia.VuforiaBehaviour;
 
 namespace Lorsavo.LorveVio.Player
 {
@@ -25,6 +28,8 @@ namespace Lorsavo.LorveVio.Player
         public LorveVioSetup Setup { get; private set; }
         public LorveVioSetupBehaviour SetupBehaviour { get; private set; }
         public LoginBehaviour LoginScreen { get; private set; }
+        public SettingsWindow SettingsWindow { get; private set; }
+        public TrackerManager TrackerManager { get; private set; }
 
         public static StartScene Build(string configResourceId, bool isLoadConfig)
         {
@@ -46,6 +51,18 @@ namespace Lorsavo.LorveVio.Player
             var inputSystem = eventSystem.AddComponent<InputSystemBehaviour>();
             Set(inputSystem, "mouseInput", eventSystem.AddComponent<MouseInput>());
             Set(inputSystem, "mobileInput", eventSystem.AddComponent<MobileInput>());
+            GameObject settings = Child("Settings", scene.Root.transform);
+            settings.AddComponent<GraphicRaycaster>();
+            scene.SettingsWindow = BuildWindow<SettingsWindow>("SettingsWindow", settings.transform);
+            Set(settings.AddComponent<SettingsController>(), "settingsWindow", scene.SettingsWindow);
+            GameObject trackerManager = Child("TrackerManager", scene.Root.transform);
+            GameObject arCamera = Child("ARCamera", trackerManager.transform);
+            arCamera.AddComponent<VuforiaBehaviour>();
+            Child("Camera", arCamera.transform).AddComponent<Camera>();
+            scene.TrackerManager = trackerManager.AddComponent<TrackerManager>();
+            Set(scene.TrackerManager, "arCamera", arCamera);
+            Set(scene.TrackerManager, "trackingConfigFile", "tracking/TrackingConfig.xml");
+            Set(scene.TrackerManager, "trackingConfigEditor", new TrackerManager.TrackingConfigEditor());
 
             Set(scene.Setup, "loginScreen", scene.LoginScreen);
             Set(scene.Setup, "loadingScreen", loadingScreen);
@@ -84,6 +101,29 @@ namespace Lorsavo.LorveVio.Player
             prefab.SetActive(false);
             Child("Camera", prefab.transform).AddComponent<Camera>();
             return prefab.AddComponent<T>();
+        }
+
+        /// <summary>
+        /// A window, inactive until opened, of 600x400 pixels centred on the 1280x720 screen: its panel,
+        /// and a title bar of 40 pixels along its top edge.
+        /// </summary>
+        public static T BuildWindow<T>(string name, Transform parent) where T : WindowBehaviour
+        {
+            GameObject window = Child(name, parent);
+            window.SetActive(false);
+            window.AddComponent<Image>();
+            var rect = (RectTransform)window.transform;
+            rect.anchoredPosition = new Vector2(640f, 360f);
+            rect.sizeDelta = new Vector2(600f, 400f);
+            GameObject panel = Child("Panel", window.transform);
+            var title = (RectTransform)Child("Title", window.transform).transform;
+            title.anchoredPosition = new Vector2(0f, 180f);
+            title.sizeDelta = new Vector2(600f, 40f);
+            title.gameObject.AddComponent<Image>();
+            title.gameObject.AddComponent<WindowTitleInteraction>();
+            T behaviour = window.AddComponent<T>();
+            Set(behaviour, "panel", panel);
+            return behaviour;
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 // Part of the stand-in for the Unity engine. Anchors are not modelled yet: the rect is sizeDelta
-// placed around the pivot.
+// placed around the pivot, and the anchored position is the local position, as with anchors at the
+// centre of a parent whose pivot is its centre.
 namespace UnityEngine
 {
     public sealed class RectTransform : Transform
@@ -11,19 +12,21 @@ namespace UnityEngine
         public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
         public Rect rect { get { return new Rect(-Vector2.Scale(m_Pivot, m_SizeDelta), m_SizeDelta); } }
 
-        [SerializeField] Vector2 m_AnchoredPosition;
-
-        public Vector2 anchoredPosition { get { return m_AnchoredPosition; } set { m_AnchoredPosition = value; } }
+        public Vector2 anchoredPosition
+        {
+            get { return localPosition; }
+            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
+        }
 
         // The lower-left corner relative to the anchors; setting it moves that corner only, as in Unity.
         public Vector2 offsetMin
         {
-            get { return m_AnchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot); }
+            get { return anchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot); }
             set
             {
                 Vector2 offset = value - offsetMin;
                 m_SizeDelta -= offset;
-                m_AnchoredPosition += Vector2.Scale(offset, Vector2.one - m_Pivot);
+                anchoredPosition += Vector2.Scale(offset, Vector2.one - m_Pivot);
             }
         }
     }

@@ -17,8 +17,10 @@ using Lorsavo.LorveVio.Core.MLLayerStack;
 using Lorsavo.LorveVio.Core.Repository;
 using Lorsavo.LorveVio.Core.Tracker;
 using Lorsavo.LorveVio.Core.Serialization;
+using Lorsavo.LorveVio.Core.SystemUtils;
 using Lorsavo.LorveVio.Core.UnityUtils;
 using Lorsavo.LorveVio.Core.Utils;
+using Lorsavo.LorveVio.Experience.Settings;
 using Lorsavo.LorveVio.MLC.Authorization;
 using Lorsavo.LorveVio.MLC.Session;
 using Lorsavo.LorveVio.MLC.Session.Json;
@@ -120,6 +122,7 @@ namespace Lorsavo.LorveVio.MLC
             controllerFactory = new ControllerFactory(this, sceneManager, layerStackManager, historyStack);
             var authService = new AuthenticationService();
             var snapshotsConfiguration = new SnapshotsConfiguration { ConfigurationFile = "snapshots/snapshots.xml" };
+            var matchMaker = new MatchMaker();
 
             IoCContainer.Initialize(container =>
             {
@@ -129,7 +132,7 @@ namespace Lorsavo.LorveVio.MLC
                 container.Register<IRepository>(metaRepository, "non-localized");
                 container.Register(new ConfigProvider(repository));
                 container.Register(new Lorsavo.LorveVio.Core.Settings.Settings(metaRepository, "settings.xml"));
-                container.Register(new MatchMaker());
+                container.Register(matchMaker);
                 container.Register(sceneManager);
                 container.Register(layerStackManager);
                 container.Register(historyStack);
@@ -140,6 +143,10 @@ namespace Lorsavo.LorveVio.MLC
                 container.Register(new SnapshotReader(snapshotsConfiguration, repository));
                 container.Register(new SnapshotWriter(snapshotsConfiguration, repository));
                 container.Register(new NativeInputController(unityProvider));
+                container.Register<IDeviceInfo>(new DeviceInfo(unityProvider));
+                // The tracker manager is a component of the scene: the settings windows get it once it
+                // has woken and registered in the match maker.
+                matchMaker.SubscribeToObjectAddedEvent<TrackerManager>((sender, args) => container.Register((TrackerManager)args.Object));
             });
 
             StartCoroutine(InitializeAsync());
