@@ -10,7 +10,7 @@ using UnityEngine.UI;
 namespace Lorsavo.LorveVio.Tests.Start
 {
     /// <summary>
-    /// Runs the player's start scene on a copy of its sample content, collecting the log.
+    /// Runs the player's start scene on a copy of its sample content and resources, collecting the log.
     /// </summary>
     public abstract class StartTest : EngineTest
     {
@@ -20,6 +20,7 @@ namespace Lorsavo.LorveVio.Tests.Start
         protected StartTest()
         {
             Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "content/Data/StreamingAssets/repo"), Repo(""));
+            Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "content/Data/Resources"), Path.Combine(Application.dataPath, "Resources"));
             Application.logMessageReceived += Collect;
         }
 
