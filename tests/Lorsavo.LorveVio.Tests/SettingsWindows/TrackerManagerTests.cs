@@ -1,0 +1,122 @@
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Kender.uGUI;
+using Lorsavo.LorveVio.Core.IoC;
+using Lorsavo.LorveVio.Core.Tracker;
+using Lorsavo.LorveVio.Experience.Settings;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Lorsavo.LorveVio.Tests.SettingsWindows
+{
+    /// <summary>
+    /// The running app's tracker manager on a tracking config with the sample's fake tracker and a
+    /// Vuforia tracker over a data set of two image targets, the first one aligned.
+    /// </summary>
+    public class TrackerManagerTests : SettingsWindowTest
+    {
+        protected const string Dataset = "tracking/vuforia/box.xml";
+
+        protected TrackerManager manager;
+        protected MetaTracker meta;
+        protected int initialized;
+
+        protected void StartTracking()
+        {
+            Directory.CreateDirectory(Repo("tracking/vuforia"));
+            File.WriteAllText(Repo("tracking/TrackingConfig.xml"),
+                "<TrackingConfig activeTracker='0'><LicenseKeys /><Targets><Target name='Box' /><Target name='Lid' /></Targets>" +
+                "<TrackableDataset><Dataset type='Vuforia'><ConfigFile>" + Dataset + "</ConfigFile><AlignmentFile>tracking/vuforia/box_alignment.xml</AlignmentFile></Dataset></TrackableDataset>" +
+                "<Configurations><Tracker type='Fake' name='Snapshots'><TrackableObject targetId='1' dataset='snapshots/snapshots.xml' /></Tracker>" +
+                "<Tracker type='Vuforia' name='Box'><TrackableObject targetId='1' dataset='" + Dataset + "' /></Tracker></Configurations></TrackingConfig>");
+            File.WriteAllText(Repo(Dataset), "<QCARConfig><Tracking><ImageTarget name='front' size='1 1' /><ImageTarget name='back' size='1 1' /></Tracking></QCARConfig>");
+            File.WriteAllText(Repo("tracking/vuforia/box_alignment.xml"),
+                "<AlignmentConfig><Alignment targetId='front' mapsToTarget='Box'><ReferencePose><pos x='1' y='0' z='0' /></ReferencePose></Alignment></AlignmentConfig>");
+            // The Vuforia tracker is a process-wide singleton: each test starts from a fresh one.
+            typeof(VuforiaTracker).GetField("vuforiaTracker", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            Start("apps/two-scenes.xml");
+            manager = IoCContainer.Instance.Resolve<TrackerManager>();
+            meta = (MetaTracker)IoCContainer.Instance.Resolve<ITracker>();
+            manager.TrackerInitializedEvent += (s, e) => initialized++;
+        }
+
+        public override void Dispose()
+        {
+            if (meta != null && meta.CurrentTracker != null) meta.CurrentTracker.Deinitialize();
+            base.Dispose();
+        }
+
+        // Job 57: the config loads on wake, the fake tracker runs; switching to Vuforia with clip planes, back, and a snapshot.
+        [Fact]
+        public void TrackerManagerLoadsTheConfigSwitchesTrackersSetsPlanesAndCapturesSnapshots()
+        {
+            StartTracking();
+            Assert.Same(scene.TrackerManager, manager);
+            Assert.Equal("Snapshots", manager.CurrentTrackerName);
+            Assert.IsType<FakeTracker>(meta.CurrentTracker);
+
+            // The snapshot is taken at the tracker's next target update.
+            manager.CaptureSnapshot();
+            ((FakeTracker)meta.CurrentTracker).ShowNextSnapshot();
+            Host.Step(5);
+            manager.SetTracker("Box", 0.5f, 20f);
+            Host.Step(5);
+            Assert.IsType<VuforiaTracker>(meta.CurrentTracker);
+            Camera camera = Object.FindObjectsOfType<Camera>().Single(c => c.transform.parent.name == "ARCamera(Clone)");
+            Assert.Equal(new[] { 0.5f, 20f }, new[] { camera.nearClipPlane, camera.farClipPlane });
+            Assert.Equal(new Vector3(1f, 0f, 0f), meta.GetReferencePose("front").Pos);
+            manager.SetTracker("Box", 0.5f, 20f);
+            manager.InitializeTracker(TrackerType.Fake, null);
+            Host.Step(5);
+
+            Assert.IsType<FakeTracker>(meta.CurrentTracker);
+            Assert.Null(manager.CurrentTrackerName);
+            Assert.Equal(3, initialized);
+            Assert.Equal(2, Count("Deinitialize current tracker"));
+            Assert.Single(Directory.GetFiles(Path.Combine(Application.persistentDataPath, "snapshots"), "*.jpg"));
+        }
+
+        // Job 57: the setup window lists the trackers, switches them and drives tracker, camera, pause and extended tracking.
+        [Fact]
+        public void TrackerSetupWindowSwitchesAndDrivesTheTrackerAndSavesTheActiveConfiguration()
+        {
+            StartTracking();
+            var setup = Window<TrackerSetupWindow>("TrackerSetupWindow");
+            setup.OpenWindow();
+            Host.Step();
+            var combo = Get<ComboBox>(setup, "trackerConfigsComboBox");
+            Assert.Equal(new[] { "Snapshots", "Box", "Fake Tracker" }, combo.Items.Select(i => i.Caption).ToArray());
+            Assert.True(Get<Button>(setup, "showNextSnapshotButton").interactable);
+
+            combo.SelectItem(1);
+            Host.Step(5);
+            Assert.IsType<VuforiaTracker>(meta.CurrentTracker);
+            Text tracker = Get<Text>(setup, "trackerButtonText"), camera = Get<Text>(setup, "cameraButtonText");
+            Text pause = Get<Text>(setup, "pausePlayTrackingButtonText"), extended = Get<Text>(setup, "extendedTrackingButtonText");
+            setup.ToggleStartStopTracker();
+            Assert.Equal(TrackerStatus.CameraRunning, meta.TrackerStatus);
+            Assert.Equal("Start tracker|Stop camera", tracker.text + "|" + camera.text);
+            setup.ToggleStartStopCamera();
+            Assert.Equal("Start tracker|Start camera", tracker.text + "|" + camera.text);
+            // A start takes effect at the tracker's next update.
+            setup.ToggleStartStopCamera();
+            Host.Step(2);
+            Assert.Equal(TrackerStatus.Tracking, meta.TrackerStatus);
+            setup.TogglePlayPauseTracker();
+            Assert.Equal(TrackerStatus.Paused, meta.TrackerStatus);
+            Assert.Equal("Play", pause.text);
+            setup.TogglePlayPauseTracker();
+            Assert.Equal("Pause", pause.text);
+            setup.ToggleStartStopExtendedTracking();
+            Assert.Equal("Stop\nextended tracking", extended.text);
+            setup.SaveAsActiveConfiguration();
+
+            Assert.Contains("activeTracker=\"1\"", File.ReadAllText(Path.Combine(Application.persistentDataPath, "tracking/TrackingConfig.xml")));
+            combo.SelectItem(2);
+            Host.Step(5);
+            Assert.IsType<FakeTracker>(meta.CurrentTracker);
+        }
+    }
+}
