@@ -96,8 +96,6 @@ namespace Lorsavo.LorveVio.Experience.Settings
 			configurationComboBox.AddItems ("Add new configuration");
 			var nameItems = trackingConfigXml.Trackers.ConvertAll (t => t.Name.TrimToLength (58));
 			configurationComboBox.AddItems (nameItems.ToArray ());
-			configurationComboBox.SelectItem (0);
-			configurationComboBox.OnItemSelected += HandleConfigurationChanged;
 
 			trackerTypeComboBox.ClearItems ();
 			var typeItems = trackerDatasetAccess.TrackerTypes.ConvertAll (t => t.ToString ());
@@ -110,6 +108,9 @@ namespace Lorsavo.LorveVio.Experience.Settings
 			trackerSubTypeComboBox.AddItems (subtypeItems.ToArray ());
 			trackerSubTypeComboBox.SelectItem (0);
 			trackerSubTypeComboBox.OnItemSelected += HandleTrackerSubTypeChanged;
+
+			configurationComboBox.OnItemSelected += HandleConfigurationChanged;
+			configurationComboBox.SelectItem (0);
 
 			if (configForDataset != null)
 			{
