@@ -43,6 +43,18 @@ namespace Lorsavo.LorveVio.Tests.SettingsWindows
             Assert.Single(Directory.GetFiles(Path.Combine(Application.persistentDataPath, "snapshots"), "*.jpg"));
         }
 
+        [Fact]
+        public void TheStationBuildSettingOverridesTheTrackingConfigAndAMissingConfigIsLogged()
+        {
+            File.WriteAllText(Path.Combine(Application.dataPath, "Resources/StationBuildSettings.json"),
+                "{ \"itsListScenes\": [ { \"itsName\": \"Player\", \"itsTrackingConfig\": \"tracking/Station.xml\" } ] }");
+            Start("apps/two-scenes.xml");
+
+            Assert.Equal(1, Count("Use tracking-config from the station-build settings: tracking/Station.xml"));
+            Assert.Equal(1, Count("Error reading the tracking-configuration: tracking/Station.xml"));
+            Assert.Null(((MetaTracker)IoCContainer.Instance.Resolve<ITracker>()).CurrentTracker);
+        }
+
         // Job 57: the setup window lists the trackers, switches them and drives tracker, camera, pause and extended tracking.
         [Fact]
         public void TrackerSetupWindowSwitchesAndDrivesTheTrackerAndSavesTheActiveConfiguration()
@@ -82,6 +94,10 @@ namespace Lorsavo.LorveVio.Tests.SettingsWindows
             combo.SelectItem(2);
             Host.Step(5);
             Assert.IsType<FakeTracker>(meta.CurrentTracker);
+            int found = 0;
+            meta.TargetFoundEvent += (s, e) => found++;
+            setup.ShowNextSnapshot();
+            Assert.Equal(1, found);
         }
     }
 }
