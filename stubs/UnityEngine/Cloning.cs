@@ -18,6 +18,8 @@ namespace UnityEngine
             {
                 var source = pair.Key as Component;
                 if (source != null) CopySerializedFields(source, pair.Value, map);
+                var receiver = pair.Value as ISerializationCallbackReceiver;
+                if (receiver != null) receiver.OnAfterDeserialize();
             }
             clone.name = original.name + "(Clone)";
 

@@ -302,5 +302,17 @@ namespace UnityEngine
         {
             return Cloning.CloneGameObject(this, parent, worldSpace, position, rotation);
         }
+
+        // A primitive: mesh (unit bounds), MeshRenderer with the default Standard material, and a Collider.
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            var go = new GameObject(type.ToString());
+            go.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = type.ToString(), bounds = new Bounds(Vector3.zero, Vector3.one) };
+            var material = new Material(Shader.Find("Standard")) { name = "Default-Material" };
+            material.color = Color.white;
+            go.AddComponent<MeshRenderer>().sharedMaterial = material;
+            go.AddComponent<Collider>();
+            return go;
+        }
     }
 }

@@ -10,7 +10,6 @@ using Lorsavo.LorveVio.Core.IoC;
 using Lorsavo.LorveVio.Core.Logger;
 using Lorsavo.LorveVio.Core.UnityUtils;
 using Lorsavo.LorveVio.MLC;
-using Lorsavo.LorveVio.MLC.Settings;
 
 namespace DynamicUnityLayers {
     /**

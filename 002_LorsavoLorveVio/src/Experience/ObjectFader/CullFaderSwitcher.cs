@@ -36,6 +36,10 @@ namespace Lorsavo.LorveVio.Experience.ObjectFader
         private static Dictionary<string, Shader> mapShader = new Dictionary<string, Shader>();
         protected const string ShaderPath = "Lorsavo.LorveVio.Experience/ObjectFader/Shader/";
 
+        public CullFaderSwitcher(string shaderKeyword) : base(shaderKeyword, LoadShader)
+        {
+        }
+
         protected static Shader LoadShader(Material material)
         {
             var shaderName = material.shader.name;

@@ -1,5 +1,4 @@
 using System;
-using EMF.Diagnostics;
 using Lorsavo.LorveVio.Core.BasicTypes;
 using Lorsavo.LorveVio.Core.UnityUtils;
 using Lorsavo.LorveVio.Core.UnityUtils.UnityExtensions;

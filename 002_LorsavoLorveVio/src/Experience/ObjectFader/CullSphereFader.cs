@@ -1,4 +1,3 @@
-using EMF.Diagnostics;
 using Lorsavo.LorveVio.Core.BasicTypes;
 using Lorsavo.LorveVio.Core.UnityUtils.UnityExtensions;
 using UnityEngine;

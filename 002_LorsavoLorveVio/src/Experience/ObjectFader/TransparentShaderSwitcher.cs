@@ -12,7 +12,7 @@ namespace Lorsavo.LorveVio.Experience.ObjectFader
     {
         private static readonly ILogger Log = LoggerFactory.GetLoggerForClass();
 
-        private Dictionary<Material, BlendMode> defaultBlendModes;
+        private Dictionary<Material, BlendMode> defaultBlendModes = new Dictionary<Material, BlendMode>();
 
         private static Dictionary<string, string> mapTransparentShaderToName = new Dictionary<string, string>
         {
@@ -23,6 +23,10 @@ namespace Lorsavo.LorveVio.Experience.ObjectFader
             { "Legacy Shaders/VertexLit", "Transparent/VertexLit" }
         };
         private static Dictionary<string, Shader> mapTransparentShaders = new Dictionary<string, Shader>();
+
+        public TransparentShaderSwitcher() : base(LoadTransparentShader)
+        {
+        }
 
         //
         // Public methods

@@ -1,0 +1,9 @@
+// Part of the stand-in for the Unity engine.
+namespace UnityEngine
+{
+    public sealed class MeshFilter : Component
+    {
+        public Mesh sharedMesh { get; set; }
+        public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
+    }
+}

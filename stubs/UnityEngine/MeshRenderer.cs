@@ -1,0 +1,7 @@
+// Part of the stand-in for the Unity engine.
+namespace UnityEngine
+{
+    public class MeshRenderer : Renderer
+    {
+    }
+}

@@ -1,0 +1,42 @@
+// Part of the stand-in for the Unity engine. A placeholder: a shader is only its name (nothing is compiled or drawn).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public sealed class Shader : Object
+    {
+        static readonly Dictionary<string, int> propertyIds = new Dictionary<string, int>();
+        static readonly Dictionary<string, Shader> shaders = new Dictionary<string, Shader>();
+
+        Shader() { }
+
+        // The placeholder shader of that name (the same object while it lives).
+        public static Shader Find(string name)
+        {
+            lock (shaders)
+            {
+                Shader shader;
+                if (!shaders.TryGetValue(name, out shader) || shader == null)
+                {
+                    shader = new Shader { name = name };
+                    shaders[name] = shader;
+                }
+                return shader;
+            }
+        }
+
+        public static int PropertyToID(string name)
+        {
+            lock (propertyIds)
+            {
+                int id;
+                if (!propertyIds.TryGetValue(name, out id))
+                {
+                    id = propertyIds.Count + 1;
+                    propertyIds[name] = id;
+                }
+                return id;
+            }
+        }
+    }
+}

@@ -1,0 +1,13 @@
+// Part of the stand-in for the Unity engine.
+namespace UnityEngine
+{
+    public enum TextureFormat
+    {
+        Alpha8 = 1,
+        RGB24 = 3,
+        RGBA32 = 4,
+        ARGB32 = 5,
+        RGBAHalf = 17,
+        RGBAFloat = 20
+    }
+}
