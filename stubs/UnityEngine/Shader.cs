@@ -1,4 +1,5 @@
-// Part of the stand-in for the Unity engine. A placeholder: a shader is only its name (nothing is compiled or drawn).
+// Part of the stand-in for the Unity engine. A placeholder: a shader is only its name (nothing is compiled or drawn);
+// like an asset it outlives Host.Reset.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -8,7 +9,7 @@ namespace UnityEngine
         static readonly Dictionary<string, int> propertyIds = new Dictionary<string, int>();
         static readonly Dictionary<string, Shader> shaders = new Dictionary<string, Shader>();
 
-        Shader() { }
+        Shader() { Host.UnregisterObject(this); }
 
         // The placeholder shader of that name (the same object while it lives).
         public static Shader Find(string name)
