@@ -152,5 +152,30 @@ namespace UnityEngine
             }
             return false;
         }
+    
+        // Unity's serializer leaves no serialized field of a serializable class, array or list null: a new
+        // component gets empty instances where its constructor set none.
+        internal static void FillSerializedDefaults(object target, int depth)
+        {
+            if (depth > 7) return;
+            for (Type t = target.GetType(); !IsStopType(t); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!IsSerializedField(f) || f.GetValue(target) != null) continue;
+                    Type type = f.FieldType;
+                    object value = null;
+                    if (type.IsArray && type.GetArrayRank() == 1) value = Array.CreateInstance(type.GetElementType(), 0);
+                    else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(type);
+                    else if (IsSerializableClass(type) && !type.IsAbstract && (type.Namespace == null || !type.Namespace.StartsWith("System")))
+                    {
+                        value = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                            ? Activator.CreateInstance(type, true) : System.Runtime.Serialization.FormatterServices.GetUninitializedObject(type);
+                        FillSerializedDefaults(value, depth + 1);
+                    }
+                    if (value != null) f.SetValue(target, value);
+                }
+            }
+        }
     }
 }

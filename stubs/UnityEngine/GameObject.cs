@@ -119,6 +119,7 @@ namespace UnityEngine
                 return t;
             }
             var c = (Component)Activator.CreateInstance(componentType, true);
+            Cloning.FillSerializedDefaults(c, 0);
             c.go = this;
             components.Add(c);
             if (c is MonoBehaviour) Host.RegisterBehaviour((MonoBehaviour)c);
