@@ -41,7 +41,7 @@ namespace UnityEngine
             {
                 if (aspectValue.HasValue) return aspectValue.Value;
                 if (targetTexture != null) return (float)targetTexture.width / targetTexture.height;
-                return (float)Screen.width / Screen.height;
+                return Screen.height > 0 ? (float)Screen.width / Screen.height : 1f;
             }
             set { aspectValue = value; }
         }

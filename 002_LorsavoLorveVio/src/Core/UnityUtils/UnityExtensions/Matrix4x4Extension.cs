@@ -2,13 +2,10 @@ using UnityEngine;
 
 namespace Lorsavo.LorveVio.Core.UnityUtils.UnityExtensions
 {
-    /// <summary>
-    /// Matrix interpolation.
-    /// </summary>
     public static class Matrix4x4Extension
     {
         /// <summary>
-        /// Interpolates each element from a to b by t (clamped to 0..1).
+        /// Interpolates every element from a (t = 0) to b (t = 1).
         /// </summary>
         public static Matrix4x4 Lerp(Matrix4x4 a, Matrix4x4 b, float t)
         {

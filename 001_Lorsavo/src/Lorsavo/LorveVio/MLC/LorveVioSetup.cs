@@ -1,0 +1,173 @@
+/*
+ * The composition root of the app. Initialize creates the services and registers them in the
+ * container, loads the project settings and then, once the scene's objects have woken (the login
+ * screen among them), raises InitializedEvent. LoadLorveVioApp reads an app config through the
+ * XML include loader, builds the app model with its controllers, starts a session and raises
+ * LorveVioAppLoadedEvent. The options are set on the object as the scene sets them.
+ */
+using System;
+using System.Collections;
+using Lorsavo.LorveVio.Core.IoC;
+using Lorsavo.LorveVio.Core.MLLayerStack;
+using Lorsavo.LorveVio.Core.Repository;
+using Lorsavo.LorveVio.Core.UnityUtils;
+using Lorsavo.LorveVio.MLC.Authorization;
+using Lorsavo.LorveVio.MLC.Parameters;
+using Lorsavo.LorveVio.MLC.Session;
+using Lorsavo.LorveVio.MLC.Session.Json;
+using UnityEngine;
+
+namespace Lorsavo.LorveVio.MLC
+{
+    public class LorveVioSetup : MonoBehaviourWithLogger, ILorveVioSetup
+    {
+        [SerializeField]
+        private bool useLoginService;
+
+        [SerializeField]
+        private bool autoLoginEnabled;
+
+        [SerializeField]
+        private Credentials autoLoginCredentials;
+
+        [SerializeField]
+        private bool landscapeOnlyOrientation;
+
+        [SerializeField]
+        private LoginBehaviour loginScreen;
+
+        [SerializeField]
+        private DeploymentServiceBehaviour deploymentServiceBehaviour;
+
+        /// <summary>
+        /// A behaviour that implements ITargetLostBehaviour.
+        /// </summary>
+        [SerializeField]
+        private MonoBehaviour targetLostBehaviour;
+
+        /// <summary>
+        /// Layer prefabs, each named after the layer type it serves (MainMenuLayer, SceneLayer).
+        /// </summary>
+        [SerializeField]
+        private MLLayerBaseBehaviour[] layerPrefabs;
+
+        [SerializeField]
+        private GameObject loadingScreen;
+
+        private IRepository repository;
+        private ISessionManager sessionManager;
+        private ModelFactory modelFactory;
+        private ControllerFactory controllerFactory;
+
+        public event EventHandler InitializedEvent;
+
+        public event EventHandler LorveVioAppLoadedEvent;
+
+        public bool UseLoginService { get { return useLoginService; } }
+
+        public bool AutoLoginEnabled { get { return autoLoginEnabled; } }
+
+        public Credentials AutoLoginCredentials { get { return autoLoginCredentials; } }
+
+        public bool IsInitialized { get; private set; }
+
+        public bool LandscapeOnlyOrientation { get { return landscapeOnlyOrientation; } }
+
+        public LorveVioApp LorveVioApp { get; private set; }
+
+        public ITargetLostBehaviour TargetLostBehaviour { get { return targetLostBehaviour as ITargetLostBehaviour; } }
+
+        public LoginBehaviour LoginScreen { get { return loginScreen; } }
+
+        public DeploymentServiceBehaviour DeploymentServiceBehaviour { get { return deploymentServiceBehaviour; } }
+
+        public ProjectSettings ProjectSettings { get; private set; }
+
+        public void Initialize()
+        {
+            SetupDeviceOrientations();
+
+            IUnityProvider unityProvider = UnityProvider.Create(this);
+
+            var localRepository = FileRepository.Create(unityProvider, new LocalUrlBuilder(LocalUrlBuilder.RootReference.PersistentDataPath));
+            FileRepository.RegisterLocalWWWLoaders(localRepository);
+            var bundledRepository = FileRepository.Create(unityProvider,
+                new LocalUrlBuilder(LocalUrlBuilder.RootReference.StreamingAssetPath, RepositoryUtils.BundledRepoFolder));
+            FileRepository.RegisterLocalWWWLoaders(bundledRepository);
+            var metaRepository = new MetaRepository();
+            metaRepository.Register(localRepository);
+            metaRepository.Register(bundledRepository);
+            repository = metaRepository;
+
+            var sceneManager = new SceneManager();
+            var layerStackManager = new LayerStackManager(new MLLayerStack(unityProvider), layerPrefabs);
+            var historyStack = new HistoryStack();
+            sessionManager = new SessionManager(repository, new JsonSessionSerialization());
+            modelFactory = new ModelFactory(sceneManager, sessionManager, new ModelManager(repository), loadingScreen);
+            controllerFactory = new ControllerFactory(this, sceneManager, layerStackManager, historyStack);
+            var authService = new AuthenticationService();
+
+            IoCContainer.Initialize(container =>
+            {
+                container.Register<ILorveVioSetup>(this);
+                container.Register<IUnityProvider>(unityProvider);
+                container.Register<IRepository>(repository);
+                container.Register(new MatchMaker());
+                container.Register(sceneManager);
+                container.Register(layerStackManager);
+                container.Register(new ParameterManager());
+                container.Register(historyStack);
+                container.Register<ISessionManager>(sessionManager);
+                container.Register(authService);
+                container.Register(new UserFileService(unityProvider, this, authService));
+            });
+
+            StartCoroutine(InitializeAsync());
+        }
+
+        private IEnumerator InitializeAsync()
+        {
+            var projectSettings = ProjectSettings.Load(repository);
+            yield return projectSettings.WaitFor(this);
+            ProjectSettings = projectSettings.Data;
+
+            // Unity wakes every object of the scene before the next frame, so the login screen's
+            // Awake has run by then.
+            yield return null;
+
+            IsInitialized = true;
+            Raise(InitializedEvent);
+        }
+
+        public void LoadLorveVioApp(string configResourceId)
+        {
+            new XmlIncludeLoader(repository).LoadXMLAsString(configResourceId)
+                .Then(xml =>
+                {
+                    LorveVioApp lorveVioApp = new XmlDataFormatLoader(xml, modelFactory, controllerFactory).LoadLorveVioApp();
+                    sessionManager.StartSession(lorveVioApp);
+                    LorveVioApp = lorveVioApp;
+                    Raise(LorveVioAppLoadedEvent);
+                    return lorveVioApp;
+                })
+                .Catch(e => Log.Error("Can not load the app config " + configResourceId, e));
+        }
+
+        public void SetupDeviceOrientations()
+        {
+            Screen.autorotateToLandscapeLeft = true;
+            Screen.autorotateToLandscapeRight = true;
+            Screen.autorotateToPortrait = !landscapeOnlyOrientation;
+            Screen.autorotateToPortraitUpsideDown = !landscapeOnlyOrientation;
+            Screen.orientation = ScreenOrientation.AutoRotation;
+        }
+
+        private void Raise(EventHandler handler)
+        {
+            if (handler != null)
+            {
+                handler(this, EventArgs.Empty);
+            }
+        }
+    }
+}
