@@ -1,4 +1,4 @@
-// Part of the stand-in for the Unity engine. The IMGUI event being processed (set by the host around OnGUI calls).
+// Part of the stand-in for the Unity engine. The IMGUI event being processed (set by the sender of OnGUI).
 namespace UnityEngine
 {
     public sealed class Event
