@@ -1,5 +1,9 @@
 using System.Collections.Generic;
 using DynamicUnityLayers;
+using Lorsavo.LorveVio.Core.IoC;
+using Lorsavo.LorveVio.Core.MLLayerStack;
+using Lorsavo.LorveVio.Core.UnityUtils;
+using Lorsavo.LorveVio.MLC;
 using UnityEngine;
 using Xunit;
 
@@ -11,12 +15,36 @@ namespace Lorsavo.LorveVio.Tests.Rendering
 
         void OnWillRenderObject()
         {
-            Cameras.Add(Camera.current.name);
+            var camera = Camera.current;
+            Cameras.Add(camera.name + " " + camera.cullingMask + " " + (camera.targetTexture == null ? "screen" : camera.targetTexture.name) + " " + camera.fieldOfView);
         }
     }
 
     public class DynamicLayerTests
     {
+        // The manager picks its provider once, on first use: without a registered layer stack, the standard one.
+        public DynamicLayerTests()
+        {
+            IoCContainer.Initialize(c => { });
+        }
+
+        [Fact]
+        public void WithTheLayerStackRegisteredLayersComeFromTheStack()
+        {
+            Host.Reset();
+            var provider = UnityProvider.Create(new GameObject("provider").AddComponent<MonoBehaviour>());
+            IoCContainer.Initialize(c => c.Register(new LayerStackManager(new MLLayerStack(provider), null)));
+            var ml20 = DynamicLayerProviderFactory.CrateProvider();
+            Assert.IsType<ML20DynamicLayerProvider>(ml20);
+            int first = ml20.AcquireUnityLayer();
+            int second = ml20.AcquireUnityLayer();
+            Assert.NotEqual(first, second);
+            ml20.ReleaseUnityLayer(first);
+            Assert.Equal(first, ml20.AcquireUnityLayer());
+            IoCContainer.Initialize(c => { });
+            Assert.IsType<StandardDynamicLayerProvider>(DynamicLayerProviderFactory.CrateProvider());
+        }
+
         [Fact]
         public void DynamicUnityLayerManagerSharesCountedLayersAndTakesThemBack()
         {
@@ -60,7 +88,7 @@ namespace Lorsavo.LorveVio.Tests.Rendering
             main.tag = "MainCamera";
             main.transform.position = new Vector3(1, 2, 3);
             main.GetComponent<Camera>().fieldOfView = 40f;
-            var target = new RenderTexture(32, 32, 16);
+            var target = new RenderTexture(32, 32, 16) { name = "target" };
 
             var go = new GameObject("screen");
             go.SetActive(false);
@@ -75,8 +103,8 @@ namespace Lorsavo.LorveVio.Tests.Rendering
             Host.Step();
 
             Assert.Equal(2, probe.Cameras.Count);
-            Assert.Contains("Main Camera", probe.Cameras);
-            Assert.Contains("DynamicLayerCamera_hud_map_", probe.Cameras);
+            Assert.Contains("Main Camera -1 screen 40", probe.Cameras);
+            Assert.Contains("DynamicLayerCamera_hud_map_ " + ((1 << 20) | (1 << 21)) + " target 40", probe.Cameras);
             var hidden = GameObject.Find("DynamicLayerCamera_hud_map_");
             Assert.Null(hidden);
             var camera = Object.FindObjectsOfType<Camera>();
