@@ -10,7 +10,6 @@ namespace UnityEngine
         readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
         public AnimatorControllerParameter[] parameters { get { return (AnimatorControllerParameter[])controllerParameters.Clone(); } }
-        public int parameterCount { get { return controllerParameters.Length; } }
 
         internal void SetParameters(AnimatorControllerParameter[] parameters)
         {

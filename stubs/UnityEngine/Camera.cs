@@ -45,7 +45,6 @@ namespace UnityEngine
             }
             set { aspectValue = value; }
         }
-        public void ResetAspect() { aspectValue = null; }
 
         public Matrix4x4 projectionMatrix
         {

@@ -6,6 +6,5 @@ namespace UnityEngine
         public static Event current { get; set; }
         public EventType type { get; set; }
         public Vector2 delta { get; set; }
-        public Vector2 mousePosition { get; set; }
     }
 }

@@ -19,14 +19,6 @@ namespace UnityEngine
             for (int i = 0; i < positions.Length && i < points.Length; i++) positions[i] = points[i];
         }
 
-        public int GetPositions(Vector3[] points)
-        {
-            int n = System.Math.Min(points.Length, positions.Length);
-            System.Array.Copy(positions, points, n);
-            return n;
-        }
-
         public Vector3 GetPosition(int index) { return positions[index]; }
-        public void SetPosition(int index, Vector3 position) { positions[index] = position; }
     }
 }

@@ -29,11 +29,6 @@ namespace UnityEngine
         public Shader shader { get; set; }
         public int renderQueue { get; set; } = -1;
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public string[] shaderKeywords
-        {
-            get { return keywords.ToArray(); }
-            set { keywords.Clear(); if (value != null) keywords.AddRange(value); }
-        }
 
         public void EnableKeyword(string keyword) { if (!keywords.Contains(keyword)) keywords.Add(keyword); }
         public void DisableKeyword(string keyword) { keywords.Remove(keyword); }
@@ -75,7 +70,6 @@ namespace UnityEngine
         public Texture GetTexture(int nameID) { object v; return properties.TryGetValue(nameID, out v) ? v as Texture : null; }
 
         public void SetOverrideTag(string tag, string val) { tags[tag] = val; }
-        public string GetTag(string tag, bool searchFallbacks) { return GetTag(tag, searchFallbacks, ""); }
         public string GetTag(string tag, bool searchFallbacks, string defaultValue)
         {
             string v;

@@ -86,7 +86,6 @@ namespace UnityEngine
 
         public Color[] GetPixels() { return (Color[])Pixels.Clone(); }
         public Color GetPixel(int x, int y) { return Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
-        public void SetPixel(int x, int y, Color color) { Pixels[y * width + x] = color; }
         public void Apply() { }
     }
 }
