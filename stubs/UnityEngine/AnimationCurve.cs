@@ -1,5 +1,4 @@
-// Part of the stand-in for the Unity engine. Evaluates as Unity does between keys: cubic Hermite
-// segments from the keys' tangents, clamped to the first and last key outside them.
+// Part of the stand-in for the Unity engine. Hermite curve through its keys, clamped before the first and after the last.
 using System;
 
 namespace UnityEngine
@@ -7,14 +6,13 @@ namespace UnityEngine
     [Serializable]
     public class AnimationCurve
     {
-        public Keyframe[] keys;
+        [SerializeField]
+        Keyframe[] m_Keys;
 
-        public AnimationCurve(params Keyframe[] keys)
-        {
-            this.keys = keys ?? new Keyframe[0];
-        }
+        public AnimationCurve(params Keyframe[] keys) { m_Keys = keys ?? new Keyframe[0]; }
 
-        public int length { get { return keys.Length; } }
+        public Keyframe[] keys { get { return (Keyframe[])m_Keys.Clone(); } set { m_Keys = value ?? new Keyframe[0]; } }
+        public int length { get { return m_Keys.Length; } }
 
         public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
@@ -29,17 +27,16 @@ namespace UnityEngine
 
         public float Evaluate(float time)
         {
-            if (keys.Length == 0) return 0f;
-            if (time <= keys[0].time) return keys[0].value;
-            if (time >= keys[keys.Length - 1].time) return keys[keys.Length - 1].value;
-            int i = 0;
-            while (time > keys[i + 1].time) i++;
-            Keyframe a = keys[i], b = keys[i + 1];
+            if (m_Keys.Length == 0) return 0f;
+            if (time <= m_Keys[0].time) return m_Keys[0].value;
+            if (time >= m_Keys[m_Keys.Length - 1].time) return m_Keys[m_Keys.Length - 1].value;
+            int i = 1;
+            while (m_Keys[i].time < time) i++;
+            Keyframe a = m_Keys[i - 1], b = m_Keys[i];
             float dt = b.time - a.time;
-            float t = (time - a.time) / dt;
-            float t2 = t * t, t3 = t2 * t;
-            return (2 * t3 - 3 * t2 + 1) * a.value + (t3 - 2 * t2 + t) * a.outTangent * dt
-                + (-2 * t3 + 3 * t2) * b.value + (t3 - t2) * b.inTangent * dt;
+            float s = (time - a.time) / dt, s2 = s * s, s3 = s2 * s;
+            return (2 * s3 - 3 * s2 + 1) * a.value + (s3 - 2 * s2 + s) * dt * a.outTangent
+                + (-2 * s3 + 3 * s2) * b.value + (s3 - s2) * dt * b.inTangent;
         }
     }
 }

@@ -119,6 +119,7 @@ namespace UnityEngine
                 return t;
             }
             var c = (Component)Activator.CreateInstance(componentType, true);
+            Cloning.FillSerializedDefaults(c, 0);
             c.go = this;
             components.Add(c);
             if (c is MonoBehaviour) Host.RegisterBehaviour((MonoBehaviour)c);
@@ -301,6 +302,18 @@ namespace UnityEngine
         internal override Object CloneForInstantiate(Transform parent, bool worldSpace, Vector3? position, Quaternion? rotation)
         {
             return Cloning.CloneGameObject(this, parent, worldSpace, position, rotation);
+        }
+
+        // A primitive: mesh (unit bounds), MeshRenderer with the default Standard material, and a Collider.
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            var go = new GameObject(type.ToString());
+            go.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = type.ToString(), bounds = new Bounds(Vector3.zero, Vector3.one) };
+            var material = new Material(Shader.Find("Standard")) { name = "Default-Material" };
+            material.color = Color.white;
+            go.AddComponent<MeshRenderer>().sharedMaterial = material;
+            go.AddComponent<Collider>();
+            return go;
         }
     }
 }

@@ -1,11 +1,43 @@
-// Part of the stand-in for the Unity engine. Find gives a placeholder shader of the given name.
+// Part of the stand-in for the Unity engine. A placeholder: a shader is only its name (nothing is compiled or drawn);
+// like an asset it outlives Host.Reset.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
-    public class Shader : Object
+    public sealed class Shader : Object
     {
+        static readonly Dictionary<string, int> propertyIds = new Dictionary<string, int>();
+        static readonly Dictionary<string, Shader> shaders = new Dictionary<string, Shader>();
+
+        Shader() { Host.UnregisterObject(this); }
+
+        // The placeholder shader of that name (the same object while it lives).
         public static Shader Find(string name)
         {
-            return new Shader { name = name };
+            lock (shaders)
+            {
+                Shader shader;
+                if (!shaders.TryGetValue(name, out shader) || shader == null)
+                {
+                    shader = new Shader { name = name };
+                    shaders[name] = shader;
+                }
+                return shader;
+            }
+        }
+
+        public static int PropertyToID(string name)
+        {
+            lock (propertyIds)
+            {
+                int id;
+                if (!propertyIds.TryGetValue(name, out id))
+                {
+                    id = propertyIds.Count + 1;
+                    propertyIds[name] = id;
+                }
+                return id;
+            }
         }
     }
 }

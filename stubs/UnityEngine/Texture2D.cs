@@ -1,12 +1,15 @@
 // Part of the stand-in for the Unity engine. Images are not decoded to pixels: LoadImage reads the
-// size from a PNG or JPEG header and keeps the encoded bytes.
+// size from a PNG or JPEG header and keeps the encoded bytes. SetPixels/GetPixels keep a pixel array
+// (row by row from the bottom, as Unity); Apply uploads nothing.
 namespace UnityEngine
 {
     public class Texture2D : Texture
     {
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false) { }
+
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear)
         {
             this.width = width;
             this.height = height;
@@ -63,5 +66,26 @@ namespace UnityEngine
             for (int i = 0; i < count; i++) value = (value << 8) | data[offset + i];
             return value;
         }
+    
+        Color[] pixels;
+
+        Color[] Pixels
+        {
+            get
+            {
+                if (pixels == null || pixels.Length != width * height) pixels = new Color[width * height];
+                return pixels;
+            }
+        }
+
+        public void SetPixels(Color[] colors)
+        {
+            if (colors.Length != Pixels.Length) throw new UnityException("SetPixels called with invalid number of pixels in the array");
+            colors.CopyTo(pixels, 0);
+        }
+
+        public Color[] GetPixels() { return (Color[])Pixels.Clone(); }
+        public Color GetPixel(int x, int y) { return Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
+        public void Apply() { }
     }
 }

@@ -5,7 +5,6 @@
 using Lorsavo.LorveVio.Core.IoC;
 using Lorsavo.LorveVio.Core.Logger;
 using Lorsavo.LorveVio.MLC;
-using Lorsavo.LorveVio.MLC.Settings;
 
 namespace DynamicUnityLayers {
     /**

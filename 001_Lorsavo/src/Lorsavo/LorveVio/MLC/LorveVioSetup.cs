@@ -19,6 +19,7 @@ using Lorsavo.LorveVio.Core.Serialization;
 using Lorsavo.LorveVio.Core.UnityUtils;
 using Lorsavo.LorveVio.Core.Utils;
 using Lorsavo.LorveVio.MLC.Authorization;
+using Lorsavo.LorveVio.MLC.Parameters;
 using Lorsavo.LorveVio.MLC.Session;
 using Lorsavo.LorveVio.MLC.Session.Json;
 using UnityEngine;
@@ -130,6 +131,7 @@ namespace Lorsavo.LorveVio.MLC
                 container.Register(new MatchMaker());
                 container.Register(sceneManager);
                 container.Register(layerStackManager);
+                container.Register(new ParameterManager());
                 container.Register(historyStack);
                 container.Register<ISessionManager>(sessionManager);
                 container.Register(authService);
