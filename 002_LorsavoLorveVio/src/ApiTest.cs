@@ -1,7 +1,7 @@
 /*
  * Manual check of PatRecApi. Start registers an IUnityProvider built on this component in the IoC
- * container. DoTest then fires the info, country/language and recognition requests against a fixed
- * server without waiting between them, and logs each result or exception.
+ * container. DoTest then fires the info, country/language and recognition requests against the
+ * configured server without waiting between them, and logs each result or exception.
  */
 using Lorsavo.LorveVio.Core.IoC;
 using Lorsavo.LorveVio.Core.UnityUtils;
@@ -13,9 +13,10 @@ using UnityEngine;
 public class ApiTest : MonoBehaviour
 {
     /// <summary>
-    /// Base path that each PatRecApi call prepends to its endpoint path.
+    /// Base path that each PatRecApi call prepends to its endpoint path; a setting of the scene.
     /// </summary>
-    private const string serverAddr = "http://recognition-server.example:3000";
+    [SerializeField]
+    private string serverAddr = "http://recognition-server.example:3000";
 
     [SerializeField]
     private Texture2D image;

@@ -14,5 +14,6 @@ namespace UnityEngine
         public T Call<T>(string methodName, params object[] args) { throw new Exception("No Java VM"); }
         public T GetStatic<T>(string fieldName) { throw new Exception("No Java VM"); }
         public void Dispose() { }
+        public T CallStatic<T>(string methodName, params object[] args) { throw new Exception("No Java VM"); }
     }
 }

@@ -63,5 +63,12 @@ namespace UnityEngine
             for (int i = 0; i < count; i++) value = (value << 8) | data[offset + i];
             return value;
         }
+
+        // Pixels are not kept: a texture loaded from PNG data gives that data back, any other a blank PNG of its size.
+        public byte[] EncodeToPNG()
+        {
+            if (data != null && data.Length >= 8 && data[0] == 0x89 && data[1] == 'P') return (byte[])data.Clone();
+            return Png.Blank(width, height);
+        }
     }
 }

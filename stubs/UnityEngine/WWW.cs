@@ -40,6 +40,7 @@ namespace UnityEngine
                 if (headers != null)
                     foreach (var header in headers)
                         if (header.Key == "Content-Type") request.ContentType = header.Value;
+                        else if (header.Key == "Accept") request.Accept = header.Value;
                         else request.Headers[header.Key] = header.Value;
                 if (postData != null)
                 {

@@ -1,0 +1,78 @@
+// Part of the stand-in for the Unity engine: writes blank (black, opaque) PNG files, the placeholder
+// image of ScreenCapture and of Texture2D.EncodeToPNG, since nothing is rendered.
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+
+namespace UnityEngine
+{
+    internal static class Png
+    {
+        static uint[] crcTable;
+
+        internal static byte[] Blank(int width, int height)
+        {
+            var raw = new MemoryStream();
+            using (var deflate = new DeflateStream(raw, CompressionLevel.Optimal, true))
+            {
+                var row = new byte[1 + 3 * width];
+                for (int y = 0; y < height; y++) deflate.Write(row, 0, row.Length);
+            }
+            // zlib wrapper: header, deflate data, Adler-32 of the (all zero) rows.
+            var zlib = new MemoryStream();
+            zlib.WriteByte(0x78);
+            zlib.WriteByte(0x9C);
+            raw.WriteTo(zlib);
+            long length = (long)height * (1 + 3 * width);
+            uint b = (uint)(length % 65521);
+            WriteUInt(zlib, (b << 16) | 1);
+
+            var png = new MemoryStream();
+            png.Write(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10 }, 0, 8);
+            var header = new MemoryStream();
+            WriteUInt(header, (uint)width);
+            WriteUInt(header, (uint)height);
+            header.Write(new byte[] { 8, 2, 0, 0, 0 }, 0, 5);
+            Chunk(png, "IHDR", header.ToArray());
+            Chunk(png, "IDAT", zlib.ToArray());
+            Chunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+
+        static void Chunk(Stream s, string type, byte[] data)
+        {
+            WriteUInt(s, (uint)data.Length);
+            byte[] typeBytes = Encoding.ASCII.GetBytes(type);
+            s.Write(typeBytes, 0, 4);
+            s.Write(data, 0, data.Length);
+            uint crc = 0xFFFFFFFF;
+            foreach (byte x in typeBytes) crc = Crc(crc, x);
+            foreach (byte x in data) crc = Crc(crc, x);
+            WriteUInt(s, crc ^ 0xFFFFFFFF);
+        }
+
+        static uint Crc(uint crc, byte x)
+        {
+            if (crcTable == null)
+            {
+                var table = new uint[256];
+                for (uint n = 0; n < 256; n++)
+                {
+                    uint c = n;
+                    for (int k = 0; k < 8; k++) c = (c & 1) != 0 ? 0xEDB88320 ^ (c >> 1) : c >> 1;
+                    table[n] = c;
+                }
+                crcTable = table;
+            }
+            return crcTable[(crc ^ x) & 0xFF] ^ (crc >> 8);
+        }
+
+        static void WriteUInt(Stream s, uint v)
+        {
+            s.WriteByte((byte)(v >> 24));
+            s.WriteByte((byte)(v >> 16));
+            s.WriteByte((byte)(v >> 8));
+            s.WriteByte((byte)v);
+        }
+    }
+}
