@@ -1,19 +1,33 @@
-// Part of the stand-in for the Unity engine. Images are not decoded to pixels: LoadImage reads the
-// size from a PNG or JPEG header and keeps the encoded bytes.
+// Part of the stand-in for the Unity engine. Keeps its pixels (row by row from the bottom, as Unity); Apply uploads nothing.
+// Images are not decoded to pixels: LoadImage reads the size from a PNG or JPEG header and keeps the encoded bytes.
 namespace UnityEngine
 {
-    public class Texture2D : Texture
+    public sealed class Texture2D : Texture
     {
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
+        Color[] pixels;
 
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false) { }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear)
         {
-            this.width = width;
-            this.height = height;
+            base.width = width;
+            base.height = height;
             format = textureFormat;
+            pixels = new Color[width * height];
         }
 
         public TextureFormat format { get; private set; }
+
+        public void SetPixels(Color[] colors)
+        {
+            if (colors.Length != pixels.Length) throw new UnityException("SetPixels called with invalid number of pixels in the array");
+            colors.CopyTo(pixels, 0);
+        }
+
+        public Color[] GetPixels() { return (Color[])pixels.Clone(); }
+        public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
+        public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
+        public void Apply() { }
 
         internal byte[] data;
 
@@ -46,12 +60,14 @@ namespace UnityEngine
             }
             if (w <= 0 || h <= 0)
             {
-                width = 8;
-                height = 8;
-                return false;
+                w = 8;
+                h = 8;
+                data = null;
             }
             width = w;
             height = h;
+            pixels = new Color[w * h];
+            if (data == null) return false;
             format = TextureFormat.RGBA32;
             this.data = data;
             return true;
@@ -64,11 +80,22 @@ namespace UnityEngine
             return value;
         }
 
-        // Pixels are not kept: a texture loaded from PNG data gives that data back, any other a blank PNG of its size.
+        // A texture loaded from PNG data gives that data back; any other is encoded from its pixels.
         public byte[] EncodeToPNG()
         {
             if (data != null && data.Length >= 8 && data[0] == 0x89 && data[1] == 'P') return (byte[])data.Clone();
-            return Png.Blank(width, height);
+            var rgba = new byte[width * height * 4];
+            for (int y = 0; y < height; y++)
+                for (int x = 0; x < width; x++)
+                {
+                    Color32 c = pixels[(height - 1 - y) * width + x];
+                    int i = (y * width + x) * 4;
+                    rgba[i] = c.r;
+                    rgba[i + 1] = c.g;
+                    rgba[i + 2] = c.b;
+                    rgba[i + 3] = c.a;
+                }
+            return Png.Encode(width, height, rgba);
         }
     }
 }

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using Lorsavo.LorveVio.Core.Async;
@@ -49,9 +48,7 @@ namespace Lorsavo.LorveVio.Tests.PatRec
                 var apiTest = go.AddComponent<ApiTest>();
                 var image = new Texture2D(2, 2);
                 image.LoadImage(File.ReadAllBytes(Path.Combine(server.Folder, "sample.png")));
-                const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
-                typeof(ApiTest).GetField("serverAddr", Private).SetValue(apiTest, server.Url);
-                typeof(ApiTest).GetField("image", Private).SetValue(apiTest, image);
+                Host.SetSerializedFields(apiTest, "serverAddr", server.Url, "image", image);
                 go.SetActive(true);
 
                 WaitFor(() => log.Count(l => l.StartsWith("Warning result:") || l.StartsWith("Error")) == 3);

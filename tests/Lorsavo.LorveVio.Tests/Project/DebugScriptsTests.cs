@@ -26,11 +26,6 @@ namespace Lorsavo.LorveVio.Tests.Project
             base.Dispose();
         }
 
-        static void SetField(object target, string name, object value)
-        {
-            target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
-        }
-
         [Fact]
         public void LogCallsLogsLifecycleInUnityOrder()
         {
@@ -50,8 +45,8 @@ namespace Lorsavo.LorveVio.Tests.Project
             var go = new GameObject("factory");
             go.SetActive(false);
             var factory = go.AddComponent<GameObjectFactory>();
-            SetField(factory, "prefabs", new[] { prefab });
-            SetField(go.AddComponent<GameObjectFactoryFinishedTest>(), "gameObjectFactory", factory);
+            Host.SetSerializedFields(factory, "prefabs", new[] { prefab });
+            Host.SetSerializedFields(go.AddComponent<GameObjectFactoryFinishedTest>(), "gameObjectFactory", factory);
             go.SetActive(true);
             Host.Step(2);
 

@@ -1,5 +1,4 @@
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -11,8 +10,7 @@ namespace Lorsavo.LorveVio.Tests.Project
         {
             var go = new GameObject("boot");
             go.SetActive(false);
-            var hotfix = go.AddComponent<DeleteProjectSettingsHotfix>();
-            typeof(DeleteProjectSettingsHotfix).GetField("sceneName", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(hotfix, "Start");
+            Host.SetSerializedFields(go.AddComponent<DeleteProjectSettingsHotfix>(), "sceneName", "Start");
             go.SetActive(true);
             Host.Step();
         }
