@@ -39,6 +39,24 @@ namespace Lorsavo.LorveVio.Tests.Project
         }
 
         [Fact]
+        public void RenderTestsLogTheCameraCallbacksEachFrame()
+        {
+            var camera = new GameObject("cam", typeof(Camera), typeof(MeshRenderer));
+            camera.AddComponent<CameraRenderTest>();
+            camera.AddComponent<RenderEventTest>();
+            Host.Step(2);
+
+            var frame = Time.frameCount;
+            Assert.Equal(new[]
+            {
+                "OnPreCull: cam at: cam Frame: " + frame, "OnPreCull", "OnPreRender",
+                "OnPreRender: cam at: cam Frame: " + frame, "OnPreRender",
+                "OnRenderObject: cam at: cam Frame: " + frame,
+                "OnPostRender: cam at: cam Frame: " + frame, "OnPostRender"
+            }, log.Skip(8).Select(l => l.Substring(l.IndexOf("] ") + 2)));
+        }
+
+        [Fact]
         public void FactoryFinishedTestLogsWhenItsFactoryFinishesAndFailsWithoutOne()
         {
             var prefab = new GameObject("prefab");
