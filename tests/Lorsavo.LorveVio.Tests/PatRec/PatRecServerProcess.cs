@@ -32,7 +32,7 @@ namespace Lorsavo.LorveVio.Tests.PatRec
         public void Dispose()
         {
             process.Kill();
-            process.WaitForExit();
+            process.WaitForExit(5000);
             process.Dispose();
         }
     }
