@@ -88,5 +88,23 @@ namespace UnityEngine
         public Color GetPixel(int x, int y) { return Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
         public void SetPixel(int x, int y, Color color) { Pixels[y * width + x] = color; }
         public void Apply() { }
+
+        // A texture loaded from PNG data gives that data back; any other is encoded from its pixels.
+        public byte[] EncodeToPNG()
+        {
+            if (data != null && data.Length >= 8 && data[0] == 0x89 && data[1] == 'P') return (byte[])data.Clone();
+            var rgba = new byte[width * height * 4];
+            for (int y = 0; y < height; y++)
+                for (int x = 0; x < width; x++)
+                {
+                    Color32 c = Pixels[(height - 1 - y) * width + x];
+                    int i = (y * width + x) * 4;
+                    rgba[i] = c.r;
+                    rgba[i + 1] = c.g;
+                    rgba[i + 2] = c.b;
+                    rgba[i + 3] = c.a;
+                }
+            return Png.Encode(width, height, rgba);
+        }
     }
 }
