@@ -72,7 +72,7 @@ namespace UnityEngine
             Host.QuitRequested = true;
         }
 
-        public static bool CanStreamedLevelBeLoaded(string levelName) { return true; }
+        public static bool CanStreamedLevelBeLoaded(string levelName) { return levelName != null && SceneManagement.SceneManager.builders.ContainsKey(levelName); }
         public static bool CanStreamedLevelBeLoaded(int levelIndex) { return levelIndex >= 0; }
 
         internal static void RaiseLog(string condition, string stackTrace, LogType type)

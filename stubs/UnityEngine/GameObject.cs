@@ -315,5 +315,9 @@ namespace UnityEngine
             go.AddComponent<Collider>();
             return go;
         }
+
+        internal string sceneName = SceneManagement.SceneManager.buildingScene;
+
+        public SceneManagement.Scene scene { get { return new SceneManagement.Scene(sceneName); } }
     }
 }

@@ -4,8 +4,8 @@ using Lorsavo.LorveVio.Core.UnityUtils;
 namespace Lorsavo.LorveVio.Core
 {
     /// <summary>
-    /// A behaviour that others find through the MatchMaker: on Awake it gets its services, registers
-    /// itself and calls ModuleAwake.
+    /// A behaviour that others find through the MatchMaker: on Awake it gets its services, calls
+    /// ModuleAwake and registers itself.
     /// </summary>
     public class Module : MonoBehaviourWithLogger
     {
@@ -15,8 +15,8 @@ namespace Lorsavo.LorveVio.Core
         protected void Awake()
         {
             IoCContainer.Instance.BuildUp(this);
-            matchMaker.Register(this);
             ModuleAwake();
+            matchMaker.Register(this);
         }
 
         public virtual void ModuleAwake()

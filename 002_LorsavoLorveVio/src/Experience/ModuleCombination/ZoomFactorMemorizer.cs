@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Lorsavo.LorveVio.Core;
+using Lorsavo.LorveVio.Core.UnityUtils;
 using Lorsavo.LorveVio.Experience.ScreenSpaceZooming;
 using Lorsavo.LorveVio.Experience.StateManagement;
 using UnityEngine;

@@ -352,7 +352,7 @@ namespace Lorsavo.LorveVio.Experience.StateManagement
             StateRef stateFrom = CurrentState;
             if (queueStateTransitions.Count > 0)
             {
-                stateFrom = queueStateTransitions.First.Value;
+                stateFrom = queueStateTransitions.Last.Value;
             }
             else if (TransitionActive)
             {

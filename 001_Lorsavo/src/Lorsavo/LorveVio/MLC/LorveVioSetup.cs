@@ -11,6 +11,8 @@ using Lorsavo.LorveVio.Core.IoC;
 using Lorsavo.LorveVio.Core.MLLayerStack;
 using Lorsavo.LorveVio.Core.Repository;
 using Lorsavo.LorveVio.Core.UnityUtils;
+using Lorsavo.LorveVio.Experience.Project;
+using Lorsavo.LorveVio.Experience.Scene;
 using Lorsavo.LorveVio.MLC.Authorization;
 using Lorsavo.LorveVio.MLC.Parameters;
 using Lorsavo.LorveVio.MLC.Session;
@@ -53,6 +55,12 @@ namespace Lorsavo.LorveVio.MLC
 
         [SerializeField]
         private GameObject loadingScreen;
+
+        /// <summary>
+        /// The scene graph the scene manager loads scenes by.
+        /// </summary>
+        [SerializeField]
+        private SceneAsset sceneGraph;
 
         private IRepository repository;
         private ISessionManager sessionManager;
@@ -120,6 +128,8 @@ namespace Lorsavo.LorveVio.MLC
                 container.Register<ISessionManager>(sessionManager);
                 container.Register(authService);
                 container.Register(new UserFileService(unityProvider, this, authService));
+                container.Register<ISceneManager>(new Experience.Scene.SceneManager(unityProvider, sceneGraph));
+                container.Register<IProjectSetup>(new ProjectSetup());
             });
 
             StartCoroutine(InitializeAsync());
