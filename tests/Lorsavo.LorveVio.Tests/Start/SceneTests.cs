@@ -52,6 +52,8 @@ namespace Lorsavo.LorveVio.Tests.Start
             UnityModel car = showroom.Views[0].Models[0].UnityModel;
             HistoryStack history = Resolve<HistoryStack>();
             GameObject layer = showroom.Controller.Layer.LayerGameObject;
+            int unityLayer = layer.layer;
+            Assert.Equal(1 << unityLayer, showroom.Controller.Layer.FirstCamera.cullingMask);
             Assert.Equal(UnityModel.ModelState.Visible, car.State);
             Assert.Same(layer.transform, car.GameObject.transform.parent);
             Assert.Same(showroom.Controller.HideAction, history.Peek());
@@ -67,7 +69,8 @@ namespace Lorsavo.LorveVio.Tests.Start
             Assert.Equal(UnityModel.ModelState.Unloaded, car.State);
             Assert.Null(showroom.Controller.Layer);
             Assert.True(layer == null);
-            Assert.Equal(0, history.Count);
+            Assert.Null(history.Peek());
+            Assert.Equal(new[] { unityLayer }, Resolve<LayerStackManager>().LayerStack.AcquireUnityLayers(1));
 
             var sessions = (SessionManager)Resolve<ISessionManager>();
             sessions.SaveSession();
@@ -115,6 +118,28 @@ namespace Lorsavo.LorveVio.Tests.Start
         }
 
         [Fact]
+        public void ReleasingALayerDuringItsFadeOutStopsTheFade()
+        {
+            Start("apps/two-scenes.xml");
+            var manager = Resolve<LayerStackManager>();
+            SceneLayer layer = manager.AcquireLayer<SceneLayer>();
+            int unityLayer = manager.LayerStack.AcquireUnityLayers(1)[0];
+            manager.LayerStack.ReleaseUnityLayers(new[] { unityLayer });
+            layer.Show(null);
+            Host.Step(40);
+            bool ended = false;
+            layer.FadeOutEndEvent += (o, e) => ended = true;
+            layer.FadeOutNoReturnEvent += (o, e) => manager.Release(layer);
+
+            layer.Hide();
+            Host.Step(40);
+
+            Assert.False(ended);
+            Assert.Equal(new[] { unityLayer }, manager.LayerStack.AcquireUnityLayers(1));
+            Assert.IsType<MainMenuLayer>(manager.LayerStack.Top);
+        }
+
+        [Fact]
         public void HistoryPopOnlyRemovesAndBackExecutes()
         {
             var history = new HistoryStack();
@@ -129,7 +154,7 @@ namespace Lorsavo.LorveVio.Tests.Start
             history.RemoveHistoryAfter(a);
             Assert.Same(a, history.Peek());
             history.RemoveHistoryAfter(b);
-            Assert.Equal(1, history.Count);
+            Assert.Same(a, history.Peek());
             history.Push(b);
             Assert.Same(b, history.Pop());
             Assert.Empty(executed);

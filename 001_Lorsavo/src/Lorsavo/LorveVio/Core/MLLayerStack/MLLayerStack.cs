@@ -46,11 +46,6 @@ namespace Lorsavo.LorveVio.Core.MLLayerStack
             get { return layers.Count > 0 ? layers[layers.Count - 1] : null; }
         }
 
-        public bool Contains(IMLLayer layer)
-        {
-            return layers.Contains(layer);
-        }
-
         public void Push(IMLLayer layer)
         {
             IMLLayer below = Top;
@@ -70,6 +65,15 @@ namespace Lorsavo.LorveVio.Core.MLLayerStack
             }
 
             StartFade(layer, FadeOut(layer));
+        }
+
+        /// <summary>
+        /// Takes the layer off the stack at once and stops its fade, as when it is released.
+        /// </summary>
+        public void Remove(IMLLayer layer)
+        {
+            layers.Remove(layer);
+            StopFade(layer);
         }
 
         /// <summary>
@@ -102,13 +106,19 @@ namespace Lorsavo.LorveVio.Core.MLLayerStack
             freeUnityLayers.Sort();
         }
 
-        private void StartFade(IMLLayer layer, IEnumerator fade)
+        private void StopFade(IMLLayer layer)
         {
             Coroutine running;
             if (fades.TryGetValue(layer, out running) && running != null)
             {
                 unityProvider.StopCoroutine(running);
             }
+            fades.Remove(layer);
+        }
+
+        private void StartFade(IMLLayer layer, IEnumerator fade)
+        {
+            StopFade(layer);
             fades[layer] = null;
             Coroutine started = unityProvider.StartCoroutine(fade);
             if (fades.ContainsKey(layer))
