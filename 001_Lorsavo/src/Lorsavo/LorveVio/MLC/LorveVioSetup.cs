@@ -17,6 +17,8 @@ using Lorsavo.LorveVio.Core.MLLayerStack;
 using Lorsavo.LorveVio.Core.Repository;
 using Lorsavo.LorveVio.Core.Serialization;
 using Lorsavo.LorveVio.Core.UnityUtils;
+using Lorsavo.LorveVio.Experience.Project;
+using Lorsavo.LorveVio.Experience.Scene;
 using Lorsavo.LorveVio.Core.Utils;
 using Lorsavo.LorveVio.MLC.Authorization;
 using Lorsavo.LorveVio.MLC.Parameters;
@@ -60,6 +62,12 @@ namespace Lorsavo.LorveVio.MLC
 
         [SerializeField]
         private GameObject loadingScreen;
+
+        /// <summary>
+        /// The scene graph the scene manager loads scenes by.
+        /// </summary>
+        [SerializeField]
+        private SceneAsset sceneGraph;
 
         private IRepository repository;
         private ISessionManager sessionManager;
@@ -136,6 +144,8 @@ namespace Lorsavo.LorveVio.MLC
                 container.Register<ISessionManager>(sessionManager);
                 container.Register(authService);
                 container.Register(new UserFileService(unityProvider, this, authService));
+                container.Register<ISceneManager>(new Experience.Scene.SceneManager(unityProvider, sceneGraph));
+                container.Register<IProjectSetup>(new ProjectSetup());
                 container.Register(new NativeInputController(unityProvider));
             });
 
