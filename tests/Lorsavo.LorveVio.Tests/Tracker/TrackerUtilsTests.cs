@@ -74,8 +74,9 @@ namespace Lorsavo.LorveVio.Tests.Tracker
             var offset = new Vector2(0.1f, 0.9f);
             var scale = new Vector2(0.8f, -0.8f);
             TrackerUtils.FlipFrameAxisYForOrientation(ScreenOrientation.Portrait, ScreenOrientation.Portrait, ref offset, ref scale);
-            Assert.Equal(new Vector2(0.1f, 0.9f), offset);
             TrackerUtils.FlipFrameAxisYForOrientation(ScreenOrientation.LandscapeLeft, ScreenOrientation.Portrait, ref offset, ref scale);
+            Assert.Equal(new Vector2(0.1f, 0.9f), offset);
+            TrackerUtils.FlipFrameAxisYForOrientation(ScreenOrientation.LandscapeLeft, ScreenOrientation.LandscapeRight, ref offset, ref scale);
             Assert.Equal(0.1f, offset.y, 4);
             Assert.Equal(0.8f, scale.y);
         }

@@ -372,12 +372,13 @@ namespace Lorsavo.LorveVio.Core.Tracker {
 
         /// <summary>
         /// Adjusts a frame mapping (texture offset and scale) made for the source orientation to the
-        /// destination orientation: the y axis is flipped when the orientations differ, and nothing
-        /// changes when they are the same.
+        /// destination orientation. A quarter turn is left to the background's own rotation by
+        /// orientation; between opposite orientations (half a turn) the y axis of the mapping is
+        /// flipped. The same orientation changes nothing.
         /// </summary>
         public static void FlipFrameAxisYForOrientation(ScreenOrientation sourceOrientation, ScreenOrientation destOrientation,
             ref Vector2 offset, ref Vector2 scale) {
-            if (sourceOrientation != destOrientation) {
+            if (sourceOrientation != destOrientation && ScreenUtils.IsPortrait(sourceOrientation) == ScreenUtils.IsPortrait(destOrientation)) {
                 offset.y += scale.y;
                 scale.y = -scale.y;
             }
