@@ -14,18 +14,9 @@ namespace Lorsavo.LorveVio.Tests.Tracker
             var handle = new GameObject(typeof(T).Name);
             handle.SetActive(false);
             handle.transform.SetParent(root.transform, false);
-            SetField(handle.AddComponent<T>(), field, axis);
+            TrackerFixture.SetField(handle.AddComponent<T>(), field, axis);
             handle.SetActive(true);
             return handle.GetComponent<T>();
-        }
-
-        static void SetField(object target, string name, object value)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
-                if (field != null) { field.SetValue(target, value); return; }
-            }
         }
 
         static void Drag(GizmoBase gizmo, Vector2 from, Vector2 to)
@@ -62,10 +53,10 @@ namespace Lorsavo.LorveVio.Tests.Tracker
             var rotateHandle = Handle<RotateGizmo>(rotate, "rotationAxis", Vector3.forward);
             var scaleHandle = Handle<ScaleGizmo>(scale, "scaleAxis", Vector3.right);
             var gizmo = gizmoObject.AddComponent<TransformGizmo>();
-            SetField(gizmo, "translateGizmo", translate);
-            SetField(gizmo, "rotateGizmo", rotate);
-            SetField(gizmo, "scaleGizmo", scale);
-            SetField(gizmo, "originTransform", target);
+            TrackerFixture.SetField(gizmo, "translateGizmo", translate);
+            TrackerFixture.SetField(gizmo, "rotateGizmo", rotate);
+            TrackerFixture.SetField(gizmo, "scaleGizmo", scale);
+            TrackerFixture.SetField(gizmo, "originTransform", target);
             gizmoObject.SetActive(true);
 
             var events = new List<string>();

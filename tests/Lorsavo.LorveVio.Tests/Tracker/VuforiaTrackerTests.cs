@@ -4,7 +4,10 @@ using System.IO;
 using System.Reflection;
 using Lorsavo.LorveVio.Core.BasicTypes;
 using Lorsavo.LorveVio.Core.Tracker;
+using Lorsavo.LorveVio.Core.IoC;
 using Lorsavo.LorveVio.Experience.Tracker;
+using Lorsavo.LorveVio.MLC;
+using Lorsavo.LorveVio.MLC.Authorization;
 using UnityEngine;
 using UnityEngine.UI;
 using Vuforia;
@@ -49,6 +52,23 @@ namespace Lorsavo.LorveVio.Tests.Tracker
                 vuforia.Deinitialize();
             }
             base.Dispose();
+        }
+
+        class Setup : ILorveVioSetup
+        {
+            public bool UseLoginService { get { return false; } }
+            public bool AutoLoginEnabled { get { return false; } }
+            public Credentials AutoLoginCredentials { get { return null; } }
+            public bool IsInitialized { get { return true; } }
+            public bool LandscapeOnlyOrientation { get { return false; } }
+            public LorveVioApp LorveVioApp { get; set; }
+            public ITargetLostBehaviour TargetLostBehaviour { get { return null; } }
+            public LoginBehaviour LoginScreen { get { return null; } }
+            public ProjectSettings ProjectSettings { get { return null; } }
+            public event EventHandler InitializedEvent;
+            public event EventHandler LorveVioAppLoadedEvent;
+            public void LoadLorveVioApp(string configResourceId) { }
+            public void SetupDeviceOrientations() { }
         }
 
         static TrackableBehaviour Target(string name)
@@ -158,6 +178,30 @@ namespace Lorsavo.LorveVio.Tests.Tracker
             ((ModelTarget)Target("Engine").Trackable).GetGuideView(0).Image = new Vuforia.Image(4, 2, new Color32[8]);
             Assert.True(meta.TryGetTargetLostImage(out guide));
             Assert.Equal(4, guide.width);
+        }
+
+        // Job 48: EnableExtendedTrackingBehaviour starts extended tracking when its scene is (or becomes) visible.
+        [Fact]
+        public void ExtendedTrackingStartsWithItsScene()
+        {
+            var sceneManager = new SceneManager();
+            var app = new LorveVioApp(sceneManager, null);
+            var scene = new ARScene("workshop", app, null);
+            app.Scenes.Add(scene);
+            sceneManager.ShowScene(scene);
+            IoCContainer.Initialize(c =>
+            {
+                c.Register<ILorveVioSetup>(new Setup { LorveVioApp = app });
+                c.Register<ITracker>(meta);
+            });
+
+            var behaviourObject = new GameObject("extended tracking");
+            behaviourObject.SetActive(false);
+            SetField(behaviourObject.AddComponent<EnableExtendedTrackingBehaviour>(), "sceneIds", new[] { "workshop" });
+            behaviourObject.SetActive(true);
+            Assert.False(vuforia.IsExtendedTracking);
+            Host.Step();
+            Assert.True(vuforia.IsExtendedTracking);
         }
     }
 }
