@@ -72,6 +72,23 @@ namespace UnityEngine
             gameObject.layer = other.gameObject.layer;
         }
 
+        public Shader replacementShader { get; private set; }
+
+        public void SetReplacementShader(Shader shader, string replacementTag) { replacementShader = shader; }
+        public void ResetReplacementShader() { replacementShader = null; }
+
+        // A ray from the near plane through the screen point (pixels), by the inverse projection and the camera's pose.
+        public Ray ScreenPointToRay(Vector3 position)
+        {
+            float x = 2f * position.x / Screen.width - 1f, y = 2f * position.y / Screen.height - 1f;
+            Matrix4x4 inv = projectionMatrix.inverse;
+            Vector3 near = inv.MultiplyPoint(new Vector3(x, y, -1f)), far = inv.MultiplyPoint(new Vector3(x, y, 1f));
+            near.z = -near.z;
+            far.z = -far.z;
+            Vector3 origin = transform.TransformPoint(near);
+            return new Ray(origin, transform.TransformPoint(far) - origin);
+        }
+
         public void Render()
         {
             if (rendering) { Debug.LogError("Recursive rendering is not supported in SRP (are you calling Camera.Render from within a render pipeline?)."); return; }

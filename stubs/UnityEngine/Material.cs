@@ -75,5 +75,11 @@ namespace UnityEngine
             string v;
             return tags.TryGetValue(tag, out v) && v != "" ? v : defaultValue;
         }
+
+        public Texture mainTexture { get; set; }
+        public Vector2 mainTextureOffset { get; set; }
+        public Vector2 mainTextureScale { get; set; } = Vector2.one;
+
+        public bool SetPass(int pass) { return true; }
     }
 }

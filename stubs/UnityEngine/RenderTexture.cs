@@ -37,5 +37,7 @@ namespace UnityEngine
         {
             if (temp != null && !pool.Contains(temp)) pool.Add(temp);
         }
+
+        public void DiscardContents() { }
     }
 }

@@ -1,5 +1,5 @@
 // Part of the stand-in for the Unity engine. Keeps its pixels (row by row from the bottom, as Unity); Apply uploads nothing.
-// Images are not decoded to pixels: LoadImage reads the size from a PNG or JPEG header and keeps the encoded bytes.
+// LoadImage reads the size from a PNG or JPEG header, keeps the encoded bytes and decodes the pixels (System.Drawing).
 namespace UnityEngine
 {
     public sealed class Texture2D : Texture
@@ -27,6 +27,20 @@ namespace UnityEngine
         public Color[] GetPixels() { return (Color[])pixels.Clone(); }
         public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
         public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
+        public Color32[] GetPixels32()
+        {
+            var result = new Color32[pixels.Length];
+            for (int i = 0; i < pixels.Length; i++) result[i] = pixels[i];
+            return result;
+        }
+
+        public void SetPixels32(Color32[] colors)
+        {
+            var converted = new Color[colors.Length];
+            for (int i = 0; i < colors.Length; i++) converted[i] = colors[i];
+            SetPixels(converted);
+        }
+
         public void Apply() { }
 
         internal byte[] data;
@@ -68,6 +82,9 @@ namespace UnityEngine
             height = h;
             pixels = new Color[w * h];
             if (data == null) return false;
+            var decoded = new Color32[w * h];
+            ImageConversion.Decode(data, decoded, w, h);
+            for (int i = 0; i < decoded.Length; i++) pixels[i] = decoded[i];
             format = TextureFormat.RGBA32;
             this.data = data;
             return true;

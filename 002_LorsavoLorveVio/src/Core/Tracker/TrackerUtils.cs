@@ -371,6 +371,20 @@ namespace Lorsavo.LorveVio.Core.Tracker {
         }
 
         /// <summary>
+        /// Adjusts a frame mapping (texture offset and scale) made for the source orientation to the
+        /// destination orientation. A quarter turn is left to the background's own rotation by
+        /// orientation; between opposite orientations (half a turn) the y axis of the mapping is
+        /// flipped. The same orientation changes nothing.
+        /// </summary>
+        public static void FlipFrameAxisYForOrientation(ScreenOrientation sourceOrientation, ScreenOrientation destOrientation,
+            ref Vector2 offset, ref Vector2 scale) {
+            if (sourceOrientation != destOrientation && ScreenUtils.IsPortrait(sourceOrientation) == ScreenUtils.IsPortrait(destOrientation)) {
+                offset.y += scale.y;
+                scale.y = -scale.y;
+            }
+        }
+
+        /// <summary>
         /// Generic in-place exchange through ref parameters, used above to trade the scaleFactor
         /// axes.
         /// </summary>

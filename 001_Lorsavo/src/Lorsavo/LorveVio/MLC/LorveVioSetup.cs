@@ -16,6 +16,7 @@ using Lorsavo.LorveVio.Core.IoC;
 using Lorsavo.LorveVio.Core.MLLayerStack;
 using Lorsavo.LorveVio.Core.Repository;
 using Lorsavo.LorveVio.Core.Serialization;
+using Lorsavo.LorveVio.Core.Tracker;
 using Lorsavo.LorveVio.Core.UnityUtils;
 using Lorsavo.LorveVio.Experience.Project;
 using Lorsavo.LorveVio.Experience.Scene;
@@ -127,6 +128,7 @@ namespace Lorsavo.LorveVio.MLC
             modelFactory = new ModelFactory(sceneManager, sessionManager, new ModelManager(repository), loadingScreen);
             controllerFactory = new ControllerFactory(this, sceneManager, layerStackManager, historyStack);
             var authService = new AuthenticationService();
+            var snapshotsConfiguration = new SnapshotsConfiguration { ConfigurationFile = "snapshots/snapshots.xml" };
 
             IoCContainer.Initialize(container =>
             {
@@ -147,6 +149,9 @@ namespace Lorsavo.LorveVio.MLC
                 container.Register<ISceneManager>(new Experience.Scene.SceneManager(unityProvider, sceneGraph));
                 container.Register<IProjectSetup>(new ProjectSetup());
                 container.Register(new NativeInputController(unityProvider));
+                container.Register<ITracker>(new MetaTracker(unityProvider));
+                container.Register(new SnapshotReader(snapshotsConfiguration, repository));
+                container.Register(new SnapshotWriter(snapshotsConfiguration, repository));
             });
 
             StartCoroutine(InitializeAsync());
