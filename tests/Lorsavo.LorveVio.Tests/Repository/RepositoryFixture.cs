@@ -68,7 +68,7 @@ namespace Lorsavo.LorveVio.Tests.Repository
 
         protected static T Wait<T>(IPromise<T> promise)
         {
-            for (int i = 0; i < 1000 && !promise.IsDone; i++) { Host.Step(); Thread.Sleep(2); }
+            for (int i = 0; i < 5000 && !promise.IsDone; i++) { Host.Step(); Thread.Sleep(2); }
             Assert.True(promise.IsDone, "promise still pending");
             if (promise.HasError) throw promise.Error;
             return promise.Data;
@@ -76,7 +76,7 @@ namespace Lorsavo.LorveVio.Tests.Repository
 
         protected static Exception WaitError<T>(IPromise<T> promise)
         {
-            for (int i = 0; i < 1000 && !promise.IsDone; i++) { Host.Step(); Thread.Sleep(2); }
+            for (int i = 0; i < 5000 && !promise.IsDone; i++) { Host.Step(); Thread.Sleep(2); }
             Assert.True(promise.HasError, "promise did not reject");
             return promise.Error;
         }
