@@ -12,11 +12,6 @@ namespace UnityEngine
             return Encode(tex, ImageFormat.Jpeg);
         }
 
-        public static byte[] EncodeToPNG(this Texture2D tex)
-        {
-            return Encode(tex, ImageFormat.Png);
-        }
-
         static byte[] Encode(Texture2D tex, ImageFormat format)
         {
             Color32[] pixels = tex.GetPixels32();

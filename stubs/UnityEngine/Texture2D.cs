@@ -1,19 +1,47 @@
-// Part of the stand-in for the Unity engine. Images are not decoded to pixels: LoadImage reads the
-// size from a PNG or JPEG header and keeps the encoded bytes.
+// Part of the stand-in for the Unity engine. Keeps its pixels (row by row from the bottom, as Unity); Apply uploads nothing.
+// LoadImage reads the size from a PNG or JPEG header, keeps the encoded bytes and decodes the pixels (System.Drawing).
 namespace UnityEngine
 {
-    public class Texture2D : Texture
+    public sealed class Texture2D : Texture
     {
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
+        Color[] pixels;
 
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false) { }
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear)
         {
-            this.width = width;
-            this.height = height;
+            base.width = width;
+            base.height = height;
             format = textureFormat;
+            pixels = new Color[width * height];
         }
 
         public TextureFormat format { get; private set; }
+
+        public void SetPixels(Color[] colors)
+        {
+            if (colors.Length != pixels.Length) throw new UnityException("SetPixels called with invalid number of pixels in the array");
+            colors.CopyTo(pixels, 0);
+        }
+
+        public Color[] GetPixels() { return (Color[])pixels.Clone(); }
+        public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
+        public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
+        public Color32[] GetPixels32()
+        {
+            var result = new Color32[pixels.Length];
+            for (int i = 0; i < pixels.Length; i++) result[i] = pixels[i];
+            return result;
+        }
+
+        public void SetPixels32(Color32[] colors)
+        {
+            var converted = new Color[colors.Length];
+            for (int i = 0; i < colors.Length; i++) converted[i] = colors[i];
+            SetPixels(converted);
+        }
+
+        public void Apply() { }
 
         internal byte[] data;
 
@@ -46,12 +74,17 @@ namespace UnityEngine
             }
             if (w <= 0 || h <= 0)
             {
-                width = 8;
-                height = 8;
-                return false;
+                w = 8;
+                h = 8;
+                data = null;
             }
             width = w;
             height = h;
+            pixels = new Color[w * h];
+            if (data == null) return false;
+            var decoded = new Color32[w * h];
+            ImageConversion.Decode(data, decoded, w, h);
+            for (int i = 0; i < decoded.Length; i++) pixels[i] = decoded[i];
             format = TextureFormat.RGBA32;
             this.data = data;
             return true;
@@ -64,39 +97,22 @@ namespace UnityEngine
             return value;
         }
 
-        Color32[] pixels;
-
-        // Pixels, row 0 at the bottom as in Unity; a PNG or JPEG given to LoadImage is decoded on first use.
-        public Color32[] GetPixels32()
+        // A texture loaded from PNG data gives that data back; any other is encoded from its pixels.
+        public byte[] EncodeToPNG()
         {
-            if (pixels == null)
-            {
-                pixels = new Color32[width * height];
-                if (data != null && data.Length > 4 && (data[0] == 0x89 || data[0] == 0xFF)) ImageConversion.Decode(data, pixels, width, height);
-            }
-            return (Color32[])pixels.Clone();
+            if (data != null && data.Length >= 8 && data[0] == 0x89 && data[1] == 'P') return (byte[])data.Clone();
+            var rgba = new byte[width * height * 4];
+            for (int y = 0; y < height; y++)
+                for (int x = 0; x < width; x++)
+                {
+                    Color32 c = pixels[(height - 1 - y) * width + x];
+                    int i = (y * width + x) * 4;
+                    rgba[i] = c.r;
+                    rgba[i + 1] = c.g;
+                    rgba[i + 2] = c.b;
+                    rgba[i + 3] = c.a;
+                }
+            return Png.Encode(width, height, rgba);
         }
-
-        public void SetPixels32(Color32[] colors) { pixels = (Color32[])colors.Clone(); }
-
-        public Color[] GetPixels() { return GetPixels(0, 0, width, height); }
-
-        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-        {
-            Color32[] all = GetPixels32();
-            var result = new Color[blockWidth * blockHeight];
-            for (int row = 0; row < blockHeight; row++)
-                for (int col = 0; col < blockWidth; col++)
-                    result[row * blockWidth + col] = all[(y + row) * width + x + col];
-            return result;
-        }
-
-        public void SetPixels(Color[] colors)
-        {
-            pixels = new Color32[colors.Length];
-            for (int i = 0; i < colors.Length; i++) pixels[i] = colors[i];
-        }
-
-        public void Apply() { }
     }
 }

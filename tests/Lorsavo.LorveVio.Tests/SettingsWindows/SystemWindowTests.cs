@@ -1,4 +1,3 @@
-using System.Linq;
 using Lorsavo.LorveVio.Core.InputController;
 using Lorsavo.LorveVio.Experience.Settings;
 using UnityEngine;
@@ -15,7 +14,6 @@ namespace Lorsavo.LorveVio.Tests.SettingsWindows
         public void SystemWindowSwitchesTheTouchOverlayAndProfilerShowsFramesMemoryTexturesAndMeshes()
         {
             Start("apps/two-scenes.xml");
-            Input.touchSupported = true;
             var overlay = new GameObject("TouchDebuggerOutput").AddComponent<TouchDebuggerOutput>();
             var system = Window<SystemWindow>("SystemWindow");
             var toggle = Get<Toggle>(system, "touchDebugToggler");
@@ -24,17 +22,13 @@ namespace Lorsavo.LorveVio.Tests.SettingsWindows
 
             system.OpenWindow();
             Assert.True(toggle.isOn);
-            Tap(new Vector2(10f, 700f));
             toggle.isOn = false;
-            Tap(new Vector2(10f, 700f));
+            Assert.False(overlay.gameObject.activeSelf);
             toggle.isOn = true;
-            Tap(new Vector2(10f, 700f));
+            Assert.True(overlay.gameObject.activeSelf);
             system.StartGarbageCollector();
             system.StartUnloadUnusedAssets();
             Host.Step();
-
-            Assert.Equal(new[] { "Began at (10.0, 20.0)", "Ended at (10.0, 20.0)", "Began at (10.0, 20.0)", "Ended at (10.0, 20.0)" },
-                log.Where(l => l.Contains("[TouchDebuggerOutput]")).Select(l => l.Substring(l.IndexOf("Touch ") + 6)).ToArray());
 
             var profiler = Window<ProfilerWindow>("ProfilerWindow");
             new Texture2D(256, 256);

@@ -47,7 +47,7 @@ namespace Lorsavo.LorveVio.Tests.SettingsWindows
         public void TheStationBuildSettingOverridesTheTrackingConfigAndAMissingConfigIsLogged()
         {
             File.WriteAllText(Path.Combine(Application.dataPath, "Resources/StationBuildSettings.json"),
-                "{ \"itsListScenes\": [ { \"itsName\": \"Player\", \"itsTrackingConfig\": \"tracking/Station.xml\" } ] }");
+                "{ \"itsListScenes\": [ { \"itsName\": \"Undefined\", \"itsTrackingConfig\": \"tracking/Station.xml\" } ] }");
             Start("apps/two-scenes.xml");
 
             Assert.Equal(1, Count("Use tracking-config from the station-build settings: tracking/Station.xml"));

@@ -15,13 +15,16 @@ using Lorsavo.LorveVio.Core.InputController;
 using Lorsavo.LorveVio.Core.IoC;
 using Lorsavo.LorveVio.Core.MLLayerStack;
 using Lorsavo.LorveVio.Core.Repository;
-using Lorsavo.LorveVio.Core.Tracker;
 using Lorsavo.LorveVio.Core.Serialization;
 using Lorsavo.LorveVio.Core.SystemUtils;
+using Lorsavo.LorveVio.Core.Tracker;
 using Lorsavo.LorveVio.Core.UnityUtils;
+using Lorsavo.LorveVio.Experience.Project;
+using Lorsavo.LorveVio.Experience.Scene;
 using Lorsavo.LorveVio.Core.Utils;
 using Lorsavo.LorveVio.Experience.Settings;
 using Lorsavo.LorveVio.MLC.Authorization;
+using Lorsavo.LorveVio.MLC.Parameters;
 using Lorsavo.LorveVio.MLC.Session;
 using Lorsavo.LorveVio.MLC.Session.Json;
 using UnityEngine;
@@ -62,6 +65,12 @@ namespace Lorsavo.LorveVio.MLC
 
         [SerializeField]
         private GameObject loadingScreen;
+
+        /// <summary>
+        /// The scene graph the scene manager loads scenes by.
+        /// </summary>
+        [SerializeField]
+        private SceneAsset sceneGraph;
 
         private IRepository repository;
         private ISessionManager sessionManager;
@@ -135,14 +144,17 @@ namespace Lorsavo.LorveVio.MLC
                 container.Register(matchMaker);
                 container.Register(sceneManager);
                 container.Register(layerStackManager);
+                container.Register(new ParameterManager());
                 container.Register(historyStack);
                 container.Register<ISessionManager>(sessionManager);
                 container.Register(authService);
                 container.Register(new UserFileService(unityProvider, this, authService));
+                container.Register<ISceneManager>(new Experience.Scene.SceneManager(unityProvider, sceneGraph));
+                container.Register<IProjectSetup>(new ProjectSetup());
+                container.Register(new NativeInputController(unityProvider));
                 container.Register<ITracker>(new MetaTracker(unityProvider));
                 container.Register(new SnapshotReader(snapshotsConfiguration, repository));
                 container.Register(new SnapshotWriter(snapshotsConfiguration, repository));
-                container.Register(new NativeInputController(unityProvider));
                 container.Register<IDeviceInfo>(new DeviceInfo(unityProvider));
                 // The tracker manager is a component of the scene: the settings windows get it once it
                 // has woken and registered in the match maker.
