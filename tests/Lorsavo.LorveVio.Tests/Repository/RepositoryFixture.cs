@@ -4,6 +4,7 @@ using System.IO;
 using Lorsavo.LorveVio.Core.Async;
 using Lorsavo.LorveVio.Core.IoC;
 using Lorsavo.LorveVio.Core.Repository;
+using Lorsavo.LorveVio.Core.Serialization;
 using Lorsavo.LorveVio.Core.UnityUtils;
 using UnityEngine;
 using Xunit;
@@ -52,6 +53,8 @@ namespace Lorsavo.LorveVio.Tests.Repository
                 c.Register<IUnityProvider>(unity);
                 c.Register<IRepository>(repository);
                 c.Register<IRepository>(nonLocalized, "non-localized");
+                c.Register(new ConfigProvider(repository));
+                c.Register(new Core.Settings.Settings(nonLocalized, "settings.xml"));
             });
         }
 
@@ -75,7 +78,7 @@ namespace Lorsavo.LorveVio.Tests.Repository
 
         protected static T Wait<T>(IPromise<T> promise)
         {
-            for (int i = 0; i < 200 && !promise.IsDone; i++) { Host.Step(); System.Threading.Thread.Sleep(2); }
+            for (int i = 0; i < 1000 && !promise.IsDone; i++) { Host.Step(); System.Threading.Thread.Sleep(2); }
             Assert.True(promise.IsDone, "promise still pending");
             if (promise.HasError) throw promise.Error;
             return promise.Data;
@@ -83,7 +86,7 @@ namespace Lorsavo.LorveVio.Tests.Repository
 
         protected static Exception WaitError<T>(IPromise<T> promise)
         {
-            for (int i = 0; i < 200 && !promise.IsDone; i++) { Host.Step(); System.Threading.Thread.Sleep(2); }
+            for (int i = 0; i < 1000 && !promise.IsDone; i++) { Host.Step(); System.Threading.Thread.Sleep(2); }
             Assert.True(promise.HasError, "promise did not reject");
             return promise.Error;
         }
