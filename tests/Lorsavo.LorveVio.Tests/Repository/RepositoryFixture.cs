@@ -54,7 +54,7 @@ namespace Lorsavo.LorveVio.Tests.Repository
                 c.Register<IRepository>(repository);
                 c.Register<IRepository>(nonLocalized, "non-localized");
                 c.Register(new ConfigProvider(repository));
-                c.Register(new Core.Settings.Settings(nonLocalized, "settings.xml"));
+                c.Register(new Lorsavo.LorveVio.Core.Settings.Settings(nonLocalized, "settings.xml"));
             });
         }
 
