@@ -7,13 +7,15 @@ using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
-    // Kept in <persistentDataPath>/PlayerPrefs.json (loaded on first use, written on every change and on Save).
+    // Kept in <persistentDataPath>.prefs/PlayerPrefs.json (loaded on first use, written on every change and on
+    // Save): beside the data folder, not in it, as Unity keeps them apart, so a content sync that mirrors the
+    // data folder leaves them alone.
     public static class PlayerPrefs
     {
         static readonly object gate = new object();
         static Dictionary<string, object> values;
 
-        static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
+        static string FilePath { get { return Path.Combine(Application.persistentDataPath.TrimEnd('/', '\\') + ".prefs", "PlayerPrefs.json"); } }
 
         internal static void ResetCache() { lock (gate) values = null; }
 
@@ -53,6 +55,7 @@ namespace UnityEngine
                 root[pair.Key] = new JObject { { "type", type }, { "value", JToken.FromObject(pair.Value) } };
             }
             string path = FilePath;
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
             string temp = path + ".tmp";
             File.WriteAllText(temp, root.ToString(Formatting.Indented));
             if (File.Exists(path)) File.Delete(path);

@@ -1,6 +1,6 @@
 /*
- * Fetches a WebDAV folder listing over HTTP with PROPFIND and turns the XML reply into
- * FileStatEntry objects. The recursive method calls the single-level one for a folder, then
+ * Fetches a WebDAV folder listing over HTTP with PROPFIND (all properties, one level deep) and
+ * turns the XML reply into FileStatEntry objects, leaving out the folder's own entry. The recursive method calls the single-level one for a folder, then
  * descends into every entry marked as a collection and stores that subtree in the entry's children
  * list. Any network, parse or format error makes the whole call return false and leaves the
  * caller's list unchanged.
@@ -73,16 +73,18 @@ namespace Lorsavo.LorveVio.Core.Networking
 
 			try
 			{
-				// The request body is a DAV propfind document, sent as UTF-8 with a matching
-				// content length.
+				// The request body is a DAV propfind document asking for the property values, sent as
+				// UTF-8 with a matching content length.
 				data = "<?xml version=\"1.0\" encoding=\"utf-8\" ?> " +
 					"  <propfind xmlns=\"DAV:\"> " +
-						"    <propname/> " +
+						"    <allprop/> " +
 						"  </propfind> ";
 
 				buffer = Encoding.UTF8.GetBytes(data);
 				req = (HttpWebRequest)HttpWebRequest.Create(uri);
 				req.Method = "PROPFIND";
+				// Only the folder and its direct children; a server defaults to the whole tree.
+				req.Headers["Depth"] = "1";
 				req.ContentLength = buffer.Length;
 				req.ContentType = "application/xml; charset=\"utf-8\"";
 				stream = req.GetRequestStream();
@@ -101,13 +103,17 @@ namespace Lorsavo.LorveVio.Core.Networking
 				foreach (var response in linqdoc.Root.Elements("{DAV:}response"))
 				{
 					FileStatEntry entry = new FileStatEntry();
-					result.Add(entry);
 
 					foreach (var href in response.Elements("{DAV:}href"))
 					{
 						// If a response holds several href elements, the last one is kept.
 						entry.href = href.Value;
 					}
+
+					// The listed folder answers for itself too; that entry is not a child.
+					if (IsSamePath(entry.href, uri))
+						continue;
+					result.Add(entry);
 
 					foreach (var elstat in response.Elements("{DAV:}propstat"))
 					{
@@ -169,6 +175,15 @@ namespace Lorsavo.LorveVio.Core.Networking
 
 			files = result;
 			return true;
+		}
+
+		private static bool IsSamePath(string href, Uri uri)
+		{
+			string path = Uri.UnescapeDataString(new Uri(uri, href).AbsolutePath);
+			string folder = Uri.UnescapeDataString(uri.AbsolutePath);
+			while (folder.Contains("//"))
+				folder = folder.Replace("//", "/");
+			return path.TrimEnd('/') == folder.TrimEnd('/');
 		}
 	}
 }

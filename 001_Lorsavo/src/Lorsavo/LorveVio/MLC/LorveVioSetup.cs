@@ -16,6 +16,7 @@ using Lorsavo.LorveVio.Core.UnityUtils;
 using Lorsavo.LorveVio.MLC.Authorization;
 using Lorsavo.LorveVio.MLC.Session;
 using Lorsavo.LorveVio.MLC.Session.Json;
+using Lorsavo.LorveVio.Experience.Project;
 using UnityEngine;
 
 namespace Lorsavo.LorveVio.MLC
@@ -106,7 +107,7 @@ namespace Lorsavo.LorveVio.MLC
             sessionManager = new SessionManager(repository, new JsonSessionSerialization());
             modelFactory = new ModelFactory(sceneManager, sessionManager, new ModelManager(repository), loadingScreen);
             controllerFactory = new ControllerFactory(this, sceneManager, layerStackManager, historyStack);
-            var authService = new AuthenticationService();
+            var authService = new AuthenticationService(unityProvider, this);
 
             IoCContainer.Initialize(container =>
             {
@@ -120,6 +121,7 @@ namespace Lorsavo.LorveVio.MLC
                 container.Register<ISessionManager>(sessionManager);
                 container.Register(authService);
                 container.Register(new UserFileService(unityProvider, this, authService));
+                container.Register<IProjectSetup>(new ProjectSetup(localRepository.RootPath));
             });
 
             StartCoroutine(InitializeAsync());

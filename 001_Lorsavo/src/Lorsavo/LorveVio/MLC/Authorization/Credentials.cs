@@ -24,5 +24,7 @@ namespace Lorsavo.LorveVio.MLC.Authorization
             this.password = password;
             this.deviceId = deviceId;
         }
+
+        public string Username { get { return username; } }
     }
 }
