@@ -23,7 +23,18 @@ namespace Lorsavo.LorveVio.Player
         public LorveVioSetupBehaviour SetupBehaviour { get; private set; }
         public LoginBehaviour LoginScreen { get; private set; }
 
+        public DeploymentServiceBehaviour DeploymentService { get; private set; }
+
         public static StartScene Build(string configResourceId, bool isLoadConfig)
+        {
+            return Build(configResourceId, isLoadConfig, false, null, null);
+        }
+
+        /// <summary>
+        /// With the login service on, the setup signs in (auto-login with the given credentials, or
+        /// the login screen) and syncs content from the WebDAV folder at contentServerUri.
+        /// </summary>
+        public static StartScene Build(string configResourceId, bool isLoadConfig, bool useLoginService, Credentials autoLogin, string contentServerUri)
         {
             var scene = new StartScene();
             scene.Root = new GameObject("StartScene");
@@ -32,12 +43,22 @@ namespace Lorsavo.LorveVio.Player
             GameObject setupObject = Child("LorveVioSetup", scene.Root.transform);
             scene.Setup = setupObject.AddComponent<LorveVioSetup>();
             scene.SetupBehaviour = setupObject.AddComponent<LorveVioSetupBehaviour>();
+            scene.DeploymentService = setupObject.AddComponent<DeploymentServiceBehaviour>();
             scene.LoginScreen = BuildUI<LoginBehaviour>("LoginScreen", scene.Root.transform);
             scene.AppScene = Child("LorveVioScene", scene.Root.transform);
             scene.AppScene.SetActive(false);
             GameObject loadingScreen = Child("LoadingScreen", scene.Root.transform);
             loadingScreen.SetActive(false);
 
+            GameObject contentErrorScreen = Child("ContentErrorScreen", scene.Root.transform);
+            contentErrorScreen.SetActive(false);
+            Set(scene.DeploymentService, "contentServerUri", contentServerUri);
+            Set(scene.DeploymentService, "contentErrorScreen", contentErrorScreen);
+
+            Set(scene.Setup, "useLoginService", useLoginService);
+            Set(scene.Setup, "autoLoginEnabled", autoLogin != null);
+            Set(scene.Setup, "autoLoginCredentials", autoLogin);
+            Set(scene.Setup, "deploymentServiceBehaviour", scene.DeploymentService);
             Set(scene.Setup, "loginScreen", scene.LoginScreen);
             Set(scene.Setup, "loadingScreen", loadingScreen);
             Set(scene.Setup, "layerPrefabs", new[] { MainMenuLayerPrefab(), LayerPrefab<MLLayerBaseBehaviour>("SceneLayer") });
@@ -52,6 +73,26 @@ namespace Lorsavo.LorveVio.Player
         public void Start()
         {
             Root.SetActive(true);
+        }
+
+        /// <summary>
+        /// Types the name and password into the login form and clicks its login button.
+        /// </summary>
+        public void TypeLogin(string username, string password)
+        {
+            Get<InputField>(LoginScreen, "username").text = username;
+            Get<InputField>(LoginScreen, "password").text = password;
+            Get<Button>(LoginScreen, "loginButton").onClick.Invoke();
+        }
+
+        public bool IsLoginScreenShown
+        {
+            get { return Get<GameObject>(LoginScreen, "loginScreen").activeSelf; }
+        }
+
+        public static T Get<T>(object target, string fieldName)
+        {
+            return (T)target.GetType().GetField(fieldName, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
         }
 
         private static MLLayerBaseBehaviour MainMenuLayerPrefab()
@@ -110,6 +151,10 @@ namespace Lorsavo.LorveVio.Player
                 else
                 {
                     field.SetValue(behaviour, child.AddComponent(field.FieldType));
+                    if (field.FieldType == typeof(Lorsavo.LorveVio.Experience.Localization.TextLocalization))
+                    {
+                        child.AddComponent<Text>();
+                    }
                 }
             }
             ComboBox channels = behaviour.GetComponentInChildren<ComboBox>(true);
