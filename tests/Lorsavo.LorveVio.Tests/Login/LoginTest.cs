@@ -42,8 +42,7 @@ namespace Lorsavo.LorveVio.Tests.Login
         public override void Dispose()
         {
             StopWebDav();
-            signIn.Kill();
-            signIn.WaitForExit();
+            StopSignIn();
             base.Dispose();
         }
 
@@ -51,6 +50,13 @@ namespace Lorsavo.LorveVio.Tests.Login
         {
             webDav = Run("rclone", "serve webdav \"" + ServerRoot + "\" --addr 127.0.0.1:" + webDavPort);
             for (int i = 0; i < 200 && !Accepts(webDavPort); i++) Thread.Sleep(25);
+        }
+
+        protected void StopSignIn()
+        {
+            if (signIn.HasExited) return;
+            signIn.Kill();
+            signIn.WaitForExit();
         }
 
         protected void StopWebDav()

@@ -33,6 +33,11 @@ namespace Lorsavo.LorveVio.Tests.Login
             StepUntil(() => Message == "Not allowed to read experience");
             Assert.Equal("Not allowed to read experience", Message);
             Assert.False(Auth.IsLoggedIn());
+
+            StopSignIn();
+            TypeLogin("ben", "secret");
+            StepUntil(() => Message == "Server Error");
+            Assert.Equal("Server Error", Message);
             Assert.False(AppLoaded);
         }
 
