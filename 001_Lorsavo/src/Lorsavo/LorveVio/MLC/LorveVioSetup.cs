@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Xml;
 using Lorsavo.LorveVio.Core.Async;
+using Lorsavo.LorveVio.Core.InputController;
 using Lorsavo.LorveVio.Core.IoC;
 using Lorsavo.LorveVio.Core.MLLayerStack;
 using Lorsavo.LorveVio.Core.Repository;
@@ -135,6 +136,7 @@ namespace Lorsavo.LorveVio.MLC
                 container.Register(authService);
                 container.Register(new UserFileService(unityProvider, this, authService));
                 container.Register<IProjectSetup>(new ProjectSetup(localRepository.RootPath));
+                container.Register(new NativeInputController(unityProvider));
             });
 
             StartCoroutine(InitializeAsync());
