@@ -1,9 +1,9 @@
 /*
  * Fetches a WebDAV folder listing over HTTP with PROPFIND (all properties, one level deep) and
- * turns the XML reply into FileStatEntry objects, leaving out the folder's own entry. The recursive method calls the single-level one for a folder, then
- * descends into every entry marked as a collection and stores that subtree in the entry's children
- * list. Any network, parse or format error makes the whole call return false and leaves the
- * caller's list unchanged.
+ * turns the XML reply into FileStatEntry objects, leaving out the folder's own entry. The recursive
+ * method calls the single-level one for a folder, then descends into every entry marked as a
+ * collection and stores that subtree in the entry's children list. Any network, parse or format
+ * error makes the whole call return false and leaves the caller's list unchanged.
  */
 using System;
 using System.Net;
@@ -98,8 +98,8 @@ namespace Lorsavo.LorveVio.Core.Networking
 				string s = streamReader.ReadToEnd();
 				XDocument linqdoc = XDocument.Parse(s);
 
-				// Each DAV response element becomes one entry. Elements are matched in the DAV:
-				// namespace, so elements without that namespace are ignored.
+				// Each DAV response element but the folder's own becomes one entry. Elements are
+				// matched in the DAV: namespace, so elements without that namespace are ignored.
 				foreach (var response in linqdoc.Root.Elements("{DAV:}response"))
 				{
 					FileStatEntry entry = new FileStatEntry();
