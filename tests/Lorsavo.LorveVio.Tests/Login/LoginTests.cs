@@ -118,6 +118,11 @@ namespace Lorsavo.LorveVio.Tests.Login
             var rect = (RectTransform)overlay.transform;
             Assert.False(overlay.activeSelf);
 
+            TypeLogin("ben", "wrong");
+            Assert.True(overlay.activeSelf);
+            StepUntil(() => Message == "Invalid Credentials");
+            Assert.False(overlay.activeSelf);
+
             scene.LoginScreen.ShowConnectionOverlayForm();
             Host.Step(10);
             Assert.True(overlay.activeSelf);
