@@ -32,7 +32,7 @@ namespace Lorsavo.LorveVio.Tests.StateManagement
             {
                 c.Register(matchMaker);
                 c.Register<IUnityProvider>(unityProvider);
-                c.Register<IProjectSetup>(new ProjectSetup());
+                c.Register<IProjectSetup>(new ProjectSetup(Application.persistentDataPath));
                 c.Register<ISceneManager>(new Experience.Scene.SceneManager(unityProvider, sceneGraph));
             });
             Application.logMessageReceived += Collect;
