@@ -1,7 +1,12 @@
 /*
- * Creates the controllers of the app model (the members of IControllerFactory the app config
- * uses).
+ * Creates the controllers of the app model. The scene and main-menu controllers get the services
+ * they run on; the others take their model.
  */
+using Lorsavo.LorveVio.MLC.Browser;
+using Lorsavo.LorveVio.MLC.Graphs.Renderers;
+using Lorsavo.LorveVio.MLC.Localization;
+using Lorsavo.LorveVio.MLC.Settings;
+
 namespace Lorsavo.LorveVio.MLC
 {
     public class ControllerFactory
@@ -22,6 +27,56 @@ namespace Lorsavo.LorveVio.MLC
         public MainMenuSceneController CreateMainMenuSceneController(global::MainMenuScene mainMenuScene)
         {
             return new MainMenuSceneController(lorveVioSetup, layerStackManager, historyStack);
+        }
+
+        public LorveVioAppController CreateLorveVioAppController(LorveVioApp lorveVioApp)
+        {
+            return new LorveVioAppController(lorveVioApp);
+        }
+
+        public TreeRendererController CreateTreeRendererController(TreeRenderer treeRenderer)
+        {
+            return new TreeRendererController(treeRenderer);
+        }
+
+        public GridMenuRendererController CreateGridMenuRendererController(GridMenuRenderer gridMenuRenderer)
+        {
+            return new GridMenuRendererController(gridMenuRenderer);
+        }
+
+        public ViewController CreateViewController(View view)
+        {
+            return new ViewController(view);
+        }
+
+        public ModelController CreateModelController(Model model)
+        {
+            return new ModelController(model);
+        }
+
+        public IViewPointController CreateViewPointController(IViewPoint viewPoint)
+        {
+            return new ViewPointController();
+        }
+
+        public FileBrowserController CreateFileBrowserController(FileBrowser fileBrowser)
+        {
+            return new FileBrowserController(fileBrowser);
+        }
+
+        public SlideshowController CreateSlideshowController(Slideshow slideshow)
+        {
+            return new SlideshowController(slideshow);
+        }
+
+        public LanguageSelectorPopupController CreateLanguageSelectorController(LanguageSelectorPopup languageSelectorPopup)
+        {
+            return new LanguageSelectorPopupController(languageSelectorPopup);
+        }
+
+        public SettingsScreenController CreateSettingsScreenController(SettingsScreen settingsScreen)
+        {
+            return new SettingsScreenController(settingsScreen);
         }
 
         public ARSceneController CreateARSceneController(ARScene scene)

@@ -73,7 +73,9 @@ namespace Lorsavo.LorveVio.MLC
 
         private IRepository repository;
         private ISessionManager sessionManager;
-        private ModelFactory modelFactory;
+        private SceneManager sceneManager;
+        private IModelManager modelManager;
+        private IModelFactory modelFactory;
         private ControllerFactory controllerFactory;
 
         public event EventHandler InitializedEvent;
@@ -122,11 +124,12 @@ namespace Lorsavo.LorveVio.MLC
                 ResourceType.Text | ResourceType.Texture | ResourceType.Sprite | ResourceType.Video | ResourceType.AssetBundle,
                 new List<Func<string, string>> { id => PathUtils.CombinePathForward(CultureInfo.CurrentUICulture.TwoLetterISOLanguageName, id), id => id });
 
-            var sceneManager = new SceneManager();
+            sceneManager = new SceneManager();
             var layerStackManager = new LayerStackManager(new MLLayerStack(unityProvider), layerPrefabs);
             var historyStack = new HistoryStack();
             sessionManager = new SessionManager(repository, new JsonSessionSerialization());
-            modelFactory = new ModelFactory(sceneManager, sessionManager, new ModelManager(repository), loadingScreen);
+            modelManager = new ModelManager(repository);
+            modelFactory = new ModelFactory(sessionManager);
             controllerFactory = new ControllerFactory(this, sceneManager, layerStackManager, historyStack);
             var authService = new AuthenticationService(unityProvider, this);
             var snapshotsConfiguration = new SnapshotsConfiguration { ConfigurationFile = "snapshots/snapshots.xml" };
@@ -182,7 +185,8 @@ namespace Lorsavo.LorveVio.MLC
                     LorveVioApp lorveVioApp;
                     try
                     {
-                        lorveVioApp = new XmlDataFormatLoader(xml, modelFactory, controllerFactory).LoadLorveVioApp();
+                        lorveVioApp = new XmlDataFormatLoader(xml, new LorveVioApp(sceneManager, loadingScreen), modelFactory, controllerFactory, modelManager)
+                            .LoadLorveVioApp();
                     }
                     catch (Exception e) when (e is XmlException || e is FormatException || e is ArgumentException)
                     {

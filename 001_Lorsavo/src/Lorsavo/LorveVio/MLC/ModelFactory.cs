@@ -1,29 +1,38 @@
 /*
- * Creates the entities of the app model (the members of IModelFactory the app config uses).
+ * Creates the entities of the app model: each holds what its factory method is given.
  */
+using Lorsavo.LorveVio.MLC.DataFormat;
 using Lorsavo.LorveVio.MLC.Session;
-using UnityEngine;
 
 namespace Lorsavo.LorveVio.MLC
 {
-    public class ModelFactory
+    public class ModelFactory : IModelFactory
     {
-        private readonly SceneManager sceneManager;
         private readonly ISessionManager sessionManager;
-        private readonly IModelManager modelManager;
-        private readonly GameObject loadingScreen;
 
-        public ModelFactory(SceneManager sceneManager, ISessionManager sessionManager, IModelManager modelManager, GameObject loadingScreen)
+        public ModelFactory(ISessionManager sessionManager)
         {
-            this.sceneManager = sceneManager;
             this.sessionManager = sessionManager;
-            this.modelManager = modelManager;
-            this.loadingScreen = loadingScreen;
         }
 
-        public LorveVioApp CreateLorveVioApp()
+        public ViewMenu CreateMenu(string id)
         {
-            return new LorveVioApp(sceneManager, loadingScreen);
+            return new ViewMenu(id);
+        }
+
+        public ViewMenuActionEntry CreateUserMenuActionEntry(string label)
+        {
+            return new ViewMenuActionEntry(label);
+        }
+
+        public ViewMenuSubMenuEntry CreateUserMenuSubMenuEntry(string label)
+        {
+            return new ViewMenuSubMenuEntry(label);
+        }
+
+        public ActionPoint CreateActionPoint(string id)
+        {
+            return new ActionPoint(id);
         }
 
         public ARScene CreateARScene(string id, LorveVioApp lorveVioApp)
@@ -36,9 +45,9 @@ namespace Lorsavo.LorveVio.MLC
             return new VRScene(id, lorveVioApp, sessionManager);
         }
 
-        public View CreateView(string id, string name, Scene scene)
+        public IBuilder<IViewPoint> CreateViewPoint<T>(View view, T config)
         {
-            return new View(id, name, scene);
+            return new ViewPointBuilder<T>(view, config);
         }
 
         public Model CreateModel(string id, View view)
@@ -46,9 +55,44 @@ namespace Lorsavo.LorveVio.MLC
             return new Model(id, view);
         }
 
-        public UnityModel CreateUnityModel(string resourceId, ModelType modelType)
+        public Slideshow CreateSlideshow(string id, string name, LorveVioApp lorveVioApp)
         {
-            return new UnityModel(resourceId, modelType, modelManager);
+            return new Slideshow(id, name, lorveVioApp);
+        }
+
+        public SlideshowPage CreateSlideshowPage(string id, Slideshow slideshow)
+        {
+            return new SlideshowPage(id, slideshow);
+        }
+
+        public SlideshowPageRow CreateSlideshowPageRow(SlideshowPage page)
+        {
+            return new SlideshowPageRow(page);
+        }
+
+        public SlideshowPageItemText CreateSlideshowPageItemText(SlideshowPageRow row)
+        {
+            return new SlideshowPageItemText(row);
+        }
+
+        public SlideshowPageItemImage CreateSlideshowPageItemImage(SlideshowPageRow row)
+        {
+            return new SlideshowPageItemImage(row);
+        }
+
+        public SlideshowPageItemVideo CreateSlideshowPageItemVideo(SlideshowPageRow row)
+        {
+            return new SlideshowPageItemVideo(row);
+        }
+
+        public Target CreateTarget(string id, ARScene scene)
+        {
+            return new Target(id, scene);
+        }
+
+        public View CreateView(string id, string name, Scene scene)
+        {
+            return new View(id, name, scene);
         }
     }
 }

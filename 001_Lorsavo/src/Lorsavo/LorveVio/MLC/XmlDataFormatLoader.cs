@@ -18,21 +18,26 @@ namespace Lorsavo.LorveVio.MLC
     public class XmlDataFormatLoader : IDataFormatLoader
     {
         private readonly string xml;
-        private readonly ModelFactory modelFactory;
+        private readonly LorveVioApp app;
+        private readonly IModelFactory modelFactory;
         private readonly ControllerFactory controllerFactory;
+        private readonly IModelManager modelManager;
 
-        public XmlDataFormatLoader(string xml, ModelFactory modelFactory, ControllerFactory controllerFactory)
+        /// <summary>
+        /// The app is filled with what the config holds and returned by LoadLorveVioApp.
+        /// </summary>
+        public XmlDataFormatLoader(string xml, LorveVioApp app, IModelFactory modelFactory, ControllerFactory controllerFactory, IModelManager modelManager)
         {
             this.xml = xml;
+            this.app = app;
             this.modelFactory = modelFactory;
             this.controllerFactory = controllerFactory;
+            this.modelManager = modelManager;
         }
 
         public LorveVioApp LoadLorveVioApp()
         {
             XElement root = XDocument.Parse(xml).Root;
-            LorveVioApp app = modelFactory.CreateLorveVioApp();
-
             foreach (XElement sceneElement in root.Descendants("scene"))
             {
                 app.Scenes.Add(LoadScene(sceneElement, app));
@@ -89,8 +94,8 @@ namespace Lorsavo.LorveVio.MLC
                 foreach (XElement modelElement in viewElement.Elements("model"))
                 {
                     Model model = modelFactory.CreateModel((string)modelElement.Attribute("id"), view);
-                    model.UnityModel = modelFactory.CreateUnityModel((string)modelElement.Attribute("src"),
-                        Parse((string)modelElement.Attribute("type"), ModelType.Virtual));
+                    model.UnityModel = new UnityModel((string)modelElement.Attribute("src"),
+                        Parse((string)modelElement.Attribute("type"), ModelType.Virtual), modelManager);
                     model.LoadLevel = Parse((string)modelElement.Attribute("load"), ModelLoadLevel.SceneShow);
                     view.Models.Add(model);
                 }

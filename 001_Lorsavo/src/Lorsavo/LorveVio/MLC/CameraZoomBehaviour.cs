@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Lorsavo.LorveVio.MLC
+{
+    /// <summary>
+    /// The camera zoom of a scene layer.
+    /// </summary>
+    public class CameraZoomBehaviour : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Lorsavo.LorveVio.MLC
+{
+    /// <summary>
+    /// The projection transition of a scene layer.
+    /// </summary>
+    public class ProjectionTransition : MonoBehaviour
+    {
+    }
+}
