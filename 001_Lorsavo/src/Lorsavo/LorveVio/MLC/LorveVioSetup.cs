@@ -7,12 +7,18 @@
  */
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Xml;
+using Lorsavo.LorveVio.Core.Async;
 using Lorsavo.LorveVio.Core.IoC;
 using Lorsavo.LorveVio.Core.MLLayerStack;
 using Lorsavo.LorveVio.Core.Repository;
+using Lorsavo.LorveVio.Core.Serialization;
 using Lorsavo.LorveVio.Core.UnityUtils;
 using Lorsavo.LorveVio.Experience.Project;
 using Lorsavo.LorveVio.Experience.Scene;
+using Lorsavo.LorveVio.Core.Utils;
 using Lorsavo.LorveVio.MLC.Authorization;
 using Lorsavo.LorveVio.MLC.Parameters;
 using Lorsavo.LorveVio.MLC.Session;
@@ -105,7 +111,13 @@ namespace Lorsavo.LorveVio.MLC
             var metaRepository = new MetaRepository();
             metaRepository.Register(localRepository);
             metaRepository.Register(bundledRepository);
-            repository = metaRepository;
+            var resourceIdFilter = new ResourceIdFilter();
+            resourceIdFilter.AddFilterFunc(ExtensionReplacer.GetFor(ExtensionReplacer.DefaultVideoFrom, ExtensionReplacer.DefaultVideoTo), ResourceType.Video);
+            metaRepository.SetResourceIdFilter(resourceIdFilter);
+            // The default repository looks for a variant in the folder of the user's language first.
+            repository = new ResourceSelector(metaRepository,
+                ResourceType.Text | ResourceType.Texture | ResourceType.Sprite | ResourceType.Video | ResourceType.AssetBundle,
+                new List<Func<string, string>> { id => PathUtils.CombinePathForward(CultureInfo.CurrentUICulture.TwoLetterISOLanguageName, id), id => id });
 
             var sceneManager = new SceneManager();
             var layerStackManager = new LayerStackManager(new MLLayerStack(unityProvider), layerPrefabs);
@@ -120,6 +132,9 @@ namespace Lorsavo.LorveVio.MLC
                 container.Register<ILorveVioSetup>(this);
                 container.Register<IUnityProvider>(unityProvider);
                 container.Register<IRepository>(repository);
+                container.Register<IRepository>(metaRepository, "non-localized");
+                container.Register(new ConfigProvider(repository));
+                container.Register(new Lorsavo.LorveVio.Core.Settings.Settings(metaRepository, "settings.xml"));
                 container.Register(new MatchMaker());
                 container.Register(sceneManager);
                 container.Register(layerStackManager);
@@ -156,7 +171,16 @@ namespace Lorsavo.LorveVio.MLC
             new XmlIncludeLoader(repository).LoadXMLAsString(configResourceId)
                 .Then(xml =>
                 {
-                    LorveVioApp lorveVioApp = new XmlDataFormatLoader(xml, modelFactory, controllerFactory).LoadLorveVioApp();
+                    LorveVioApp lorveVioApp;
+                    try
+                    {
+                        lorveVioApp = new XmlDataFormatLoader(xml, modelFactory, controllerFactory).LoadLorveVioApp();
+                    }
+                    catch (Exception e) when (e is XmlException || e is FormatException || e is ArgumentException)
+                    {
+                        // A config that is missing or does not read rejects, and is logged below.
+                        throw new PromiseRejectException(e);
+                    }
                     sessionManager.StartSession(lorveVioApp);
                     LorveVioApp = lorveVioApp;
                     Log.InfoFormat("App loaded: {0} scenes", lorveVioApp.Scenes.Count);
