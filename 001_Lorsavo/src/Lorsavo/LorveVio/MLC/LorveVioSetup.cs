@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Xml;
 using Lorsavo.LorveVio.Core.Async;
+using Lorsavo.LorveVio.Core.InputController;
 using Lorsavo.LorveVio.Core.IoC;
 using Lorsavo.LorveVio.Core.MLLayerStack;
 using Lorsavo.LorveVio.Core.Repository;
@@ -145,6 +146,7 @@ namespace Lorsavo.LorveVio.MLC
                 container.Register(new UserFileService(unityProvider, this, authService));
                 container.Register<ISceneManager>(new Experience.Scene.SceneManager(unityProvider, sceneGraph));
                 container.Register<IProjectSetup>(new ProjectSetup());
+                container.Register(new NativeInputController(unityProvider));
             });
 
             StartCoroutine(InitializeAsync());
