@@ -26,5 +26,11 @@ namespace UnityEngine
                 m_AnchoredPosition += Vector2.Scale(offset, Vector2.one - m_Pivot);
             }
         }
+
+        [SerializeField] Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
+        [SerializeField] Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
+
+        public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; } }
+        public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; } }
     }
 }

@@ -33,6 +33,7 @@ namespace UnityEngine
                     JsonUtility.FromJsonOverwrite(File.ReadAllText(file), asset);
                 }
                 else if (systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) asset = new TextAsset(File.ReadAllBytes(file));
+                else if (systemTypeInstance == typeof(Font)) asset = new Font();
                 if (asset != null)
                 {
                     asset.name = Path.GetFileName(path);
@@ -40,6 +41,13 @@ namespace UnityEngine
                 }
             }
             return null;
+        }
+
+        // A built-in font is a placeholder font of that name.
+        public static T GetBuiltinResource<T>(string path) where T : Object
+        {
+            if (typeof(T) != typeof(Font)) return null;
+            return new Font { name = path } as T;
         }
     }
 }

@@ -4,5 +4,12 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         public Sprite sprite { get; set; }
+
+        public bool preserveAspect { get; set; }
+
+        public void SetNativeSize()
+        {
+            if (sprite != null) rectTransform.sizeDelta = sprite.rect.size;
+        }
     }
 }

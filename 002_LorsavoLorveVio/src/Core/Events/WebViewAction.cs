@@ -18,8 +18,8 @@ namespace Lorsavo.LorveVio.Core.Events
 
         public void Invoke()
         {
-            webViewBehaviour.LoadWebView(pageResourceId);
             webViewBehaviour.SetPage(pageNumber);
+            webViewBehaviour.LoadWebView(pageResourceId);
         }
     }
 }

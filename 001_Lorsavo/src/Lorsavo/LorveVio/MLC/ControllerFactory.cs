@@ -1,6 +1,6 @@
 /*
  * Creates the controllers of the app model (the members of IControllerFactory the app config
- * uses).
+ * uses, and the meeting notes' controller).
  */
 namespace Lorsavo.LorveVio.MLC
 {
@@ -32,6 +32,11 @@ namespace Lorsavo.LorveVio.MLC
         public VRSceneController CreateVRSceneController(VRScene scene)
         {
             return new VRSceneController(sceneManager, layerStackManager, historyStack);
+        }
+
+        public Session.MeetingNotesController CreateMeetingNotesController(Session.MeetingNotes meetingNotes)
+        {
+            return new Session.MeetingNotesController(layerStackManager, historyStack);
         }
     }
 }

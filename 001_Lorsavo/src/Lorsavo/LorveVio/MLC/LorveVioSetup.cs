@@ -13,9 +13,11 @@ using System.Xml;
 using Lorsavo.LorveVio.Core.Async;
 using Lorsavo.LorveVio.Core.InputController;
 using Lorsavo.LorveVio.Core.IoC;
+using Lorsavo.LorveVio.Core.Localization;
 using Lorsavo.LorveVio.Core.MLLayerStack;
 using Lorsavo.LorveVio.Core.Repository;
 using Lorsavo.LorveVio.Core.Serialization;
+using Lorsavo.LorveVio.Core.UI.VideoPlayer;
 using Lorsavo.LorveVio.Core.UnityUtils;
 using Lorsavo.LorveVio.Experience.Project;
 using Lorsavo.LorveVio.Experience.Scene;
@@ -147,6 +149,8 @@ namespace Lorsavo.LorveVio.MLC
                 container.Register<ISceneManager>(new Experience.Scene.SceneManager(unityProvider, sceneGraph));
                 container.Register<IProjectSetup>(new ProjectSetup());
                 container.Register(new NativeInputController(unityProvider));
+                container.Register<IVideoPlayerFactory>(new VideoPlayerFactory(unityProvider));
+                container.Register<ILocalizationManager>(new LocalizationManager(repository));
             });
 
             StartCoroutine(InitializeAsync());

@@ -113,6 +113,7 @@ namespace Lorsavo.LorveVio.Core.UI.VideoPlayer
 			videoPlayer.url = this.video.FilePath;
 			dimension.Width = 0;
 			dimension.Height = 0;
+			videoPlayer.Prepare ();
 		}
 
 		private void VideoPlayerPrepareCompleted(UnityEngine.Video.VideoPlayer source)

@@ -43,5 +43,21 @@ namespace Lorsavo.LorveVio.Core.UnityUtils.UnityExtensions
             }
             return result;
         }
+
+        /// <summary>
+        /// Hands the object's T component to the callback once it has initialized: a component with an
+        /// Initialize(Action) method is asked to initialize and calls back when finished.
+        /// </summary>
+        public static void GetInitializedComponent<T>(this GameObject gameObject, System.Action<T> callback)
+        {
+            T component = gameObject.GetComponent<T>();
+            var initialize = component == null ? null : component.GetType().GetMethod("Initialize", new[] { typeof(System.Action) });
+            if (initialize == null)
+            {
+                callback(component);
+                return;
+            }
+            initialize.Invoke(component, new object[] { (System.Action)(() => callback(component)) });
+        }
     }
 }

@@ -1,0 +1,9 @@
+namespace Lorsavo.LorveVio.Core.UI.WebView
+{
+    public enum BrowserType
+    {
+        Unknown,
+        UniWebView,
+        Webkit
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for the UniWebView plug-in.
+public enum UniWebViewTransitionEdge
+{
+    None,
+    Top,
+    Left,
+    Bottom,
+    Right
+}

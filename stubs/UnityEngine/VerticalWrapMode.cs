@@ -1,0 +1,9 @@
+// Part of the stand-in for the Unity engine.
+namespace UnityEngine
+{
+    public enum VerticalWrapMode
+    {
+        Truncate,
+        Overflow
+    }
+}
