@@ -2,7 +2,7 @@
  * The objects of the start scene, with their serialized fields set as the scene sets them: the
  * setup object (LorveVioSetup and LorveVioSetupBehaviour), the login screen, the inactive app scene
  * object, the loading screen and the event system with its gesture input module, plus the layer
- * prefabs (main menu, scene) as assets. Start activates the scene root, so the objects wake in
+ * prefabs (main menu, scene, web view) as assets. Start activates the scene root, so the objects wake in
  * hierarchy order as on scene load.
  */
 using System;
@@ -10,6 +10,7 @@ using System.Reflection;
 using Kender.uGUI;
 using Lorsavo.LorveVio.Core.InputController;
 using Lorsavo.LorveVio.Core.MLLayerStack;
+using Lorsavo.LorveVio.Core.UI.WebView;
 using Lorsavo.LorveVio.MLC;
 using Lorsavo.LorveVio.MLC.Authorization;
 using TouchScript.InputSources;
@@ -49,7 +50,7 @@ namespace Lorsavo.LorveVio.Player
 
             Set(scene.Setup, "loginScreen", scene.LoginScreen);
             Set(scene.Setup, "loadingScreen", loadingScreen);
-            Set(scene.Setup, "layerPrefabs", new[] { MainMenuLayerPrefab(), LayerPrefab<MLLayerBaseBehaviour>("SceneLayer") });
+            Set(scene.Setup, "layerPrefabs", new[] { MainMenuLayerPrefab(), LayerPrefab<MLLayerBaseBehaviour>("SceneLayer"), WebViewLayerPrefab() });
 
             Set(scene.SetupBehaviour, "isLoadConfig", isLoadConfig);
             Set(scene.SetupBehaviour, "configResourceId", configResourceId);
@@ -72,6 +73,13 @@ namespace Lorsavo.LorveVio.Player
             template.gameObject.SetActive(false);
             Set(prefab, "buttonTemplate", template);
             Set(prefab, "buttonContainer", container);
+            return prefab;
+        }
+
+        private static MLLayerBaseBehaviour WebViewLayerPrefab()
+        {
+            var prefab = LayerPrefab<MLLayerBaseBehaviour>("WebViewLayer");
+            Child("WebView", prefab.transform).AddComponent<WebViewBehaviour>();
             return prefab;
         }
 

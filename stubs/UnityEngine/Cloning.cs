@@ -145,7 +145,8 @@ namespace UnityEngine
             }
             if (IsSerializableClass(type))
             {
-                object copy = Activator.CreateInstance(type, true);
+                object copy = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                    ? Activator.CreateInstance(type, true) : System.Runtime.Serialization.FormatterServices.GetUninitializedObject(type);
                 CopySerializedFields(value, copy, map);
                 result = copy;
                 return true;

@@ -1,8 +1,8 @@
 // Stand-in for the UniWebView plug-in (2.x API): a web view that loads a URL without showing it.
 // Load reports the load begun at once and finished on the next frame (a file:// URL loads when the
 // file exists; other URLs are not fetched). Evaluated JavaScript is not run: each script is noted
-// in HostScripts, and the host answers it with HostFinishJavaScript and sends page messages with
-// HostSendMessage.
+// in HostScripts and handed to the host's HostJavaScript (the page's scripts), whose result is
+// reported at once; the host sends the page's messages with HostSendMessage.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -20,6 +20,8 @@ public class UniWebView : MonoBehaviour
     public event WebViewShouldCloseDelegate OnWebViewShouldClose;
     public event EvalJavaScriptFinishedDelegate OnEvalJavaScriptFinished;
     public event ReceivedMessageDelegate OnReceivedMessage;
+
+    public static Func<string, string> HostJavaScript;
 
     public readonly List<string> HostScripts = new List<string>();
 
@@ -73,10 +75,10 @@ public class UniWebView : MonoBehaviour
 
     public void SetShowSpinnerWhenLoading(bool show) { }
 
-    public void EvaluatingJavaScript(string javaScript) { HostScripts.Add(javaScript); }
-
-    public void HostFinishJavaScript(string result)
+    public void EvaluatingJavaScript(string javaScript)
     {
+        HostScripts.Add(javaScript);
+        string result = HostJavaScript == null ? null : HostJavaScript(javaScript);
         if (OnEvalJavaScriptFinished != null) OnEvalJavaScriptFinished(this, result);
     }
 

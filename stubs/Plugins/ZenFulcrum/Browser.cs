@@ -1,7 +1,8 @@
 // Stand-in for the ZenFulcrum Embedded Browser plug-in: a browser that loads a URL without showing
 // it. Setting Url makes it ready at once and loaded on the next frame. Evaluated JavaScript is not
-// run: each script is noted in HostScripts and the host answers the oldest with HostFinishJavaScript;
-// HostCallFunction calls a function the scripts registered, as the page would.
+// run: each script is noted in HostScripts and handed to the host's HostJavaScript (the page's
+// scripts), whose result (or error) settles the script's promise at once; HostCallFunction calls a function
+// the scripts registered, as the page would.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -12,9 +13,10 @@ namespace ZenFulcrum.EmbeddedBrowser
 
     public class Browser : MonoBehaviour
     {
+        public static Func<string, string> HostJavaScript;
+
         public readonly List<string> HostScripts = new List<string>();
 
-        readonly Queue<Promise<JSONNode>> pendingScripts = new Queue<Promise<JSONNode>>();
         readonly Dictionary<string, JSCallback> functions = new Dictionary<string, JSCallback>();
         readonly List<Action> whenLoaded = new List<Action>();
         readonly List<string> history = new List<string>();
@@ -70,12 +72,15 @@ namespace ZenFulcrum.EmbeddedBrowser
         public IPromise<JSONNode> EvalJS(string script, string scriptURL = "scripted command")
         {
             HostScripts.Add(script);
-            var promise = new Promise<JSONNode>();
-            pendingScripts.Enqueue(promise);
-            return promise;
+            try
+            {
+                return new Promise<JSONNode>(new JSONNode(HostJavaScript == null ? null : HostJavaScript(script)));
+            }
+            catch (Exception e)
+            {
+                return new Promise<JSONNode>(e);
+            }
         }
-
-        public void HostFinishJavaScript(string result) { pendingScripts.Dequeue().Resolve(new JSONNode(result)); }
 
         public void HostCallFunction(string name, params string[] args)
         {

@@ -1,43 +1,28 @@
-// Stand-in for the ZenFulcrum Embedded Browser plug-in: the promise of a script result.
+// Stand-in for the ZenFulcrum Embedded Browser plug-in: the promise of a script result, settled
+// when made (scripts are answered at once, see Browser).
 using System;
-using System.Collections.Generic;
 
 namespace ZenFulcrum.EmbeddedBrowser
 {
     public class Promise<T> : IPromise<T>
     {
-        readonly List<Action<T>> resolved = new List<Action<T>>();
-        readonly List<Action<Exception>> rejected = new List<Action<Exception>>();
-        bool done;
-        T value;
-        Exception error;
+        readonly T value;
+        readonly Exception error;
+
+        public Promise(T value) { this.value = value; }
+
+        public Promise(Exception error) { this.error = error; }
 
         public IPromise<T> Then(Action<T> onResolved)
         {
-            if (!done) resolved.Add(onResolved);
-            else if (error == null) onResolved(value);
+            if (error == null) onResolved(value);
             return this;
         }
 
         public IPromise<T> Catch(Action<Exception> onRejected)
         {
-            if (!done) rejected.Add(onRejected);
-            else if (error != null) onRejected(error);
+            if (error != null) onRejected(error);
             return this;
-        }
-
-        public void Resolve(T result)
-        {
-            done = true;
-            value = result;
-            foreach (var callback in resolved) callback(result);
-        }
-
-        public void Reject(Exception e)
-        {
-            done = true;
-            error = e;
-            foreach (var callback in rejected) callback(e);
         }
     }
 }
