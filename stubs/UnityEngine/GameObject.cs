@@ -94,7 +94,7 @@ namespace UnityEngine
                 Debug.LogError("AddComponent asking for invalid type " + componentType.FullName);
                 return null;
             }
-            Component c = AddComponentWithoutLifecycle(componentType);
+            // Required components come first, as in Unity.
             foreach (object attr in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
                 var req = (RequireComponent)attr;
@@ -102,6 +102,7 @@ namespace UnityEngine
                     if (t != null && GetComponent(t) == null)
                         AddComponent(t);
             }
+            Component c = AddComponentWithoutLifecycle(componentType);
             if (c is Transform) return c;
             Lifecycle.ComponentAdded(c);
             return c;
