@@ -1,0 +1,167 @@
+using System.Collections.Generic;
+using Lorsavo.LorveVio.Core.InputController;
+using Lorsavo.LorveVio.Core.UI;
+using Lorsavo.LorveVio.Core.UI.Gallery;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace Lorsavo.LorveVio.Tests.UI
+{
+    public class GalleryTests : EngineTest
+    {
+        static DragEventData Drag(GestureState state, float x, float deltaX = 0f)
+        {
+            var pointer = new PointerEventData(null) { position = new Vector2(x, 50f), delta = new Vector2(deltaX, 0f) };
+            return new DragEventData(null) { State = state, PointerEvent = pointer };
+        }
+
+        static RectTransform Rect(string name, Transform parent, float width, Vector2 pivot)
+        {
+            var rect = new GameObject(name, typeof(RectTransform)).GetComponent<RectTransform>();
+            rect.SetParent(parent, false);
+            rect.sizeDelta = new Vector2(width, 100f);
+            rect.pivot = pivot;
+            return rect;
+        }
+
+        // A view 100 wide over a content of three pages (300 wide): the pages are at x 0, -100, -200.
+        SnapScrollRect SnapView(List<string> events)
+        {
+            var go = new GameObject("View", typeof(RectTransform));
+            go.SetActive(false);
+            ((RectTransform)go.transform).sizeDelta = new Vector2(100f, 100f);
+            ((RectTransform)go.transform).pivot = new Vector2(0f, 0.5f);
+            var snap = go.AddComponent<SnapScrollRect>();
+            snap.content = Rect("Content", go.transform, 300f, new Vector2(0f, 0.5f));
+            Host.SetSerializedFields(snap, "pageCount", 3);
+            snap.PageChangedEvent += (sender, e) => events.Add("page " + snap.CurrentPageIndex);
+            snap.PageChangedWithGestureEvent += (sender, e) => events.Add("gesture " + snap.CurrentPageIndex);
+            go.SetActive(true);
+            Host.Step();
+            return snap;
+        }
+
+        void DragBy(SnapScrollRect snap, float distance, bool swipe = false)
+        {
+            snap.OnDrag(Drag(GestureState.Began, 50f));
+            Host.Step();
+            snap.OnDrag(Drag(GestureState.Updated, 50f + distance));
+            Host.Step();
+            if (swipe)
+            {
+                snap.OnSwipe(new SwipeEventData(null));
+            }
+            snap.OnDrag(Drag(GestureState.Ended, 50f + distance));
+            Host.Step(120);
+        }
+
+        [Fact]
+        public void TheSnapViewSnapsToTheNearestPageOnDragEndAndToSetPages()
+        {
+            var events = new List<string>();
+            var snap = SnapView(events);
+
+            snap.SetPage(2);
+            Assert.Equal(-200f, snap.content.localPosition.x);
+            snap.ScrollToPreviousPage();
+            Host.Step(120);
+            Assert.Equal(-100f, snap.content.localPosition.x);
+            DragBy(snap, -70f);
+
+            Assert.Equal(-200f, snap.content.localPosition.x);
+            Assert.Equal(new[] { "page 2", "page 1", "page 2", "gesture 2" }, events);
+        }
+
+        [Fact]
+        public void ADragEndKeepsTheNearestPageASwipeTurnsItAndADragPastAPageTurnsAtOnce()
+        {
+            var events = new List<string>();
+            var snap = SnapView(events);
+
+            DragBy(snap, -30f);
+            Assert.Equal(0, snap.CurrentPageIndex);
+            Assert.Equal(0f, snap.content.localPosition.x);
+
+            DragBy(snap, -30f, true);
+            Assert.Equal(1, snap.CurrentPageIndex);
+            Assert.Equal(-100f, snap.content.localPosition.x);
+
+            snap.OnDrag(Drag(GestureState.Began, 50f));
+            snap.OnDrag(Drag(GestureState.Updated, -60f));
+            Assert.Equal(2, snap.CurrentPageIndex);
+        }
+
+        // A gallery 200 wide of three elements; its touch controller gets the gestures.
+        HorizontalGallery Gallery(List<string> events)
+        {
+            var go = new GameObject("Gallery", typeof(RectTransform));
+            go.SetActive(false);
+            ((RectTransform)go.transform).sizeDelta = new Vector2(200f, 100f);
+            go.AddComponent<TouchInputController>();
+            var provider = go.AddComponent<GalleryContentProvider>();
+            var elements = new RectTransform[3];
+            for (int i = 0; i < 3; i++)
+            {
+                elements[i] = Rect("Element" + i, go.transform, 200f, new Vector2(0.5f, 0.5f));
+                elements[i].gameObject.SetActive(false);
+            }
+            Host.SetSerializedFields(provider, "elements", elements);
+            var gallery = go.AddComponent<HorizontalGallery>();
+            Host.SetSerializedFields(gallery, "transitionCurve", AnimationCurve.EaseInOut(0f, 0f, 1f, 1f), "transitionDuration", 0.3f, "pageSpacing", 10f);
+            gallery.CurrentElementChange += (sender, e) => events.Add("change " + e.CurrentElementNumber);
+            gallery.CurrentElementWasSet += (sender, e) => events.Add("set " + e.CurrentElementNumber);
+            go.SetActive(true);
+            Host.Step();
+            return gallery;
+        }
+
+        void Pan(HorizontalGallery gallery, float distance)
+        {
+            gallery.TouchInputController.OnDrag(Drag(GestureState.Began, 100f));
+            Host.Step(20);
+            gallery.TouchInputController.OnDrag(Drag(GestureState.Updated, 100f + distance, distance));
+            Host.Step();
+            gallery.TouchInputController.OnDrag(Drag(GestureState.Ended, 100f + distance));
+            Host.Step(60);
+        }
+
+        [Fact]
+        public void TheGalleryMovesToTheNextElementOnAFlickAndBackOnAPan()
+        {
+            var events = new List<string>();
+            var gallery = Gallery(events);
+            Assert.Equal(210f, GameObject.Find("Element1").GetComponent<RectTransform>().anchoredPosition.x);
+
+            gallery.TouchInputController.OnSwipe(new SwipeEventData(null) { Distance = new Vector2(-120f, 0f) });
+            Host.Step(60);
+            Assert.Equal(1, gallery.CurrentElementNumber);
+            Assert.Equal("Element1", gallery.CurrentElement.name);
+            Assert.Equal(-210f, GameObject.Find("Element0").GetComponent<RectTransform>().anchoredPosition.x);
+
+            Pan(gallery, 70f);
+            Assert.Equal(0, gallery.CurrentElementNumber);
+            Assert.Equal(new[] { "set 0", "set 0", "change 1", "set 1", "change 0", "set 0" }, events);
+        }
+
+        [Fact]
+        public void APanShorterThanThreeTenthsOfTheWindowOrWithinTheFlickTimeKeepsTheElement()
+        {
+            var events = new List<string>();
+            var gallery = Gallery(events);
+
+            Pan(gallery, -50f);
+            Assert.Equal(0, gallery.CurrentElementNumber);
+            Assert.Equal(0f, gallery.CurrentElement.anchoredPosition.x);
+
+            gallery.TouchInputController.OnDrag(Drag(GestureState.Began, 100f));
+            Host.Step(5);
+            gallery.TouchInputController.OnDrag(Drag(GestureState.Updated, 20f, -80f));
+            Host.Step();
+            Assert.Equal(0f, gallery.CurrentElement.anchoredPosition.x);
+
+            Pan(gallery, -70f);
+            Assert.Equal(1, gallery.CurrentElementNumber);
+        }
+    }
+}
