@@ -7,7 +7,19 @@ namespace UnityEngine
         [SerializeField] Vector2 m_SizeDelta;
         [SerializeField] Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
 
-        public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
+        public Vector2 sizeDelta
+        {
+            get { return m_SizeDelta; }
+            set
+            {
+                if (m_SizeDelta == value) return;
+                m_SizeDelta = value;
+                // A changed size is reported to the object's active behaviours, as Unity does.
+                if (gameObject != null)
+                    foreach (MonoBehaviour b in gameObject.GetComponents<MonoBehaviour>())
+                        if (b.isActiveAndEnabled) Messages.Send(b, "OnRectTransformDimensionsChange");
+            }
+        }
         public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
         public Rect rect { get { return new Rect(-Vector2.Scale(m_Pivot, m_SizeDelta), m_SizeDelta); } }
 
