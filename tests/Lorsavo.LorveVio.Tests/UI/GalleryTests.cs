@@ -1,4 +1,10 @@
 using System.Collections.Generic;
+using System.IO;
+using Lorsavo.LorveVio.Core.IoC;
+using Lorsavo.LorveVio.Core.Serialization;
+using Lorsavo.LorveVio.Experience.PageGallery;
+using Lorsavo.LorveVio.Tests.Start;
+using UnityEngine.UI;
 using Lorsavo.LorveVio.Core.InputController;
 using Lorsavo.LorveVio.Core.UI;
 using Lorsavo.LorveVio.Core.UI.Gallery;
@@ -8,7 +14,7 @@ using Xunit;
 
 namespace Lorsavo.LorveVio.Tests.UI
 {
-    public class GalleryTests : EngineTest
+    public class GalleryTests : StartTest
     {
         static DragEventData Drag(GestureState state, float x, float deltaX = 0f)
         {
@@ -92,28 +98,38 @@ namespace Lorsavo.LorveVio.Tests.UI
             Assert.Equal(2, snap.CurrentPageIndex);
         }
 
-        // A gallery 200 wide of three elements; its touch controller gets the gestures.
+        // A gallery 200 wide of three pages of one text each; its touch controller gets the gestures.
         HorizontalGallery Gallery(List<string> events)
         {
+            Start("apps/one-scene.xml");
+            Directory.CreateDirectory(Repo("texts"));
+            var config = new GalleryConfig();
+            for (int i = 0; i < 3; i++)
+            {
+                File.WriteAllText(Repo("texts/page" + i + ".txt"), "Page " + i);
+                var page = new Page();
+                page.Elements.Add(new TextElement { TextId = "texts/page" + i + ".txt" });
+                config.Pages.Add(page);
+            }
             var go = new GameObject("Gallery", typeof(RectTransform));
             go.SetActive(false);
             ((RectTransform)go.transform).sizeDelta = new Vector2(200f, 100f);
             go.AddComponent<TouchInputController>();
-            var provider = go.AddComponent<GalleryContentProvider>();
-            var elements = new RectTransform[3];
-            for (int i = 0; i < 3; i++)
-            {
-                elements[i] = Rect("Element" + i, go.transform, 200f, new Vector2(0.5f, 0.5f));
-                elements[i].gameObject.SetActive(false);
-            }
-            Host.SetSerializedFields(provider, "elements", elements);
+            var provider = go.AddComponent<GalleryPageProvider>();
+            Host.SetSerializedFields(provider, "pageLayoutBuilder", go.AddComponent<VerticalPageLayoutBuilder>());
             var gallery = go.AddComponent<HorizontalGallery>();
             Host.SetSerializedFields(gallery, "transitionCurve", AnimationCurve.EaseInOut(0f, 0f, 1f, 1f), "transitionDuration", 0.3f, "pageSpacing", 10f);
             gallery.CurrentElementChange += (sender, e) => events.Add("change " + e.CurrentElementNumber);
             gallery.CurrentElementWasSet += (sender, e) => events.Add("set " + e.CurrentElementNumber);
+            IoCContainer.Instance.Resolve<ConfigProvider>().RegisterConfig(go, config);
             go.SetActive(true);
-            Host.Step();
+            Host.Step(3);
             return gallery;
+        }
+
+        static string Text(RectTransform page)
+        {
+            return page.GetComponentInChildren<Text>(true).text;
         }
 
         void Pan(HorizontalGallery gallery, float distance)
@@ -131,13 +147,14 @@ namespace Lorsavo.LorveVio.Tests.UI
         {
             var events = new List<string>();
             var gallery = Gallery(events);
-            Assert.Equal(210f, GameObject.Find("Element1").GetComponent<RectTransform>().anchoredPosition.x);
+            Assert.Equal("Page 0", Text(gallery.CurrentElement));
+            var first = gallery.CurrentElement;
 
             gallery.TouchInputController.OnSwipe(new SwipeEventData(null) { Distance = new Vector2(-120f, 0f) });
             Host.Step(60);
             Assert.Equal(1, gallery.CurrentElementNumber);
-            Assert.Equal("Element1", gallery.CurrentElement.name);
-            Assert.Equal(-210f, GameObject.Find("Element0").GetComponent<RectTransform>().anchoredPosition.x);
+            Assert.Equal("Page 1", Text(gallery.CurrentElement));
+            Assert.Equal(-210f, first.anchoredPosition.x);
 
             Pan(gallery, 70f);
             Assert.Equal(0, gallery.CurrentElementNumber);

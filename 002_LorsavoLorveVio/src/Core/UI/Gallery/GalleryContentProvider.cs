@@ -4,36 +4,18 @@ namespace Lorsavo.LorveVio.Core.UI.Gallery {
     using Lorsavo.LorveVio.Core.UnityUtils;
 
     /// <summary>
-    /// Provides the elements of a gallery: here the element objects set on it, each handed out
-    /// when it is asked for. Initialize calls back at once, as its elements are there.
+    /// Provides the elements of a gallery. Initialize calls back once the provider knows its
+    /// elements; LoadElement hands an element's object on when it is loaded.
     /// </summary>
-    public class GalleryContentProvider : MonoBehaviourWithLogger {
-        [SerializeField]
-        private RectTransform[] elements = new RectTransform[0];
+    public abstract class GalleryContentProvider : MonoBehaviourWithLogger {
+        public abstract int ElementCount { get; }
 
-        public virtual int ElementCount {
-            get {
-                return elements.Length;
-            }
-        }
+        public abstract void Initialize(Action callWhenFinished = null);
 
-        public virtual void Initialize(Action callWhenFinished = null) {
-            if(callWhenFinished != null) {
-                callWhenFinished();
-            }
-        }
+        public abstract bool ElementLoaded(int elementNumber);
 
-        public virtual bool ElementLoaded(int elementNumber) {
-            return elementNumber >= 0 && elementNumber < elements.Length && elements[elementNumber] != null;
-        }
+        public abstract void LoadElement(int elementNumber, Action<int, RectTransform> elementLoaded);
 
-        public virtual void LoadElement(int elementNumber, Action<int, RectTransform> elementLoaded) {
-            if(ElementLoaded(elementNumber)) {
-                elementLoaded(elementNumber, elements[elementNumber]);
-            }
-        }
-
-        public virtual void Reload() {
-        }
+        public abstract void Reload();
     }
 }
