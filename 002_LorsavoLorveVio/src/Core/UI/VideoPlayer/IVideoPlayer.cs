@@ -9,6 +9,7 @@ namespace Lorsavo.LorveVio.Core.UI.VideoPlayer
 	{
 		Vector2 VideoOffset { get; }
 		Vector2 VideoScale { get; }
+		bool IsReadyForPlay { get; }
 		bool IsPlaying { get; }
 		bool IsLooping { get; set; }
 		Dimension2i Dimension { get; }

@@ -6,8 +6,6 @@ namespace Lorsavo.LorveVio.Core.UI.VideoPlayer
 	/// </summary>
 	public interface IVideoPlayerInternal : IVideoPlayer
 	{
-		bool IsReadyForPlay { get; }
-
 		void LoadVideo(Video video);
 		void ReleaseVideo();
 		void InitializeCurrentVideo();
