@@ -1,22 +1,47 @@
-// Part of the stand-in for the Unity engine. Images are not decoded to pixels: LoadImage reads the
-// size from a PNG or JPEG header and keeps the encoded bytes. SetPixels/GetPixels keep a pixel array
-// (row by row from the bottom, as Unity); Apply uploads nothing.
+// Part of the stand-in for the Unity engine. Keeps its pixels (row by row from the bottom, as Unity); Apply uploads nothing.
+// LoadImage reads the size from a PNG or JPEG header, keeps the encoded bytes and decodes the pixels (System.Drawing).
 namespace UnityEngine
 {
-    public class Texture2D : Texture
+    public sealed class Texture2D : Texture
     {
+        Color[] pixels;
+
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false) { }
-
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear)
         {
-            this.width = width;
-            this.height = height;
+            base.width = width;
+            base.height = height;
             format = textureFormat;
+            pixels = new Color[width * height];
         }
 
         public TextureFormat format { get; private set; }
+
+        public void SetPixels(Color[] colors)
+        {
+            if (colors.Length != pixels.Length) throw new UnityException("SetPixels called with invalid number of pixels in the array");
+            colors.CopyTo(pixels, 0);
+        }
+
+        public Color[] GetPixels() { return (Color[])pixels.Clone(); }
+        public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
+        public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
+        public Color32[] GetPixels32()
+        {
+            var result = new Color32[pixels.Length];
+            for (int i = 0; i < pixels.Length; i++) result[i] = pixels[i];
+            return result;
+        }
+
+        public void SetPixels32(Color32[] colors)
+        {
+            var converted = new Color[colors.Length];
+            for (int i = 0; i < colors.Length; i++) converted[i] = colors[i];
+            SetPixels(converted);
+        }
+
+        public void Apply() { }
 
         internal byte[] data;
 
@@ -49,12 +74,17 @@ namespace UnityEngine
             }
             if (w <= 0 || h <= 0)
             {
-                width = 8;
-                height = 8;
-                return false;
+                w = 8;
+                h = 8;
+                data = null;
             }
             width = w;
             height = h;
+            pixels = new Color[w * h];
+            if (data == null) return false;
+            var decoded = new Color32[w * h];
+            ImageConversion.Decode(data, decoded, w, h);
+            for (int i = 0; i < decoded.Length; i++) pixels[i] = decoded[i];
             format = TextureFormat.RGBA32;
             this.data = data;
             return true;
@@ -66,27 +96,6 @@ namespace UnityEngine
             for (int i = 0; i < count; i++) value = (value << 8) | data[offset + i];
             return value;
         }
-    
-        Color[] pixels;
-
-        Color[] Pixels
-        {
-            get
-            {
-                if (pixels == null || pixels.Length != width * height) pixels = new Color[width * height];
-                return pixels;
-            }
-        }
-
-        public void SetPixels(Color[] colors)
-        {
-            if (colors.Length != Pixels.Length) throw new UnityException("SetPixels called with invalid number of pixels in the array");
-            colors.CopyTo(pixels, 0);
-        }
-
-        public Color[] GetPixels() { return (Color[])Pixels.Clone(); }
-        public Color GetPixel(int x, int y) { return Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
-        public void Apply() { }
 
         // A texture loaded from PNG data gives that data back; any other is encoded from its pixels.
         public byte[] EncodeToPNG()
@@ -96,7 +105,7 @@ namespace UnityEngine
             for (int y = 0; y < height; y++)
                 for (int x = 0; x < width; x++)
                 {
-                    Color32 c = Pixels[(height - 1 - y) * width + x];
+                    Color32 c = pixels[(height - 1 - y) * width + x];
                     int i = (y * width + x) * 4;
                     rgba[i] = c.r;
                     rgba[i + 1] = c.g;

@@ -13,6 +13,8 @@ namespace UnityEngine.UI
         public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
         public RectTransform rectTransform { get { return transform as RectTransform; } }
 
+        public virtual Material material { get; set; }
+
         // Called by name when the graphic's mesh is built; the default is the quad of the rect.
         protected virtual void OnPopulateMesh(VertexHelper vh)
         {

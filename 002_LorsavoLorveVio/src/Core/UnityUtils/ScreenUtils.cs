@@ -11,5 +11,13 @@ namespace Lorsavo.LorveVio.Core.UnityUtils
 		{
 			get { return Screen.dpi / 2.54f; }
 		}
+
+		/// <summary>
+		/// Whether the orientation is one of the two portrait ones.
+		/// </summary>
+		public static bool IsPortrait(ScreenOrientation orientation)
+		{
+			return orientation == ScreenOrientation.Portrait || orientation == ScreenOrientation.PortraitUpsideDown;
+		}
 	}
 }

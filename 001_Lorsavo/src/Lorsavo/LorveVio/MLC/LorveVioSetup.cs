@@ -18,6 +18,7 @@ using Lorsavo.LorveVio.Core.MLLayerStack;
 using Lorsavo.LorveVio.Core.Repository;
 using Lorsavo.LorveVio.Core.Serialization;
 using Lorsavo.LorveVio.Core.UI.VideoPlayer;
+using Lorsavo.LorveVio.Core.Tracker;
 using Lorsavo.LorveVio.Core.UnityUtils;
 using Lorsavo.LorveVio.Experience.Project;
 using Lorsavo.LorveVio.Experience.Scene;
@@ -129,6 +130,7 @@ namespace Lorsavo.LorveVio.MLC
             modelFactory = new ModelFactory(sceneManager, sessionManager, new ModelManager(repository), loadingScreen);
             controllerFactory = new ControllerFactory(this, sceneManager, layerStackManager, historyStack);
             var authService = new AuthenticationService();
+            var snapshotsConfiguration = new SnapshotsConfiguration { ConfigurationFile = "snapshots/snapshots.xml" };
 
             IoCContainer.Initialize(container =>
             {
@@ -151,6 +153,9 @@ namespace Lorsavo.LorveVio.MLC
                 container.Register(new NativeInputController(unityProvider));
                 container.Register<IVideoPlayerFactory>(new VideoPlayerFactory(unityProvider));
                 container.Register<ILocalizationManager>(new LocalizationManager(repository));
+                container.Register<ITracker>(new MetaTracker(unityProvider));
+                container.Register(new SnapshotReader(snapshotsConfiguration, repository));
+                container.Register(new SnapshotWriter(snapshotsConfiguration, repository));
             });
 
             StartCoroutine(InitializeAsync());
