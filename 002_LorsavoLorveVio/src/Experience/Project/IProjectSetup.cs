@@ -1,13 +1,10 @@
 namespace Lorsavo.LorveVio.Experience.Project
 {
     /// <summary>
-    /// The setup of the running project build.
+    /// The project and station this build runs as.
     /// </summary>
     public interface IProjectSetup
     {
-        /// <summary>
-        /// The sanitized name of the station this build is for.
-        /// </summary>
         string GetCurrentStationID();
     }
 }

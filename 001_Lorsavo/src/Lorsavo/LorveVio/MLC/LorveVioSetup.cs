@@ -27,6 +27,7 @@ using Lorsavo.LorveVio.MLC.Authorization;
 using Lorsavo.LorveVio.MLC.Parameters;
 using Lorsavo.LorveVio.MLC.Session;
 using Lorsavo.LorveVio.MLC.Session.Json;
+using Lorsavo.LorveVio.Experience.Project;
 using UnityEngine;
 
 namespace Lorsavo.LorveVio.MLC
@@ -129,7 +130,7 @@ namespace Lorsavo.LorveVio.MLC
             sessionManager = new SessionManager(repository, new JsonSessionSerialization());
             modelFactory = new ModelFactory(sceneManager, sessionManager, new ModelManager(repository), loadingScreen);
             controllerFactory = new ControllerFactory(this, sceneManager, layerStackManager, historyStack);
-            var authService = new AuthenticationService();
+            var authService = new AuthenticationService(unityProvider, this);
             var snapshotsConfiguration = new SnapshotsConfiguration { ConfigurationFile = "snapshots/snapshots.xml" };
 
             IoCContainer.Initialize(container =>
@@ -149,7 +150,7 @@ namespace Lorsavo.LorveVio.MLC
                 container.Register(authService);
                 container.Register(new UserFileService(unityProvider, this, authService));
                 container.Register<ISceneManager>(new Experience.Scene.SceneManager(unityProvider, sceneGraph));
-                container.Register<IProjectSetup>(new ProjectSetup());
+                container.Register<IProjectSetup>(new ProjectSetup(localRepository.RootPath));
                 container.Register(new NativeInputController(unityProvider));
                 container.Register<IVideoPlayerFactory>(new VideoPlayerFactory(unityProvider));
                 container.Register<ILocalizationManager>(new LocalizationManager(repository));
