@@ -31,7 +31,10 @@ namespace Lorsavo.LorveVio.Tests.Core
 
             Assert.NotEqual(first, second);
             Assert.Equal("text", StringCipher.Decrypt(first, "pass"));
-            Assert.ThrowsAny<CryptographicException>(() => StringCipher.Decrypt(first, "wrong"));
+            // A wrong key mostly breaks the padding; when the padding happens to check out, the text is garbage.
+            string wrong = null;
+            try { wrong = StringCipher.Decrypt(first, "wrong"); } catch (CryptographicException) { }
+            Assert.NotEqual("text", wrong);
         }
     }
 }
