@@ -1,6 +1,6 @@
 /*
- * Creates the controllers of the app model. The scene and main-menu controllers get the services
- * they run on; the others take their model.
+ * Creates the controllers of the app model. The scene, main-menu and meeting-notes controllers get
+ * the services they run on; the others take their model.
  */
 using Lorsavo.LorveVio.MLC.Browser;
 using Lorsavo.LorveVio.MLC.Graphs.Renderers;
@@ -9,7 +9,7 @@ using Lorsavo.LorveVio.MLC.Settings;
 
 namespace Lorsavo.LorveVio.MLC
 {
-    public class ControllerFactory
+    public class ControllerFactory : IControllerFactory
     {
         private readonly ILorveVioSetup lorveVioSetup;
         private readonly SceneManager sceneManager;
@@ -87,6 +87,11 @@ namespace Lorsavo.LorveVio.MLC
         public VRSceneController CreateVRSceneController(VRScene scene)
         {
             return new VRSceneController(sceneManager, layerStackManager, historyStack);
+        }
+
+        public Session.MeetingNotesController CreateMeetingNotesController(Session.MeetingNotes meetingNotes)
+        {
+            return new Session.MeetingNotesController(layerStackManager, historyStack);
         }
     }
 }

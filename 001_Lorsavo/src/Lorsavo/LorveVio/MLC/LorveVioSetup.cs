@@ -13,9 +13,11 @@ using System.Xml;
 using Lorsavo.LorveVio.Core.Async;
 using Lorsavo.LorveVio.Core.InputController;
 using Lorsavo.LorveVio.Core.IoC;
+using Lorsavo.LorveVio.Core.Localization;
 using Lorsavo.LorveVio.Core.MLLayerStack;
 using Lorsavo.LorveVio.Core.Repository;
 using Lorsavo.LorveVio.Core.Serialization;
+using Lorsavo.LorveVio.Core.UI.VideoPlayer;
 using Lorsavo.LorveVio.Core.Tracker;
 using Lorsavo.LorveVio.Core.UnityUtils;
 using Lorsavo.LorveVio.Experience.Project;
@@ -76,7 +78,7 @@ namespace Lorsavo.LorveVio.MLC
         private SceneManager sceneManager;
         private IModelManager modelManager;
         private IModelFactory modelFactory;
-        private ControllerFactory controllerFactory;
+        private IControllerFactory controllerFactory;
 
         public event EventHandler InitializedEvent;
 
@@ -153,6 +155,8 @@ namespace Lorsavo.LorveVio.MLC
                 container.Register<ISceneManager>(new Experience.Scene.SceneManager(unityProvider, sceneGraph));
                 container.Register<IProjectSetup>(new ProjectSetup(localRepository.RootPath));
                 container.Register(new NativeInputController(unityProvider));
+                container.Register<IVideoPlayerFactory>(new VideoPlayerFactory(unityProvider));
+                container.Register<ILocalizationManager>(new LocalizationManager(repository));
                 container.Register<ITracker>(new MetaTracker(unityProvider));
                 container.Register(new SnapshotReader(snapshotsConfiguration, repository));
                 container.Register(new SnapshotWriter(snapshotsConfiguration, repository));

@@ -20,13 +20,13 @@ namespace Lorsavo.LorveVio.MLC
         private readonly string xml;
         private readonly LorveVioApp app;
         private readonly IModelFactory modelFactory;
-        private readonly ControllerFactory controllerFactory;
+        private readonly IControllerFactory controllerFactory;
         private readonly IModelManager modelManager;
 
         /// <summary>
         /// The app is filled with what the config holds and returned by LoadLorveVioApp.
         /// </summary>
-        public XmlDataFormatLoader(string xml, LorveVioApp app, IModelFactory modelFactory, ControllerFactory controllerFactory, IModelManager modelManager)
+        public XmlDataFormatLoader(string xml, LorveVioApp app, IModelFactory modelFactory, IControllerFactory controllerFactory, IModelManager modelManager)
         {
             this.xml = xml;
             this.app = app;
