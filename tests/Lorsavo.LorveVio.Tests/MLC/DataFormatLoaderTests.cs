@@ -15,7 +15,7 @@ namespace Lorsavo.LorveVio.Tests.MLC
                 + "<scene id='hall' type='VR'><view id='front' name='Front'/><view id='back' name='Back'/></scene>"
                 + "<main-menu><scene-ref id='hall'/></main-menu></mlc>";
             IModelFactory models = new ModelFactory(null);
-            var controllers = new ControllerFactory(null, new SceneManager(), null, new HistoryStack());
+            IControllerFactory controllers = new ControllerFactory(null, new SceneManager(), null, new HistoryStack());
 
             IDataFormatLoader loader = new XmlDataFormatLoader(xml, new LorveVioApp(new SceneManager(), null), models, controllers, null);
             LorveVioApp app = loader.LoadLorveVioApp();
