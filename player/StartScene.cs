@@ -3,7 +3,7 @@
  * setup object (LorveVioSetup and LorveVioSetupBehaviour), the login screen, the inactive app scene
  * object, the loading screen, the event system with its gesture input module, the settings canvas
  * (the hidden gesture's controller and its window) and the tracker manager on the sample tracking
- * config, plus the layer prefabs (main menu, scene) as assets. Start activates the scene root, so the objects wake in
+ * config, plus the layer prefabs (main menu, scene, web view) as assets. Start activates the scene root, so the objects wake in
  * hierarchy order as on scene load.
  */
 using System;
@@ -11,6 +11,7 @@ using System.Reflection;
 using Kender.uGUI;
 using Lorsavo.LorveVio.Core.InputController;
 using Lorsavo.LorveVio.Core.MLLayerStack;
+using Lorsavo.LorveVio.Core.UI.WebView;
 using Lorsavo.LorveVio.Experience.Settings;
 using Lorsavo.LorveVio.MLC;
 using Lorsavo.LorveVio.MLC.Authorization;
@@ -31,7 +32,18 @@ namespace Lorsavo.LorveVio.Player
         public SettingsWindow SettingsWindow { get; private set; }
         public TrackerManager TrackerManager { get; private set; }
 
+        public DeploymentServiceBehaviour DeploymentService { get; private set; }
+
         public static StartScene Build(string configResourceId, bool isLoadConfig)
+        {
+            return Build(configResourceId, isLoadConfig, false, null, null);
+        }
+
+        /// <summary>
+        /// With the login service on, the setup signs in (auto-login with the given credentials, or
+        /// the login screen) and syncs content from the WebDAV folder at contentServerUri.
+        /// </summary>
+        public static StartScene Build(string configResourceId, bool isLoadConfig, bool useLoginService, Credentials autoLogin, string contentServerUri)
         {
             var scene = new StartScene();
             scene.Root = new GameObject("StartScene");
@@ -40,6 +52,7 @@ namespace Lorsavo.LorveVio.Player
             GameObject setupObject = Child("LorveVioSetup", scene.Root.transform);
             scene.Setup = setupObject.AddComponent<LorveVioSetup>();
             scene.SetupBehaviour = setupObject.AddComponent<LorveVioSetupBehaviour>();
+            scene.DeploymentService = setupObject.AddComponent<DeploymentServiceBehaviour>();
             scene.LoginScreen = BuildUI<LoginBehaviour>("LoginScreen", scene.Root.transform);
             scene.AppScene = Child("LorveVioScene", scene.Root.transform);
             scene.AppScene.SetActive(false);
@@ -64,9 +77,18 @@ namespace Lorsavo.LorveVio.Player
             Set(scene.TrackerManager, "trackingConfigFile", "tracking/TrackingConfig.xml");
             Set(scene.TrackerManager, "trackingConfigEditor", new TrackerManager.TrackingConfigEditor());
 
+            GameObject contentErrorScreen = Child("ContentErrorScreen", scene.Root.transform);
+            contentErrorScreen.SetActive(false);
+            Set(scene.DeploymentService, "contentServerUri", contentServerUri);
+            Set(scene.DeploymentService, "contentErrorScreen", contentErrorScreen);
+
+            Set(scene.Setup, "useLoginService", useLoginService);
+            Set(scene.Setup, "autoLoginEnabled", autoLogin != null);
+            Set(scene.Setup, "autoLoginCredentials", autoLogin);
+            Set(scene.Setup, "deploymentServiceBehaviour", scene.DeploymentService);
             Set(scene.Setup, "loginScreen", scene.LoginScreen);
             Set(scene.Setup, "loadingScreen", loadingScreen);
-            Set(scene.Setup, "layerPrefabs", new[] { MainMenuLayerPrefab(), LayerPrefab<MLLayerBaseBehaviour>("SceneLayer") });
+            Set(scene.Setup, "layerPrefabs", new[] { MainMenuLayerPrefab(), LayerPrefab<MLLayerBaseBehaviour>("SceneLayer"), WebViewLayerPrefab() });
 
             Set(scene.SetupBehaviour, "isLoadConfig", isLoadConfig);
             Set(scene.SetupBehaviour, "configResourceId", configResourceId);
@@ -80,6 +102,26 @@ namespace Lorsavo.LorveVio.Player
             Root.SetActive(true);
         }
 
+        /// <summary>
+        /// Types the name and password into the login form and clicks its login button.
+        /// </summary>
+        public void TypeLogin(string username, string password)
+        {
+            Get<InputField>(LoginScreen, "username").text = username;
+            Get<InputField>(LoginScreen, "password").text = password;
+            Get<Button>(LoginScreen, "loginButton").onClick.Invoke();
+        }
+
+        public bool IsLoginScreenShown
+        {
+            get { return Get<GameObject>(LoginScreen, "loginScreen").activeSelf; }
+        }
+
+        public static T Get<T>(object target, string fieldName)
+        {
+            return (T)target.GetType().GetField(fieldName, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+        }
+
         private static MLLayerBaseBehaviour MainMenuLayerPrefab()
         {
             var prefab = LayerPrefab<MainMenuLayerBehaviour>("MainMenuLayer");
@@ -89,6 +131,13 @@ namespace Lorsavo.LorveVio.Player
             template.gameObject.SetActive(false);
             Set(prefab, "buttonTemplate", template);
             Set(prefab, "buttonContainer", container);
+            return prefab;
+        }
+
+        private static MLLayerBaseBehaviour WebViewLayerPrefab()
+        {
+            var prefab = LayerPrefab<MLLayerBaseBehaviour>("WebViewLayer");
+            Child("WebView", prefab.transform).AddComponent<WebViewBehaviour>();
             return prefab;
         }
 
@@ -159,6 +208,10 @@ namespace Lorsavo.LorveVio.Player
                 else
                 {
                     field.SetValue(behaviour, child.AddComponent(field.FieldType));
+                    if (field.FieldType == typeof(Lorsavo.LorveVio.Experience.Localization.TextLocalization))
+                    {
+                        child.AddComponent<Text>();
+                    }
                 }
             }
             ComboBox channels = behaviour.GetComponentInChildren<ComboBox>(true);

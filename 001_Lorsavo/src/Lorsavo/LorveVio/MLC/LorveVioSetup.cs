@@ -13,10 +13,12 @@ using System.Xml;
 using Lorsavo.LorveVio.Core.Async;
 using Lorsavo.LorveVio.Core.InputController;
 using Lorsavo.LorveVio.Core.IoC;
+using Lorsavo.LorveVio.Core.Localization;
 using Lorsavo.LorveVio.Core.MLLayerStack;
 using Lorsavo.LorveVio.Core.Repository;
 using Lorsavo.LorveVio.Core.Serialization;
 using Lorsavo.LorveVio.Core.SystemUtils;
+using Lorsavo.LorveVio.Core.UI.VideoPlayer;
 using Lorsavo.LorveVio.Core.Tracker;
 using Lorsavo.LorveVio.Core.UnityUtils;
 using Lorsavo.LorveVio.Experience.Project;
@@ -27,6 +29,7 @@ using Lorsavo.LorveVio.MLC.Authorization;
 using Lorsavo.LorveVio.MLC.Parameters;
 using Lorsavo.LorveVio.MLC.Session;
 using Lorsavo.LorveVio.MLC.Session.Json;
+using Lorsavo.LorveVio.Experience.Project;
 using UnityEngine;
 
 namespace Lorsavo.LorveVio.MLC
@@ -74,8 +77,10 @@ namespace Lorsavo.LorveVio.MLC
 
         private IRepository repository;
         private ISessionManager sessionManager;
-        private ModelFactory modelFactory;
-        private ControllerFactory controllerFactory;
+        private SceneManager sceneManager;
+        private IModelManager modelManager;
+        private IModelFactory modelFactory;
+        private IControllerFactory controllerFactory;
 
         public event EventHandler InitializedEvent;
 
@@ -123,13 +128,14 @@ namespace Lorsavo.LorveVio.MLC
                 ResourceType.Text | ResourceType.Texture | ResourceType.Sprite | ResourceType.Video | ResourceType.AssetBundle,
                 new List<Func<string, string>> { id => PathUtils.CombinePathForward(CultureInfo.CurrentUICulture.TwoLetterISOLanguageName, id), id => id });
 
-            var sceneManager = new SceneManager();
+            sceneManager = new SceneManager();
             var layerStackManager = new LayerStackManager(new MLLayerStack(unityProvider), layerPrefabs);
             var historyStack = new HistoryStack();
             sessionManager = new SessionManager(repository, new JsonSessionSerialization());
-            modelFactory = new ModelFactory(sceneManager, sessionManager, new ModelManager(repository), loadingScreen);
+            modelManager = new ModelManager(repository);
+            modelFactory = new ModelFactory(sessionManager);
             controllerFactory = new ControllerFactory(this, sceneManager, layerStackManager, historyStack);
-            var authService = new AuthenticationService();
+            var authService = new AuthenticationService(unityProvider, this);
             var snapshotsConfiguration = new SnapshotsConfiguration { ConfigurationFile = "snapshots/snapshots.xml" };
             var matchMaker = new MatchMaker();
 
@@ -150,8 +156,10 @@ namespace Lorsavo.LorveVio.MLC
                 container.Register(authService);
                 container.Register(new UserFileService(unityProvider, this, authService));
                 container.Register<ISceneManager>(new Experience.Scene.SceneManager(unityProvider, sceneGraph));
-                container.Register<IProjectSetup>(new ProjectSetup());
+                container.Register<IProjectSetup>(new ProjectSetup(localRepository.RootPath));
                 container.Register(new NativeInputController(unityProvider));
+                container.Register<IVideoPlayerFactory>(new VideoPlayerFactory(unityProvider));
+                container.Register<ILocalizationManager>(new LocalizationManager(repository));
                 container.Register<ITracker>(new MetaTracker(unityProvider));
                 container.Register(new SnapshotReader(snapshotsConfiguration, repository));
                 container.Register(new SnapshotWriter(snapshotsConfiguration, repository));
@@ -188,7 +196,8 @@ namespace Lorsavo.LorveVio.MLC
                     LorveVioApp lorveVioApp;
                     try
                     {
-                        lorveVioApp = new XmlDataFormatLoader(xml, modelFactory, controllerFactory).LoadLorveVioApp();
+                        lorveVioApp = new XmlDataFormatLoader(xml, new LorveVioApp(sceneManager, loadingScreen), modelFactory, controllerFactory, modelManager)
+                            .LoadLorveVioApp();
                     }
                     catch (Exception e) when (e is XmlException || e is FormatException || e is ArgumentException)
                     {
