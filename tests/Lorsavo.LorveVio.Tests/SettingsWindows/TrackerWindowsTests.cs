@@ -80,6 +80,8 @@ namespace Lorsavo.LorveVio.Tests.SettingsWindows
             Get<InputField>(options, "snapTranslateInput").text = "0.25";
             Get<Toggle>(options, "snapToggle").isOn = true;
             Assert.Equal(0.25f, handle.SnapDistance);
+            alignment.ToggleCoordinateSystem();
+            Assert.Equal("Global", Get<Text>(alignment, "coordinateSystemText").text);
 
             alignment.SaveAlignment();
             Host.Step(3);
