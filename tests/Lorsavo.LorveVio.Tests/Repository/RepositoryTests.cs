@@ -44,11 +44,13 @@ namespace Lorsavo.LorveVio.Tests.Repository
             Put(Bundled("a.txt"), "bundled");
             Assert.Equal("bundled", Wait(nonLocalized.LoadText("a.txt")));
             Put(Local("a.txt"), "local");
-            Assert.Equal("local", Wait(nonLocalized.LoadText("a.txt", true, true)));
-            File.WriteAllText(Local("a.txt"), "changed");
-            var held = nonLocalized.LoadText("a.txt");
+            // The caches hold their entries weakly: the test holds the load, as a user would.
+            var held = nonLocalized.LoadText("a.txt", true, true);
             Assert.Equal("local", Wait(held));
+            File.WriteAllText(Local("a.txt"), "changed");
+            Assert.Equal("local", Wait(nonLocalized.LoadText("a.txt")));
             Assert.Equal("changed", Wait(nonLocalized.LoadText("a.txt", true, false)));
+            GC.KeepAlive(held);
         }
 
         [Fact]
