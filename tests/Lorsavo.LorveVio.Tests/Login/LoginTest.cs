@@ -148,7 +148,7 @@ namespace Lorsavo.LorveVio.Tests.Login
 
         private static string RepositoryRoot()
         {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            string dir = Path.GetDirectoryName(typeof(LoginTest).Assembly.Location);
             while (!File.Exists(Path.Combine(dir, "Lorsavo.LorveVio.sln"))) dir = Path.GetDirectoryName(dir);
             return dir;
         }

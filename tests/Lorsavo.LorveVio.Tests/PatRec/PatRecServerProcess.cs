@@ -17,7 +17,7 @@ namespace Lorsavo.LorveVio.Tests.PatRec
 
         public PatRecServerProcess()
         {
-            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            var dir = new DirectoryInfo(Path.GetDirectoryName(typeof(PatRecServerProcess).Assembly.Location));
             while (!File.Exists(Path.Combine(dir.FullName, "stubs/PatRecServer/patrec_server.py"))) dir = dir.Parent;
             Folder = Path.Combine(dir.FullName, "stubs/PatRecServer");
             var info = new ProcessStartInfo("python3", "\"" + Path.Combine(Folder, "patrec_server.py") + "\" --port 0")

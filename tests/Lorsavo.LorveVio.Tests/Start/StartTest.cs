@@ -19,8 +19,8 @@ namespace Lorsavo.LorveVio.Tests.Start
 
         protected StartTest()
         {
-            Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "content/Data/StreamingAssets/repo"), Repo(""));
-            Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "content/Data/Resources"), Path.Combine(Application.dataPath, "Resources"));
+            Copy(Path.Combine(Path.GetDirectoryName(typeof(StartTest).Assembly.Location), "content/Data/StreamingAssets/repo"), Repo(""));
+            Copy(Path.Combine(Path.GetDirectoryName(typeof(StartTest).Assembly.Location), "content/Data/Resources"), Path.Combine(Application.dataPath, "Resources"));
             Application.logMessageReceived += Collect;
         }
 
