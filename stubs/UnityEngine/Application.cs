@@ -53,13 +53,10 @@ namespace UnityEngine
         public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.LinuxPlayer;
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return false; } }
         public static string version { get; set; }
         public static string identifier { get; set; }
-        public static string bundleIdentifier { get { return identifier; } }
         public static string productName { get; set; }
         public static string companyName { get; set; }
-        public static string unityVersion { get { return "5.6.0f3"; } }
         public static SystemLanguage systemLanguage { get; set; }
         public static NetworkReachability internetReachability { get; set; }
         public static int targetFrameRate { get; set; }

@@ -75,7 +75,6 @@ namespace UnityEngine
         public Shader replacementShader { get; private set; }
 
         public void SetReplacementShader(Shader shader, string replacementTag) { replacementShader = shader; }
-        public void ResetReplacementShader() { replacementShader = null; }
 
         // A ray from the near plane through the screen point (pixels), by the inverse projection and the camera's pose.
         public Ray ScreenPointToRay(Vector3 position)

@@ -12,8 +12,6 @@ namespace UnityEngine
         static readonly List<string[]> queued = new List<string[]>();
         static readonly object consoleLock = new object();
 
-        public static bool isDebugBuild { get { return true; } }
-
         public static void Log(object message) { Write(LogType.Log, Text(message), null); }
         public static void Log(object message, Object context) { Log(message); }
         public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }

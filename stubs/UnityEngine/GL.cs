@@ -6,7 +6,6 @@ namespace UnityEngine
 {
     public static class GL
     {
-        public const int TRIANGLES = 4;
         public const int QUADS = 7;
 
         static Vector2 texCoord;

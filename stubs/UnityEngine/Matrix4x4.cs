@@ -60,9 +60,7 @@ namespace UnityEngine
         }
 
         public Vector4 GetColumn(int i) { return new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]); }
-        public Vector4 GetRow(int i) { return new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]); }
         public void SetColumn(int i, Vector4 v) { this[0, i] = v.x; this[1, i] = v.y; this[2, i] = v.z; this[3, i] = v.w; }
-        public void SetRow(int i, Vector4 v) { this[i, 0] = v.x; this[i, 1] = v.y; this[i, 2] = v.z; this[i, 3] = v.w; }
 
         public Vector3 MultiplyPoint(Vector3 p)
         {
@@ -141,7 +139,6 @@ namespace UnityEngine
             m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z;
             return m;
         }
-        public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
 
         public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
         {
@@ -154,17 +151,6 @@ namespace UnityEngine
             m.m32 = -1f;
             return m;
         }
-        public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
-        {
-            var m = identity;
-            m.m00 = 2f / (right - left);
-            m.m11 = 2f / (top - bottom);
-            m.m22 = -2f / (zFar - zNear);
-            m.m03 = -(right + left) / (right - left);
-            m.m13 = -(top + bottom) / (top - bottom);
-            m.m23 = -(zFar + zNear) / (zFar - zNear);
-            return m;
-        }
 
         public Matrix4x4 transpose
         {
@@ -175,7 +161,6 @@ namespace UnityEngine
                 return r;
             }
         }
-        public static Matrix4x4 Transpose(Matrix4x4 m) { return m.transpose; }
 
         public float determinant
         {
@@ -188,7 +173,6 @@ namespace UnityEngine
                 return s0 * c5 - s1 * c4 + s2 * c3 + s3 * c2 - s4 * c1 + s5 * c0;
             }
         }
-        public static float Determinant(Matrix4x4 m) { return m.determinant; }
 
         public Matrix4x4 inverse
         {
@@ -223,8 +207,6 @@ namespace UnityEngine
             }
         }
         public static Matrix4x4 Inverse(Matrix4x4 m) { return m.inverse; }
-
-        public bool isIdentity { get { return this == identity; } }
 
         public bool Equals(Matrix4x4 other)
         {

@@ -31,10 +31,8 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) { if (routine != null) Coroutines.Stop(routine); }
         public void StopCoroutine(IEnumerator routine) { if (routine != null) Coroutines.StopByRoutine(this, routine); }
         public void StopCoroutine(string methodName) { Coroutines.StopByName(this, methodName); }
-        public void StopAllCoroutines() { Coroutines.StopAll(this); }
 
         public void Invoke(string methodName, float time) { Host.AddInvoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Host.AddInvoke(this, methodName, time, repeatRate); }
         public void CancelInvoke() { Host.CancelInvoke(this, null); }
         public void CancelInvoke(string methodName) { Host.CancelInvoke(this, methodName); }
         public bool IsInvoking() { return Host.IsInvoking(this, null); }

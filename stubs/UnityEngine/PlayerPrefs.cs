@@ -95,7 +95,6 @@ namespace UnityEngine
 
         public static bool HasKey(string key) { lock (gate) return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { lock (gate) { if (Values.Remove(key)) Write(); } }
-        public static void DeleteAll() { lock (gate) { Values.Clear(); Write(); } }
         public static void Save() { lock (gate) Write(); }
     }
 }

@@ -48,7 +48,6 @@ namespace UnityEngine
         public static void SetGlobalTexture(string name, Texture value) { globals[name] = value; }
 
         public static Vector4 GetGlobalVector(string name) { object v; return globals.TryGetValue(name, out v) && v is Vector4 ? (Vector4)v : Vector4.zero; }
-        public static Color GetGlobalColor(string name) { object v; return globals.TryGetValue(name, out v) && v is Color ? (Color)v : default(Color); }
         public static float GetGlobalFloat(string name) { object v; return globals.TryGetValue(name, out v) && v is float ? (float)v : 0f; }
         public static Texture GetGlobalTexture(string name) { object v; return globals.TryGetValue(name, out v) ? v as Texture : null; }
     }
