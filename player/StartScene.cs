@@ -3,7 +3,7 @@
  * setup object (LorveVioSetup and LorveVioSetupBehaviour), the login screen, the inactive app scene
  * object, the loading screen, the event system with its gesture input module, the settings canvas
  * (the hidden gesture's controller and its window) and the tracker manager on the sample tracking
- * config, plus the layer prefabs (main menu, scene, web view) as assets. Start activates the scene root, so the objects wake in
+ * config, plus the layer prefabs (main menu, scene, web view) and the tracker's AR camera as assets. Start activates the scene root, so the objects wake in
  * hierarchy order as on scene load.
  */
 using System;
@@ -69,9 +69,12 @@ namespace Lorsavo.LorveVio.Player
             scene.SettingsWindow = BuildWindow<SettingsWindow>("SettingsWindow", settings.transform);
             Set(settings.AddComponent<SettingsController>(), "settingsWindow", scene.SettingsWindow);
             GameObject trackerManager = Child("TrackerManager", scene.Root.transform);
-            GameObject arCamera = Child("ARCamera", trackerManager.transform);
+            // The AR camera is a prefab asset that the tracker instantiates, not an object of the scene.
+            var arCamera = new GameObject("ARCamera");
+            arCamera.SetActive(false);
             arCamera.AddComponent<VuforiaBehaviour>();
             Child("Camera", arCamera.transform).AddComponent<Camera>();
+            Host.MakePrefabAsset(arCamera);
             scene.TrackerManager = trackerManager.AddComponent<TrackerManager>();
             Set(scene.TrackerManager, "arCamera", arCamera);
             Set(scene.TrackerManager, "trackingConfigFile", "tracking/TrackingConfig.xml");
@@ -193,6 +196,8 @@ namespace Lorsavo.LorveVio.Player
                     continue;
                 }
                 GameObject child = Child(field.Name, behaviour.transform);
+                // The restart form is saved inactive; the login screen shows it after a login.
+                child.SetActive(field.Name != "appRestartForm");
                 if (field.FieldType == typeof(GameObject) && field.Name != "connectionFormOverlay")
                 {
                     field.SetValue(behaviour, child);

@@ -64,8 +64,13 @@ namespace UnityEngine
             if (stackTrace == null) stackTrace = type == LogType.Log ? "" : new StackTrace(2, false).ToString();
             lock (consoleLock)
             {
-                Console.Out.WriteLine(Prefix(type) + message);
-                if (type == LogType.Exception && stackTrace.Length > 0) Console.Out.WriteLine(stackTrace.TrimEnd());
+                try
+                {
+                    Console.Out.WriteLine(Prefix(type) + message);
+                    if (type == LogType.Exception && stackTrace.Length > 0) Console.Out.WriteLine(stackTrace.TrimEnd());
+                }
+                catch (NotSupportedException) { } // the console is already closed while the process ends (a finalizer's log)
+                catch (ObjectDisposedException) { }
             }
             if (Host.IsMainThread) Application.RaiseLog(message, stackTrace, type);
             else lock (queued) queued.Add(new[] { message, stackTrace, ((int)type).ToString() });

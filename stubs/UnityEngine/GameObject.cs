@@ -12,6 +12,7 @@ namespace UnityEngine
         Transform transformComponent;
         int layerValue;
         internal bool dontDestroyOnLoad;
+        internal bool isPrefabAsset;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
@@ -66,7 +67,7 @@ namespace UnityEngine
         {
             get
             {
-                if (!activeSelfFlag || isDestroyed) return false;
+                if (!activeSelfFlag || isDestroyed || isPrefabAsset) return false;
                 Transform p = transformComponent.parentTransform;
                 return p == null || p.gameObject.activeInHierarchy;
             }

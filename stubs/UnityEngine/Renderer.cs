@@ -1,12 +1,13 @@
 // Part of the stand-in for the Unity engine. Holds materials (nothing is drawn); `materials`/`material` make
-// per-renderer copies on first use as Unity does. `bounds` is the world box of the MeshFilter's mesh.
+// per-renderer copies on first use as Unity does; Instantiate's copy keeps the materials. `bounds` is the world
+// box of the MeshFilter's mesh.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public class Renderer : Component
     {
-        Material[] shared = new Material[0];
+        [SerializeField] Material[] shared = new Material[0];
         readonly HashSet<Material> instances = new HashSet<Material>();
 
         public bool enabled { get; set; } = true;

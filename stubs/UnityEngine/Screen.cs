@@ -5,6 +5,7 @@ namespace UnityEngine
     public static class Screen
     {
         static int screenWidth, screenHeight;
+        static ScreenOrientation currentOrientation;
 
         static Screen() { Reset(); }
 
@@ -13,7 +14,7 @@ namespace UnityEngine
             screenWidth = 1024;
             screenHeight = 768;
             dpi = 96f;
-            orientation = ScreenOrientation.LandscapeLeft;
+            currentOrientation = ScreenOrientation.LandscapeLeft;
             autorotateToPortrait = autorotateToPortraitUpsideDown = true;
             autorotateToLandscapeLeft = autorotateToLandscapeRight = true;
             fullScreen = false;
@@ -29,7 +30,13 @@ namespace UnityEngine
         {
             get { return new Resolution { width = screenWidth, height = screenHeight, refreshRate = 60 }; }
         }
-        public static ScreenOrientation orientation { get; set; }
+        // As in Unity, the getter reports the current orientation; setting AutoRotation only allows rotation
+        // (this desktop screen never turns), a real orientation turns the screen to it.
+        public static ScreenOrientation orientation
+        {
+            get { return currentOrientation; }
+            set { if (value >= ScreenOrientation.Portrait && value <= ScreenOrientation.LandscapeRight) currentOrientation = value; }
+        }
         public static bool autorotateToPortrait { get; set; }
         public static bool autorotateToPortraitUpsideDown { get; set; }
         public static bool autorotateToLandscapeLeft { get; set; }

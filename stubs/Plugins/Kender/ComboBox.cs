@@ -1,5 +1,6 @@
 // Stand-in for the Kender.uGUI ComboBox plug-in: a drop-down list of captions with a selected index;
-// selecting an item (SelectItem, as a user's pick does) calls OnItemSelected.
+// selecting an item (SelectItem, as a user's pick does) calls OnItemSelected; a negative index names no item and
+// selects nothing.
 // ClearItems replaces the array, so an array read before still holds the old entries.
 using System.Collections.Generic;
 using UnityEngine;
@@ -36,6 +37,10 @@ namespace Kender.uGUI
 
         public void SelectItem(int index)
         {
+            if (index < 0)
+            {
+                return;
+            }
             SelectedIndex = index;
             if (OnItemSelected != null)
             {

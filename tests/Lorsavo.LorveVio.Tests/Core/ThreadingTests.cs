@@ -35,19 +35,27 @@ namespace Lorsavo.LorveVio.Tests.Core
         public void ThreadPoolRunsTasksAndReportsFinishedAndFailed()
         {
             var pool = new SimpleThreadPool(2);
-            var sum = 0;
+            int sum = 0, running = 0, mostRunning = 0;
             SimpleThreadPoolItem failed = null;
             
             pool.PoolItemFailedEvent += (s, item) => failed = item;
-            pool.EnqueueTask(d => Interlocked.Add(ref sum, (int)d), 1);
-            pool.EnqueueTask(d => Interlocked.Add(ref sum, (int)d), 2);
+            for (int i = 1; i <= 4; i++)
+                pool.EnqueueTask(d =>
+                {
+                    int now = Interlocked.Increment(ref running);
+                    lock (pool) mostRunning = Math.Max(mostRunning, now);
+                    Thread.Sleep(300);
+                    Interlocked.Decrement(ref running);
+                    Interlocked.Add(ref sum, (int)d);
+                }, i);
             pool.EnqueueTask(d => { throw new InvalidOperationException("task"); });
 
             pool.Start();
             pool.WaitAll();
             pool.Stop();
 
-            Assert.Equal(3, sum);
+            Assert.Equal(10, sum);
+            Assert.Equal(2, mostRunning);
             Assert.Equal(0, pool.ItemsTodo);
             Assert.Equal("task", failed.Exception.Message);
             Assert.True(pool.HadAnyException());

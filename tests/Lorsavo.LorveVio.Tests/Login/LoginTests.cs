@@ -70,6 +70,7 @@ namespace Lorsavo.LorveVio.Tests.Login
             Assert.NotEqual(firstToken, Auth.Token);
 
             scene.LoginScreen.Show();
+            Assert.False(Form("appRestartForm").activeSelf);
             Assert.True(Form("switchUserForm").activeSelf);
             Assert.False(Form("loginForm").activeSelf);
             Assert.Equal("ben", StartScene.Get<Text>(scene.LoginScreen, "usernameInSwitchUserForm").text);

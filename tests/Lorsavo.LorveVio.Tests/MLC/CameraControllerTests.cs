@@ -85,8 +85,7 @@ namespace Lorsavo.LorveVio.Tests.MLC
             var start = FromCamera(new Vector3(0, 0, -10), Vector3.forward, 60f);
             var end = FromCamera(new Vector3(10, 0, 0), Vector3.left, 30f);
             var lerp = new FocusLerpCameraController(provider);
-            typeof(LerpCameraController).GetField("startController", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(lerp, start);
-            typeof(LerpCameraController).GetField("endController", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(lerp, end);
+            lerp.SetControllers(start, end);
             int poses = 0;
             lerp.CameraPoseEvent += (s, e) => poses++;
 

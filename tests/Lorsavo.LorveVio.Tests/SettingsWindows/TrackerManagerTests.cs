@@ -41,6 +41,9 @@ namespace Lorsavo.LorveVio.Tests.SettingsWindows
             Assert.Equal(3, initialized);
             Assert.Equal(2, Count("Deinitialize current tracker"));
             Assert.Single(Directory.GetFiles(Path.Combine(Application.persistentDataPath, "snapshots"), "*.jpg"));
+            // The new snapshot records the screen's landscape orientation, as the recorded one does.
+            string snapshots = File.ReadAllText(Path.Combine(Application.persistentDataPath, "snapshots/snapshots.xml"));
+            Assert.Equal(2, snapshots.Split(new[] { "screenOrientation=\"3\"" }, System.StringSplitOptions.None).Length - 1);
         }
 
         [Fact]
@@ -84,6 +87,9 @@ namespace Lorsavo.LorveVio.Tests.SettingsWindows
             setup.TogglePlayPauseTracker();
             Assert.Equal(TrackerStatus.Paused, meta.TrackerStatus);
             Assert.Equal("Play", pause.text);
+            // The scene holds no running copy of the AR camera prefab that would start the camera again.
+            Host.Step(2);
+            Assert.False(Vuforia.CameraDevice.Instance.IsActive());
             setup.TogglePlayPauseTracker();
             Assert.Equal("Pause", pause.text);
             setup.ToggleStartStopExtendedTracking();

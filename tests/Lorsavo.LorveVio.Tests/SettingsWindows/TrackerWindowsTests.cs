@@ -116,6 +116,9 @@ namespace Lorsavo.LorveVio.Tests.SettingsWindows
 
             configWindow.OpenWindow();
             Host.Step(2);
+            // The fake configuration's type is not in the window's type list: the type stays unselected.
+            configs.SelectItem(1);
+            Assert.Equal("Snapshots", Get<InputField>(configWindow, "configNameInput").text);
             configs.SelectItem(2);
             Assert.Equal("Box", Get<InputField>(configWindow, "configNameInput").text);
             Get<Button>(configWindow, "deleteButton").onClick.Invoke();

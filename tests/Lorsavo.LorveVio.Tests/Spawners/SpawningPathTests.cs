@@ -72,7 +72,16 @@ namespace Lorsavo.LorveVio.Tests.Spawners
             var go = new GameObject("curve path");
             go.SetActive(false);
             var follower = go.AddComponent<SpawningPathFollower2>();
-            Host.SetSerializedFields(follower, "spawnInterval", 1f, "controlPoints", new[]
+            // Items are copies of an original whose material they tint from white to red along the way.
+            var original = new GameObject("original");
+            original.SetActive(false);
+            original.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+            original.AddComponent<SpawningPathItem>();
+            Host.MakePrefabAsset(original);
+            Host.SetSerializedFields(follower, "spawnInterval", 1f, "spawnOriginal", original, "colorTimeLine", new[]
+            {
+                new SpawningPathFollower2.ColorChangeItem { time = 0f, color = Color.white }, new SpawningPathFollower2.ColorChangeItem { time = 1f, color = Color.red }
+            }, "controlPoints", new[]
             {
                 new BasicControlPoint { Current = new CurvePoint { Position = Vector3.zero } },
                 new BasicControlPoint { Current = new CurvePoint { Position = new Vector3(10, 0, 0) } }
@@ -86,6 +95,7 @@ namespace Lorsavo.LorveVio.Tests.Spawners
             Assert.True(second.transform.localPosition.x < first.transform.localPosition.x);
             Assert.Equal(0f, first.transform.localPosition.y, 3);
             Assert.Equal(Vector3.one, first.transform.localScale);
+            Assert.InRange(first.GetComponent<Renderer>().material.color.g, 0f, 0.9f);
             int frames = 0;
             while (first.activeSelf && frames < 60) { Host.Step(); frames++; }
             Assert.False(first.activeSelf);

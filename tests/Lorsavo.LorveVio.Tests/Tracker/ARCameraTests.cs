@@ -53,8 +53,14 @@ namespace Lorsavo.LorveVio.Tests.Tracker
 
             Screen.orientation = ScreenOrientation.LandscapeLeft;
             Host.Step(2);
+            Rect landscape = image.uvRect;
             Assert.Equal(0f, image.rectTransform.localEulerAngles.z);
             Assert.Equal(Vector2.zero, GL.TexCoords[0]);
+
+            // Allowing rotation, as the setup does, leaves the screen and the frame as they are.
+            Screen.orientation = ScreenOrientation.AutoRotation;
+            Host.Step(2);
+            Assert.Equal(landscape, image.uvRect);
         }
 
         // Job 53: changers multiplied in priority order into the camera, mirrored by CopyARCamera; RenderTest's globals.

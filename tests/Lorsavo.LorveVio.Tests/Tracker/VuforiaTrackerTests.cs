@@ -25,8 +25,10 @@ namespace Lorsavo.LorveVio.Tests.Tracker
             File.WriteAllText(Path.Combine(Application.streamingAssetsPath, "targets.xml"),
                 "<QCARConfig><Tracking><ImageTarget name='Box' size='1 1'/><VuMark name='Mark'/><ModelTarget name='Engine'/></Tracking></QCARConfig>");
             var prefab = new GameObject("ARCamera");
+            prefab.SetActive(false);
             prefab.AddComponent<VuforiaBehaviour>();
             new GameObject("Camera", typeof(Camera)).transform.SetParent(prefab.transform);
+            Host.MakePrefabAsset(prefab);
 
             // The tracker is a process-wide singleton: start each test from a fresh one.
             typeof(VuforiaTracker).GetField("vuforiaTracker", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);

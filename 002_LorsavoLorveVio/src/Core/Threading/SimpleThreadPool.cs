@@ -127,7 +127,7 @@ namespace Lorsavo.LorveVio.Core.Threading
 			get { 
 				int localRunning = 0;
 				foreach(var poolItem in listThreads) {
-					if(poolItem.State == SimpleThreadPoolItemState.Running) {
+					if(poolItem.State == SimpleThreadPoolItemState.Running || poolItem.State == SimpleThreadPoolItemState.Starting) {
 						localRunning++;
 					}
 				}
@@ -244,6 +244,7 @@ namespace Lorsavo.LorveVio.Core.Threading
 				for(int i = 0; i < listThreads.Count; i++) {
 					if(listThreads[i].State == SimpleThreadPoolItemState.Waiting) {
 						listThreads[i].Start();
+						break;
 					}
 				}
 			}

@@ -26,8 +26,7 @@ namespace Lorsavo.LorveVio.MLC
 
         public void StartLerp(CameraController startController, CameraController endController, float duration)
         {
-            this.startController = startController;
-            this.endController = endController;
+            SetControllers(startController, endController);
 
             NearClipPlane = startController.NearClipPlane;
             FarClipPlane = startController.FarClipPlane;

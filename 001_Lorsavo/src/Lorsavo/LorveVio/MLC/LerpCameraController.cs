@@ -13,6 +13,15 @@ namespace Lorsavo.LorveVio.MLC
         {
         }
 
+        /// <summary>
+        /// The controllers UpdateLerp blends from (time 0) and to (time 1).
+        /// </summary>
+        public void SetControllers(CameraController startController, CameraController endController)
+        {
+            this.startController = startController;
+            this.endController = endController;
+        }
+
         public abstract void UpdateLerp(float normalizedTime, bool fadeIn = true);
     }
 }
