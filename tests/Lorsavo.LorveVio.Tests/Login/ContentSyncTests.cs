@@ -113,6 +113,12 @@ namespace Lorsavo.LorveVio.Tests.Login
             Assert.False(File.Exists(Path.Combine(local, "stale.txt")));
             Assert.True(sync.Check());
             Assert.Equal(0, sync.ChangedFileCount);
+
+            // A base without the trailing slash fetches from that folder, not from its parent.
+            var bare = new WebDAVSync(new System.Uri(ContentUri + "Release"), Path.Combine(Root, "bare"));
+            Assert.True(bare.Sync());
+            bare.ApplyUpdate();
+            Assert.Equal("123", File.ReadAllText(Path.Combine(Root, "bare/sub/b.txt")));
         }
 
         [Fact]

@@ -216,9 +216,10 @@ namespace Lorsavo.LorveVio.Core.Networking
 							Debug.LogWarning("Skipped file outside of target folder: " + path);
 							continue;
 						}
-						// Backslashes become forward slashes so Windows-style relative paths
-						// resolve as URL segments below baseUri.
-						Uri uri = new Uri(baseUri, path.Replace('\\', '/'));
+						// The base gets the trailing slash Check lists it with, and backslashes
+						// become forward slashes, so relative paths resolve as URL segments below
+						// baseUri.
+						Uri uri = new Uri(new Uri(baseUri.OriginalString.TrimEnd('/') + "/"), path.Replace('\\', '/'));
 						
 						Debug.Log("Added file to download: {0}" + uri + " ----  " + path + " ; " + filesDiff[c].changeState);
 						dp.AddDownload(uri, pathTemp, null);
