@@ -134,6 +134,8 @@ namespace Lorsavo.LorveVio.Tests.Login
             var holder = new GameObject("OnlineSync");
             holder.SetActive(false);
             var onlineSync = holder.AddComponent<OnlineSync>();
+            int checksDone = 0;
+            onlineSync.SyncCheckDoneEvent += (sender, e) => checksDone++;
             var parts = new Dictionary<string, Component>();
             foreach (var field in typeof(OnlineSync).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
             {
@@ -157,6 +159,12 @@ namespace Lorsavo.LorveVio.Tests.Login
             Assert.Equal(1, Count("SYNC OK"));
             Assert.Equal("<config/>", File.ReadAllText(Path.Combine(local, "config.xml")));
             Assert.False(parts["transformProgress"].gameObject.activeSelf);
+
+            // A check that finds nothing changed is done as well; it starts once the sync lets go.
+            StepUntil(() => onlineSync.GetSyncObject().CheckAsync());
+            StepUntil(() => checksDone == 2);
+            Assert.Equal(2, checksDone);
+            Assert.Equal(0, onlineSync.GetSyncObject().ChangedFileCount);
         }
     }
 }

@@ -154,8 +154,8 @@ namespace Lorsavo.LorveVio.Experience.OnlineSynchronization
                     transformBackWindow.gameObject.SetActive(true);
                     transformQuestion.gameObject.SetActive(true);
                     Debug.LogWarning("Needs update: changed=" + s.ChangedFileCount);
-                    OnSyncCheckDone();
                 }
+                OnSyncCheckDone();
             });
         }
 
