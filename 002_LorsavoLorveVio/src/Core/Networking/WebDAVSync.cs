@@ -200,6 +200,7 @@ namespace Lorsavo.LorveVio.Core.Networking
 
 			if (filesDiff.Count > 0)
 			{
+				int queued = 0;
 				for (int c = 0; c < filesDiff.Count; c++)
 				{
 					string path = string.Empty + filesDiff[c].path;
@@ -223,6 +224,7 @@ namespace Lorsavo.LorveVio.Core.Networking
 						
 						Debug.Log("Added file to download: {0}" + uri + " ----  " + path + " ; " + filesDiff[c].changeState);
 						dp.AddDownload(uri, pathTemp, null);
+						queued++;
 					}
 				}
 
@@ -231,6 +233,9 @@ namespace Lorsavo.LorveVio.Core.Networking
 				// pool is stopped.
 				dp.WaitAll();
 				dp.Stop();
+				// A file that could not be downloaded fails the sync, so it is not applied as done.
+				if (dp.FinishedFiles < queued)
+					return false;
 			}
 			return true;
 		}
