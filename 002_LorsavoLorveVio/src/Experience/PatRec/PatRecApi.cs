@@ -228,8 +228,9 @@ namespace Lorsavo.LorveVio.Experience.PatRec
 
                     unityProvider.StartCoroutine(DownloaderAsync(www, data =>
                     {
-                        // Same case-insensitive match as in GetCountriesLanguages.
-                        if (data.ToLower().Contains("error"))
+                        // Same quoted-key match as in GetServerInfo, as a recognised text or
+                        // description may hold the word error.
+                        if (data.Contains("\"error\""))
                         {
                             var error = JsonUtility.FromJson<ErrorPaket>(data);
                             reject(new PatRecApiException(error.error, error.statusCode));
