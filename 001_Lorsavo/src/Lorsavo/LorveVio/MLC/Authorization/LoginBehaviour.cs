@@ -370,8 +370,8 @@ namespace Lorsavo.LorveVio.MLC.Authorization
                     updateChannel.AddItems(item);
                 }
             }
-            // Uses the length of the array that was read before the list was cleared.
-            updateChannel.ItemsToDisplay = items.Length;
+            // Shows as many rows as the list keeps.
+            updateChannel.ItemsToDisplay = updateChannel.Items.Length;
         }
 
 
