@@ -100,5 +100,23 @@ namespace Lorsavo.LorveVio.Tests.Core
             Assert.True(syncWithError.IsDone);
             Assert.Equal("no", allWithError.Error.Message);
         }
+
+        [Fact]
+        public void AllKeepsTheListedOrderAndTakesTheFirstRejection()
+        {
+            var first = new Pending<int>();
+            var second = new Pending<int>();
+            var all = Promise.All(first.Promise, second.Promise);
+            second.Resolve(2);
+            first.Resolve(1);
+            Assert.Equal(new[] { 1, 2 }, all.Data);
+
+            var failing = new Pending<int>();
+            var alsoFailing = new Pending<int>();
+            var allWithErrors = Promise.All(failing.Promise, alsoFailing.Promise);
+            failing.Reject(new Exception("first"));
+            alsoFailing.Reject(new Exception("second"));
+            Assert.Equal("first", allWithErrors.Error.Message);
+        }
     }
 }

@@ -309,29 +309,39 @@ namespace Lorsavo.LorveVio.Core.Async
         {
             return Promise<T[]>.Create((resolve, reject) =>
                                        {
-                                           var results = new List<T>();
-                                           int numberPending = collection.Count();
+                                           var results = new T[collection.Count()];
+                                           int numberPending = results.Length;
+                                           bool rejected = false;
 
                                            if (numberPending == 0)
                                            {
-                                               resolve(results.ToArray());
+                                               resolve(results);
                                            }
                                            else
                                            {
+                                               int index = 0;
                                                foreach (IPromise<T> promisedValue in collection)
                                                {
+                                                   int resultIndex = index++;
                                                    promisedValue
                                                        .Then(value =>
                                                              {
-                                                                 results.Add(value);
+                                                                 results[resultIndex] = value;
                                                                  if (--numberPending == 0)
                                                                  {
-                                                                     resolve(results.ToArray());
+                                                                     resolve(results);
                                                                  }
 
                                                                  return value;
                                                              })
-                                                       .Catch(ex => reject(ex));
+                                                       .Catch(ex =>
+                                                              {
+                                                                  if (!rejected)
+                                                                  {
+                                                                      rejected = true;
+                                                                      reject(ex);
+                                                                  }
+                                                              });
                                                }
                                            }
                                        });
