@@ -118,5 +118,19 @@ namespace Lorsavo.LorveVio.Tests.Core
             alsoFailing.Reject(new Exception("second"));
             Assert.Equal("first", allWithErrors.Error.Message);
         }
+
+        [Fact]
+        public void ThrowingThenHandlerRejectsItsPromiseAndLaterHandlersRun()
+        {
+            var source = new Pending<int>();
+            var laterRan = false;
+
+            var chained = source.Promise.Then<int>(v => { throw new InvalidOperationException("bad"); });
+            source.Promise.OnResolved(v => laterRan = true);
+            source.Resolve(1);
+
+            Assert.Equal("bad", chained.Error.Message);
+            Assert.True(laterRan);
+        }
     }
 }

@@ -83,8 +83,8 @@ namespace Lorsavo.LorveVio.Tests.Serialization
         {
             Put(Local("empty.xml"), "");
             Assert.Contains("Could not find requested config of type Item for instance", Provider.GetConfigAsync<Item>(new object()).Error.Message);
-            // Then passes on only PromiseRejectException, so the empty-text exception reaches whoever resolves the load.
-            Assert.Equal("empty xmlString from empty.xml", Assert.Throws<Exception>(() => Provider.GetConfigAsync<Item>("empty.xml")).Message);
+            // The empty-text exception thrown in Then rejects the load.
+            Assert.Equal("empty xmlString from empty.xml", Provider.GetConfigAsync<Item>("empty.xml").Error.Message);
             Assert.Contains("Resource-file not found for resourceId none.xml", WaitError(Provider.GetConfigAsync<Item>("none.xml")).Message);
             Assert.Contains("no resource id defined", new XmlReference<Item>().ResolveValue().Error.Message);
         }

@@ -403,9 +403,9 @@ namespace Lorsavo.LorveVio.Core.Async
                 {
                     newp.Resolve(computeHandler(data));
                 }
-                catch (PromiseRejectException ex)
+                catch (Exception ex) when (!newp.IsDone)
                 {
-                    newp.Reject(ex.InnerException ?? ex);
+                    newp.Reject((ex as PromiseRejectException)?.InnerException ?? ex);
                 }
             };
 
@@ -434,9 +434,9 @@ namespace Lorsavo.LorveVio.Core.Async
                     returnPromise.OnResolved((d) => newp.Resolve(d));
                     returnPromise.Catch((rejectError) => newp.Reject(rejectError));
                 }
-                catch (PromiseRejectException ex)
+                catch (Exception ex) when (!newp.IsDone)
                 {
-                    newp.Reject(ex.InnerException ?? ex);
+                    newp.Reject((ex as PromiseRejectException)?.InnerException ?? ex);
                 }
             };
 
@@ -476,9 +476,9 @@ namespace Lorsavo.LorveVio.Core.Async
                     errorHandler(e);
                     newp.Reject(e);
                 }
-                catch (PromiseRejectException ex)
+                catch (Exception ex) when (!newp.IsDone)
                 {
-                    newp.Reject(ex.InnerException ?? ex);
+                    newp.Reject((ex as PromiseRejectException)?.InnerException ?? ex);
                 }
             };
 
@@ -504,9 +504,9 @@ namespace Lorsavo.LorveVio.Core.Async
                 {
                     newp.Resolve(recoveryHandler(e));
                 }
-                catch (PromiseRejectException ex)
+                catch (Exception ex) when (!newp.IsDone)
                 {
-                    newp.Reject(ex.InnerException ?? ex);
+                    newp.Reject((ex as PromiseRejectException)?.InnerException ?? ex);
                 }
             };
 
@@ -534,9 +534,9 @@ namespace Lorsavo.LorveVio.Core.Async
                     returnPromise.OnResolved((d) => newp.Resolve(d));
                     returnPromise.Catch((rejectError) => newp.Reject(rejectError));
                 }
-                catch (PromiseRejectException ex)
+                catch (Exception ex) when (!newp.IsDone)
                 {
-                    newp.Reject(ex.InnerException ?? ex);
+                    newp.Reject((ex as PromiseRejectException)?.InnerException ?? ex);
                 }
             };
 
