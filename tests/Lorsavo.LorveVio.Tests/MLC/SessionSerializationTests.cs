@@ -50,6 +50,17 @@ namespace Lorsavo.LorveVio.Tests.MLC
         }
 
         [Fact]
+        public void SlideshowPageEntryRecordConvertsBackToASlideshowPageEntry()
+        {
+            var entries = new SessionEntries("e1");
+            entries.Add(new SlideshowPageEntry("s1", "Slideshow", "show-1", ActionType.Custom, 4));
+
+            var read = JsonSessionEntries.ConvertFromJson(JsonSessionEntries.ConvertToJson(entries));
+
+            Assert.Equal(4, Assert.IsType<SlideshowPageEntry>(read.Entries[0]).PageNumber);
+        }
+
+        [Fact]
         public void AnnotationLinesReadBackBlackWithTheirTextBoxes()
         {
             var annotation = new SessionAnnotationData("a1")

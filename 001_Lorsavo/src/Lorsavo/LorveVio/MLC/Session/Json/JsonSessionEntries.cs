@@ -54,7 +54,7 @@ namespace Lorsavo.LorveVio.MLC.Session.Json {
 
 		private static SessionEntry ConvertFromJsonInternal(JsonSessionEntry entry) {
 			if (entry is JsonSlideshowPageEntry) {
-				return JsonSessionEntry.ConvertFromJson(entry as JsonSlideshowPageEntry);
+				return JsonSlideshowPageEntry.CreateFromJson(entry as JsonSlideshowPageEntry);
 			} else {
 				return JsonSessionEntry.ConvertFromJson(entry);
 			}
