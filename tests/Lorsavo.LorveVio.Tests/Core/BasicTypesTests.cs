@@ -52,6 +52,32 @@ namespace Lorsavo.LorveVio.Tests.Core
         }
 
         [Fact]
+        public void PosesAndVectorsUseThePointWhateverTheCulture()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var xml = "<Poses><Items><PosRot><pos x=\"1.5\" y=\"0\" z=\"0\" /><rot x=\"0\" y=\"0\" z=\"0\" /></PosRot></Items>"
+                    + "<Scaled><PosRotScale><pos x=\"0\" y=\"0\" z=\"0\" /><rot x=\"0\" y=\"0\" z=\"0\" /><scale xyz=\"2.5\" /></PosRotScale></Scaled>"
+                    + "<Size x=\"0.5\" y=\"1\" /><Area x=\"0.25\" y=\"0\" z=\"0\" w=\"0\" /><Padding left=\"0\" top=\"0\" right=\"0\" bottom=\"0\" /></Poses>";
+                var read = (Poses)new XmlSerializer(typeof(Poses)).Deserialize(new StringReader(xml));
+                var written = new StringWriter();
+                new XmlSerializer(typeof(Poses)).Serialize(written, read);
+
+                Assert.Equal(1.5f, read.Items[0].Pos.x);
+                Assert.Equal(new Vector3(2.5f, 2.5f, 2.5f), read.Scaled[0].Scale);
+                Assert.Equal(0.5f, ((Vector2)read.Size).x);
+                Assert.Equal(0.25f, ((Vector4)read.Area).x);
+                Assert.DoesNotContain(",", written.ToString());
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void PosesMoveBetweenTransformsInLocalOrWorldSpace()
         {
             var parent = new GameObject("parent").transform;

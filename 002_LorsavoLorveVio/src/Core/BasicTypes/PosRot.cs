@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
@@ -103,16 +104,16 @@ namespace Lorsavo.LorveVio.Core.BasicTypes
                         float x, y, z;
                         if (reader.Name == "pos")
                         {
-                            x = Single.Parse(reader.GetAttribute("x"));
-                            y = Single.Parse(reader.GetAttribute("y"));
-                            z = Single.Parse(reader.GetAttribute("z"));
+                            x = Single.Parse(reader.GetAttribute("x"), CultureInfo.InvariantCulture);
+                            y = Single.Parse(reader.GetAttribute("y"), CultureInfo.InvariantCulture);
+                            z = Single.Parse(reader.GetAttribute("z"), CultureInfo.InvariantCulture);
                             this.Pos = new Vector3(x, y, z);
                         }
                         else if (reader.Name == "rot")
                         {
-                            x = Single.Parse(reader.GetAttribute("x"));
-                            y = Single.Parse(reader.GetAttribute("y"));
-                            z = Single.Parse(reader.GetAttribute("z"));
+                            x = Single.Parse(reader.GetAttribute("x"), CultureInfo.InvariantCulture);
+                            y = Single.Parse(reader.GetAttribute("y"), CultureInfo.InvariantCulture);
+                            z = Single.Parse(reader.GetAttribute("z"), CultureInfo.InvariantCulture);
                             this.Rot = Quaternion.Euler(x, y, z);
                         }
                         reader.Skip();
@@ -133,14 +134,14 @@ namespace Lorsavo.LorveVio.Core.BasicTypes
         public void WriteXml(XmlWriter writer)
         {
             writer.WriteStartElement("pos");
-            writer.WriteAttributeString("x", Pos.x.ToString());
-            writer.WriteAttributeString("y", Pos.y.ToString());
-            writer.WriteAttributeString("z", Pos.z.ToString());
+            writer.WriteAttributeString("x", Pos.x.ToString(CultureInfo.InvariantCulture));
+            writer.WriteAttributeString("y", Pos.y.ToString(CultureInfo.InvariantCulture));
+            writer.WriteAttributeString("z", Pos.z.ToString(CultureInfo.InvariantCulture));
             writer.WriteEndElement();
             writer.WriteStartElement("rot");
-            writer.WriteAttributeString("x", Rot.eulerAngles.x.ToString());
-            writer.WriteAttributeString("y", Rot.eulerAngles.y.ToString());
-            writer.WriteAttributeString("z", Rot.eulerAngles.z.ToString());
+            writer.WriteAttributeString("x", Rot.eulerAngles.x.ToString(CultureInfo.InvariantCulture));
+            writer.WriteAttributeString("y", Rot.eulerAngles.y.ToString(CultureInfo.InvariantCulture));
+            writer.WriteAttributeString("z", Rot.eulerAngles.z.ToString(CultureInfo.InvariantCulture));
             writer.WriteEndElement();
         }
         #endregion

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
@@ -112,16 +113,16 @@ namespace Lorsavo.LorveVio.Core.BasicTypes
                         float x, y, z;
                         if (reader.Name == "pos")
                         {
-                            x = Single.Parse(reader.GetAttribute("x"));
-                            y = Single.Parse(reader.GetAttribute("y"));
-                            z = Single.Parse(reader.GetAttribute("z"));
+                            x = Single.Parse(reader.GetAttribute("x"), CultureInfo.InvariantCulture);
+                            y = Single.Parse(reader.GetAttribute("y"), CultureInfo.InvariantCulture);
+                            z = Single.Parse(reader.GetAttribute("z"), CultureInfo.InvariantCulture);
                             this.Pos = new Vector3(x, y, z);
                         }
                         else if (reader.Name == "rot")
                         {
-                            x = Single.Parse(reader.GetAttribute("x"));
-                            y = Single.Parse(reader.GetAttribute("y"));
-                            z = Single.Parse(reader.GetAttribute("z"));
+                            x = Single.Parse(reader.GetAttribute("x"), CultureInfo.InvariantCulture);
+                            y = Single.Parse(reader.GetAttribute("y"), CultureInfo.InvariantCulture);
+                            z = Single.Parse(reader.GetAttribute("z"), CultureInfo.InvariantCulture);
                             this.Rot = Quaternion.Euler(x, y, z);
                         }
                         else if (reader.Name == "scale")
@@ -129,16 +130,16 @@ namespace Lorsavo.LorveVio.Core.BasicTypes
                             var xyz = reader.GetAttribute("xyz");
                             if (!String.IsNullOrEmpty(xyz))
                             {
-                                var scale = Single.Parse(xyz);
+                                var scale = Single.Parse(xyz, CultureInfo.InvariantCulture);
                                 z = scale;
                                 y = scale;
                                 x = scale;
                             }
                             else
                             {
-                                x = Single.Parse(reader.GetAttribute("x"));
-                                y = Single.Parse(reader.GetAttribute("y"));
-                                z = Single.Parse(reader.GetAttribute("z"));
+                                x = Single.Parse(reader.GetAttribute("x"), CultureInfo.InvariantCulture);
+                                y = Single.Parse(reader.GetAttribute("y"), CultureInfo.InvariantCulture);
+                                z = Single.Parse(reader.GetAttribute("z"), CultureInfo.InvariantCulture);
                             }
                             this.Scale = new Vector3(x, y, z);
                         }
@@ -160,25 +161,25 @@ namespace Lorsavo.LorveVio.Core.BasicTypes
         public void WriteXml(XmlWriter writer)
         {
             writer.WriteStartElement("pos");
-            writer.WriteAttributeString("x", Pos.x.ToString());
-            writer.WriteAttributeString("y", Pos.y.ToString());
-            writer.WriteAttributeString("z", Pos.z.ToString());
+            writer.WriteAttributeString("x", Pos.x.ToString(CultureInfo.InvariantCulture));
+            writer.WriteAttributeString("y", Pos.y.ToString(CultureInfo.InvariantCulture));
+            writer.WriteAttributeString("z", Pos.z.ToString(CultureInfo.InvariantCulture));
             writer.WriteEndElement();
             writer.WriteStartElement("rot");
-            writer.WriteAttributeString("x", Rot.eulerAngles.x.ToString());
-            writer.WriteAttributeString("y", Rot.eulerAngles.y.ToString());
-            writer.WriteAttributeString("z", Rot.eulerAngles.z.ToString());
+            writer.WriteAttributeString("x", Rot.eulerAngles.x.ToString(CultureInfo.InvariantCulture));
+            writer.WriteAttributeString("y", Rot.eulerAngles.y.ToString(CultureInfo.InvariantCulture));
+            writer.WriteAttributeString("z", Rot.eulerAngles.z.ToString(CultureInfo.InvariantCulture));
             writer.WriteEndElement();
             writer.WriteStartElement("scale");
             if ((Scale.x == Scale.y) && (Scale.x == Scale.z))
             {
-                writer.WriteAttributeString("xyz", Scale.x.ToString());
+                writer.WriteAttributeString("xyz", Scale.x.ToString(CultureInfo.InvariantCulture));
             }
             else
             {
-                writer.WriteAttributeString("x", Scale.x.ToString());
-                writer.WriteAttributeString("y", Scale.y.ToString());
-                writer.WriteAttributeString("z", Scale.z.ToString());
+                writer.WriteAttributeString("x", Scale.x.ToString(CultureInfo.InvariantCulture));
+                writer.WriteAttributeString("y", Scale.y.ToString(CultureInfo.InvariantCulture));
+                writer.WriteAttributeString("z", Scale.z.ToString(CultureInfo.InvariantCulture));
             }
             writer.WriteEndElement();
         }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.Xml;
 using System.Xml.Serialization;
 using System.Xml.Schema;
@@ -38,8 +39,8 @@ namespace Lorsavo.LorveVio.Core.BasicTypes
         public void ReadXml(XmlReader reader)
         {
             reader.MoveToContent();
-            this.data.x = Single.Parse(reader.GetAttribute(this.GetAttributeName(0)));
-            this.data.y = Single.Parse(reader.GetAttribute(this.GetAttributeName(1)));
+            this.data.x = Single.Parse(reader.GetAttribute(this.GetAttributeName(0)), CultureInfo.InvariantCulture);
+            this.data.y = Single.Parse(reader.GetAttribute(this.GetAttributeName(1)), CultureInfo.InvariantCulture);
 
             // Read the end element or empty element
             var isEmpty = reader.IsEmptyElement;
@@ -52,8 +53,8 @@ namespace Lorsavo.LorveVio.Core.BasicTypes
 
         public void WriteXml(XmlWriter writer)
         {
-            writer.WriteAttributeString(this.GetAttributeName(0), this.data.x.ToString());
-            writer.WriteAttributeString(this.GetAttributeName(1), this.data.y.ToString());
+            writer.WriteAttributeString(this.GetAttributeName(0), this.data.x.ToString(CultureInfo.InvariantCulture));
+            writer.WriteAttributeString(this.GetAttributeName(1), this.data.y.ToString(CultureInfo.InvariantCulture));
         }
 
         protected virtual string GetAttributeName(int index)

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.Xml;
 using System.Xml.Serialization;
 using System.Xml.Schema;
@@ -38,10 +39,10 @@ namespace Lorsavo.LorveVio.Core.BasicTypes
         public void ReadXml(XmlReader reader)
         {
             reader.MoveToContent();
-            this.data.x = Single.Parse(reader.GetAttribute(this.GetAttributeName(0)));
-            this.data.y = Single.Parse(reader.GetAttribute(this.GetAttributeName(1)));
-            this.data.z = Single.Parse(reader.GetAttribute(this.GetAttributeName(2)));
-            this.data.w = Single.Parse(reader.GetAttribute(this.GetAttributeName(3)));
+            this.data.x = Single.Parse(reader.GetAttribute(this.GetAttributeName(0)), CultureInfo.InvariantCulture);
+            this.data.y = Single.Parse(reader.GetAttribute(this.GetAttributeName(1)), CultureInfo.InvariantCulture);
+            this.data.z = Single.Parse(reader.GetAttribute(this.GetAttributeName(2)), CultureInfo.InvariantCulture);
+            this.data.w = Single.Parse(reader.GetAttribute(this.GetAttributeName(3)), CultureInfo.InvariantCulture);
 
             // Read the end element or empty element
             var isEmpty = reader.IsEmptyElement;
@@ -54,10 +55,10 @@ namespace Lorsavo.LorveVio.Core.BasicTypes
 
         public void WriteXml(XmlWriter writer)
         {
-            writer.WriteAttributeString(this.GetAttributeName(0), this.data.x.ToString());
-            writer.WriteAttributeString(this.GetAttributeName(1), this.data.y.ToString());
-            writer.WriteAttributeString(this.GetAttributeName(2), this.data.z.ToString());
-            writer.WriteAttributeString(this.GetAttributeName(3), this.data.w.ToString());
+            writer.WriteAttributeString(this.GetAttributeName(0), this.data.x.ToString(CultureInfo.InvariantCulture));
+            writer.WriteAttributeString(this.GetAttributeName(1), this.data.y.ToString(CultureInfo.InvariantCulture));
+            writer.WriteAttributeString(this.GetAttributeName(2), this.data.z.ToString(CultureInfo.InvariantCulture));
+            writer.WriteAttributeString(this.GetAttributeName(3), this.data.w.ToString(CultureInfo.InvariantCulture));
         }
 
         protected virtual string GetAttributeName(int index)
