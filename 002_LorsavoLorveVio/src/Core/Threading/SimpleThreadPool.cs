@@ -172,7 +172,9 @@ namespace Lorsavo.LorveVio.Core.Threading
 			emptyEvent.Reset ();
 			var localItem = new SimpleThreadPoolItem(action, HandlePoolItemFinished, HandlePoolItemFailed, data);
 
-			listThreads.Add (localItem);
+			lock (listThreads) {
+				listThreads.Add (localItem);
+			}
 		}
 
 
@@ -215,9 +217,11 @@ namespace Lorsavo.LorveVio.Core.Threading
 
 		public void ClearFinished()
 		{
-			for (int i = listThreads.Count - 1; i >= 0; i--) {
-				if(listThreads[i].State == SimpleThreadPoolItemState.Finished) {
-					listThreads.RemoveAt(i);
+			lock (listThreads) {
+				for (int i = listThreads.Count - 1; i >= 0; i--) {
+					if(listThreads[i].State == SimpleThreadPoolItemState.Finished) {
+						listThreads.RemoveAt(i);
+					}
 				}
 			}
 		}
@@ -227,7 +231,9 @@ namespace Lorsavo.LorveVio.Core.Threading
 		{
 			while(mainThreadActive) {
 				Thread.Sleep(watchDogTimer);
-				CheckRunning();
+				lock (listThreads) {
+					CheckRunning();
+				}
 			}
 		}
 
