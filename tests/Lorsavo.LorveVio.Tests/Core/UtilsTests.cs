@@ -61,6 +61,9 @@ namespace Lorsavo.LorveVio.Tests.Core
             Assert.Equal("aaa", File.ReadAllText(Path.Combine(Root, "local/a.txt")));
             Assert.Equal("n", File.ReadAllText(Path.Combine(Root, "local/sub/new.txt")));
             Assert.Empty(Directory.GetFiles(Path.Combine(Root, "server"), "*", SearchOption.AllDirectories));
+            Write("server/sub/c.txt", "c");
+            FileUtils.MoveFiles(Path.Combine(Root, "server") + Path.DirectorySeparatorChar, Path.Combine(Root, "local"));
+            Assert.Equal("c", File.ReadAllText(Path.Combine(Root, "local/sub/c.txt")));
             Assert.Equal("1.5 KB", FileUtils.BytesToHumanReadable(1536));
         }
 
@@ -141,6 +144,9 @@ namespace Lorsavo.LorveVio.Tests.Core
         {
             Assert.Equal(90f, Vector2.up.AngleFull(Vector2.right), 3);
             Assert.Equal(270f, Vector2.right.AngleFull(Vector2.up), 3);
+            Assert.Equal(0f, Vector3.forward.AngleFull(Vector3.forward), 3);
+            Assert.Equal(90f, Vector3.forward.AngleFull(Vector3.right), 3);
+            Assert.Equal(270f, Vector3.right.AngleFull(Vector3.forward), 3);
             Assert.Equal(0.25f, MathUtils.GetFractional(2.25f), 5);
             Assert.True(MathUtils.PointInTriangle(Vector2.zero, new Vector2(2, 0), new Vector2(0, 2), new Vector2(0.5f, 0.5f)));
             Assert.False(MathUtils.PointInTriangle(Vector2.zero, new Vector2(2, 0), new Vector2(0, 2), new Vector2(2, 2)));
@@ -194,6 +200,7 @@ namespace Lorsavo.LorveVio.Tests.Core
             Assert.Equal(typeof(Transform), ReflectionUtils.ResolveType("UnityEngine.Transform"));
             Assert.Contains(typeof(MonoBehaviour), ReflectionUtils.GetAllSubTypesOf<Behaviour>());
             Assert.Single(ReflectionUtils.GetFields<ObsoleteAttribute>(typeof(WithMarkedField), true));
+            Assert.Single(ReflectionUtils.GetFields<ObsoleteAttribute>(typeof(DerivedFromMarked), true));
             Assert.Equal("Marked", ReflectionUtils.GetMethodsWithAttributeForType(typeof(WithMarkedField), typeof(ObsoleteAttribute), true)[0].Name);
 
             var bytes = MarshalUtils.ConvertToBytes(new Header { Id = 7, Kind = 2 });
@@ -205,6 +212,10 @@ namespace Lorsavo.LorveVio.Tests.Core
         {
             [Obsolete] public int marked;
             [Obsolete] public void Marked() { }
+        }
+
+        class DerivedFromMarked : WithMarkedField
+        {
         }
     }
 }

@@ -206,7 +206,7 @@ namespace Lorsavo.LorveVio.Core.Utils
             for (int i = 0; i < files.Length; i++)
             {
                 string file = files[i];
-                string relativeFilePath = file.Substring(sourceBasePath.Length + 1);
+                string relativeFilePath = file.Substring(sourceBasePath.Length).TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
                 string newPath = Path.Combine(destBasePath, relativeFilePath);
 
                 string directory = Path.GetDirectoryName(newPath);

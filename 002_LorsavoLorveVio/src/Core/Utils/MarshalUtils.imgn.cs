@@ -39,7 +39,7 @@ namespace Lorsavo.LorveVio.Core.Utils
             var data = new byte[size];
 
             IntPtr ptr = Marshal.AllocHGlobal(size);
-            Marshal.StructureToPtr(structure, ptr, true);
+            Marshal.StructureToPtr(structure, ptr, false);
             Marshal.Copy(ptr, data, 0, size);
             Marshal.FreeHGlobal(ptr);
 

@@ -36,7 +36,7 @@ namespace Lorsavo.LorveVio.Core.Utils
             var angle = Vector3.Angle(v1, v2);
             var sign = Mathf.Sign(Vector3.Cross(v1, v2).y);
 
-            return angle * sign + 180;
+            return (angle * sign + 360) % 360;
         }
 
         /// <summary>

@@ -91,7 +91,7 @@ namespace Lorsavo.LorveVio.Core.Utils
             while (objectType != null)
             {
                 FieldInfo[] fields = objectType.GetFields(
-                    BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+                    BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | (isSubTypes ? BindingFlags.DeclaredOnly : BindingFlags.Default));
 
                 foreach (FieldInfo field in fields)
                 {
