@@ -9,7 +9,7 @@ public class ProxyUtil
     {
         try
         {
-            var systemClass = new AndroidJavaObject("java.lang.System");
+            var systemClass = new AndroidJavaClass("java.lang.System");
             var proxyHost = systemClass.CallStatic<string>("getProperty", "http.proxyHost");
             var proxyPort = systemClass.CallStatic<string>("getProperty", "http.proxyPort");
 
