@@ -76,6 +76,20 @@ namespace Lorsavo.LorveVio.Tests.Core
         }
 
         [Fact]
+        public void ClampedBillboardClampsItsTurnFromTheInitialRotation()
+        {
+            Host.FrameStep = 0.05f;
+            var go = new GameObject("clamped");
+            go.SetActive(false);
+            go.transform.rotation = Quaternion.Euler(0, 80, 0);
+            var billboard = go.AddComponent<ClampedBillboardBehaviour>();
+            Host.SetSerializedFields(billboard, "targetTransform", Viewer(Vector3.zero, Vector3.right), "maxAngles", new Vector3(0, 30, 0));
+            go.SetActive(true);
+            Host.Step(100);
+            Assert.Equal(90f, go.transform.eulerAngles.y, 1);
+        }
+
+        [Fact]
         public void AnimationHelperSendsTheTweenedValueThenFinishesAndRemovesItself()
         {
             Host.FrameStep = 0.25f;

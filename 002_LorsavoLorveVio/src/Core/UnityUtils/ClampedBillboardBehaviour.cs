@@ -32,12 +32,12 @@ namespace Lorsavo.LorveVio.Core.UnityUtils
                 targetTransform = Camera.main.transform;
             }
 
-            if (ClampVector(minAngles, 0f, 360f))
+            if (ClampVector(ref minAngles, 0f, 360f))
             {
                 Log.Warn("The specified 'startAngles' must be in the range of 0 and 360 degrees.");
             }
 
-            if (ClampVector(maxAngles, 0f, 360f))
+            if (ClampVector(ref maxAngles, 0f, 360f))
             {
                 Log.Warn("The specified 'maxAngles' must be in the range of 0 and 360 degrees.");
             }
@@ -57,7 +57,7 @@ namespace Lorsavo.LorveVio.Core.UnityUtils
         {
             // compute forward difference
             Vector3 targetAngles = targetRotation.eulerAngles;
-            Quaternion toRotation = Quaternion.RotateTowards(initialRotation, targetRotation, 360f);
+            Quaternion toRotation = Quaternion.Inverse(initialRotation) * targetRotation;
             Vector3 offsetAngleRotation = ConvertAngleTo180Range(toRotation.eulerAngles);
 
             // clamp angle offsets
@@ -91,7 +91,7 @@ namespace Lorsavo.LorveVio.Core.UnityUtils
             return ret;
         }
 
-        private bool ClampVector(Vector3 vector, float minValue, float maxValue)
+        private bool ClampVector(ref Vector3 vector, float minValue, float maxValue)
         {
             var clampApplied = false;
             for (var i = 0; i < 3; ++i)
