@@ -100,5 +100,37 @@ namespace Lorsavo.LorveVio.Tests.Core
             Assert.True(syncWithError.IsDone);
             Assert.Equal("no", allWithError.Error.Message);
         }
+
+        [Fact]
+        public void AllKeepsTheListedOrderAndTakesTheFirstRejection()
+        {
+            var first = new Pending<int>();
+            var second = new Pending<int>();
+            var all = Promise.All(first.Promise, second.Promise);
+            second.Resolve(2);
+            first.Resolve(1);
+            Assert.Equal(new[] { 1, 2 }, all.Data);
+
+            var failing = new Pending<int>();
+            var alsoFailing = new Pending<int>();
+            var allWithErrors = Promise.All(failing.Promise, alsoFailing.Promise);
+            failing.Reject(new Exception("first"));
+            alsoFailing.Reject(new Exception("second"));
+            Assert.Equal("first", allWithErrors.Error.Message);
+        }
+
+        [Fact]
+        public void ThrowingThenHandlerRejectsItsPromiseAndLaterHandlersRun()
+        {
+            var source = new Pending<int>();
+            var laterRan = false;
+
+            var chained = source.Promise.Then<int>(v => { throw new InvalidOperationException("bad"); });
+            source.Promise.OnResolved(v => laterRan = true);
+            source.Resolve(1);
+
+            Assert.Equal("bad", chained.Error.Message);
+            Assert.True(laterRan);
+        }
     }
 }

@@ -309,29 +309,39 @@ namespace Lorsavo.LorveVio.Core.Async
         {
             return Promise<T[]>.Create((resolve, reject) =>
                                        {
-                                           var results = new List<T>();
-                                           int numberPending = collection.Count();
+                                           var results = new T[collection.Count()];
+                                           int numberPending = results.Length;
+                                           bool rejected = false;
 
                                            if (numberPending == 0)
                                            {
-                                               resolve(results.ToArray());
+                                               resolve(results);
                                            }
                                            else
                                            {
+                                               int index = 0;
                                                foreach (IPromise<T> promisedValue in collection)
                                                {
+                                                   int resultIndex = index++;
                                                    promisedValue
                                                        .Then(value =>
                                                              {
-                                                                 results.Add(value);
+                                                                 results[resultIndex] = value;
                                                                  if (--numberPending == 0)
                                                                  {
-                                                                     resolve(results.ToArray());
+                                                                     resolve(results);
                                                                  }
 
                                                                  return value;
                                                              })
-                                                       .Catch(ex => reject(ex));
+                                                       .Catch(ex =>
+                                                              {
+                                                                  if (!rejected)
+                                                                  {
+                                                                      rejected = true;
+                                                                      reject(ex);
+                                                                  }
+                                                              });
                                                }
                                            }
                                        });
@@ -393,9 +403,9 @@ namespace Lorsavo.LorveVio.Core.Async
                 {
                     newp.Resolve(computeHandler(data));
                 }
-                catch (PromiseRejectException ex)
+                catch (Exception ex) when (!newp.IsDone)
                 {
-                    newp.Reject(ex.InnerException ?? ex);
+                    newp.Reject((ex as PromiseRejectException)?.InnerException ?? ex);
                 }
             };
 
@@ -424,9 +434,9 @@ namespace Lorsavo.LorveVio.Core.Async
                     returnPromise.OnResolved((d) => newp.Resolve(d));
                     returnPromise.Catch((rejectError) => newp.Reject(rejectError));
                 }
-                catch (PromiseRejectException ex)
+                catch (Exception ex) when (!newp.IsDone)
                 {
-                    newp.Reject(ex.InnerException ?? ex);
+                    newp.Reject((ex as PromiseRejectException)?.InnerException ?? ex);
                 }
             };
 
@@ -466,9 +476,9 @@ namespace Lorsavo.LorveVio.Core.Async
                     errorHandler(e);
                     newp.Reject(e);
                 }
-                catch (PromiseRejectException ex)
+                catch (Exception ex) when (!newp.IsDone)
                 {
-                    newp.Reject(ex.InnerException ?? ex);
+                    newp.Reject((ex as PromiseRejectException)?.InnerException ?? ex);
                 }
             };
 
@@ -494,9 +504,9 @@ namespace Lorsavo.LorveVio.Core.Async
                 {
                     newp.Resolve(recoveryHandler(e));
                 }
-                catch (PromiseRejectException ex)
+                catch (Exception ex) when (!newp.IsDone)
                 {
-                    newp.Reject(ex.InnerException ?? ex);
+                    newp.Reject((ex as PromiseRejectException)?.InnerException ?? ex);
                 }
             };
 
@@ -524,9 +534,9 @@ namespace Lorsavo.LorveVio.Core.Async
                     returnPromise.OnResolved((d) => newp.Resolve(d));
                     returnPromise.Catch((rejectError) => newp.Reject(rejectError));
                 }
-                catch (PromiseRejectException ex)
+                catch (Exception ex) when (!newp.IsDone)
                 {
-                    newp.Reject(ex.InnerException ?? ex);
+                    newp.Reject((ex as PromiseRejectException)?.InnerException ?? ex);
                 }
             };
 
