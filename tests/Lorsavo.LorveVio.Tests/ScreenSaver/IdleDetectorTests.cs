@@ -24,7 +24,7 @@ namespace Lorsavo.LorveVio.Tests.ScreenSaver
             detector.IdleDetectedEvent += (s, e) => events.Add("idle");
             detector.ActivityDetectedEvent += (s, e) => events.Add("activity " + e.IdleDuration.ToString("0.0"));
             detector.SetTimeout(1f);
-            // Its last activity starts at time 0, so it may report idle at once: start from a touch.
+            // The timings below count from the end of a touch.
             Tap(Centre);
             events.Clear();
         }
@@ -46,6 +46,22 @@ namespace Lorsavo.LorveVio.Tests.ScreenSaver
 
             Assert.Equal(new[] { "Activity", "idle", "Idle", "activity 0.6", "idle", "activity 0.2" }, events.ToArray());
             Assert.Equal(IdleDetector.IdleState.Activity, detector.State);
+        }
+
+        // A detector created later than its timeout after the start waits a full timeout before idle.
+        [Fact]
+        public void ADetectorCreatedAfterItsTimeoutIsIdleOnlyOneTimeoutLater()
+        {
+            Start("apps/two-scenes.xml");
+            Host.Step(70);
+            detector = new GameObject("IdleDetector").AddComponent<IdleDetector>();
+            detector.IdleDetectedEvent += (s, e) => events.Add("idle");
+            detector.SetTimeout(1f);
+            Host.Step(58);
+            events.Add(detector.State.ToString());
+            Host.Step(4);
+
+            Assert.Equal(new[] { "Activity", "idle" }, events.ToArray());
         }
 
         [Fact]

@@ -145,8 +145,9 @@ namespace Lorsavo.LorveVio.Experience.ScreenSaver
             tracker.TargetLostEvent += HandleTargetLostEvent;
             tracker.TargetUpdateEvent += HandleTargetUpdateEvent;
 
-            // initialize the idle start time
+            // initialize the idle start time and the last activity
             idleStartedTime = Time.unscaledTime;
+            lastActivity = Time.unscaledTime;
         }
 
         /// <summary>
