@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using Kender.uGUI;
+using Lorsavo.LorveVio.Core.Tracker;
 using Lorsavo.LorveVio.Experience.Settings;
 using Lorsavo.LorveVio.Experience.Tracker;
 using XmlUtils = Lorsavo.LorveVio.Core.Utils.XmlUtils;
@@ -90,6 +91,21 @@ namespace Lorsavo.LorveVio.Tests.SettingsWindows
             Get<InputField>(configWindow, "configNameInput").text = "Other";
             Get<Button>(configWindow, "saveButton").onClick.Invoke();
             Assert.Equal("Other Vuforia 1:tracking/vuforia/other.xml", SavedTrackers().Last());
+        }
+
+        // An alignment window closed before its tracker is ready stays as closed, at its place, once the tracker is ready.
+        [Fact]
+        public void AlignmentWindowClosedBeforeItsTrackerIsReadyStaysClosedAtItsPlace()
+        {
+            StartTracking();
+            var alignment = Window<TrackerAlignmentWindow>("TrackerAlignmentWindow");
+            alignment.SetDataset(TrackerType.Vuforia, "front", "Box", Dataset);
+            alignment.OpenWindow();
+            alignment.CloseWindow();
+            Host.Step(3);
+
+            Assert.False(Get<TransformGizmo>(alignment, "transformGizmo").gameObject.activeSelf);
+            Assert.Equal(new Vector2(640f, 360f), ((RectTransform)alignment.transform).anchoredPosition);
         }
 
         // Job 58: a new configuration from a listed data set, then an existing one deleted.

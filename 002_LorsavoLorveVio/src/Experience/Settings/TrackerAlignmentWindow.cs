@@ -62,8 +62,9 @@ namespace Lorsavo.LorveVio.Experience.Settings
 
         #region Unity
 
-        protected void Awake()
+        protected override void Awake()
         {
+            base.Awake();
             IoCContainer.Instance.BuildUp(this);
             
             this.trackerDatasetAccess = trackerManager.TrackerDatasetAccess;
@@ -79,6 +80,8 @@ namespace Lorsavo.LorveVio.Experience.Settings
 
         private void OnDisable()
         {
+            trackerManager.TrackerInitializedEvent -= HandleTrackerInitialized;
+
             transformGizmo.TransformBeginEvent -= HandleGizmoTransformBegin;
             transformGizmo.TransformEndEvent -= HandleGizmoTransformEnd;
 
