@@ -44,6 +44,10 @@ namespace Lorsavo.LorveVio.Tests.SettingsWindows
             // The new snapshot records the screen's landscape orientation, as the recorded one does.
             string snapshots = File.ReadAllText(Path.Combine(Application.persistentDataPath, "snapshots/snapshots.xml"));
             Assert.Equal(2, snapshots.Split(new[] { "screenOrientation=\"3\"" }, System.StringSplitOptions.None).Length - 1);
+            // The named tracker comes back after the one started by type.
+            manager.SetTracker("Box", 0.5f, 20f);
+            Host.Step(5);
+            Assert.IsType<VuforiaTracker>(meta.CurrentTracker);
         }
 
         [Fact]

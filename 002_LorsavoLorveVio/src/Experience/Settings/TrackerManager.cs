@@ -92,6 +92,7 @@ namespace Lorsavo.LorveVio.Experience.Settings
 		public void InitializeTracker(TrackerType trackerType, string configFile, bool startTracking = true)
 		{
 			CurrentTrackerName = null;
+			currentTrackerXml = null;
 
 			AlignmentConfigXml alignmentConfig = null;
 			if (configFile != null)
@@ -238,7 +239,7 @@ namespace Lorsavo.LorveVio.Experience.Settings
             {
                 case TrackerType.Fake:
                 {
-                    InitializeFakeTracker(configFile, alignmentConfig);
+                    InitializeFakeTracker(configFile, alignmentConfig, startTracking);
                     break;
                 }
                 case TrackerType.Vuforia:
@@ -272,13 +273,13 @@ namespace Lorsavo.LorveVio.Experience.Settings
 			InitializeAsCurrentTracker(m_Tracker, trackerConfiguration, startTracking);
 		}
 
-		private void InitializeFakeTracker(string configFile, AlignmentConfigXml alignmentConfig)
+		private void InitializeFakeTracker(string configFile, AlignmentConfigXml alignmentConfig, bool startTracking)
 		{
 			var m_Tracker = new FakeTracker(repository, unityProvider, snapshotReader);
 			var trackerConfiguration = new TrackerConfiguration();
 			trackerConfiguration.ConfigurationFile = configFile;
 
-			InitializeAsCurrentTracker(m_Tracker, trackerConfiguration, true);
+			InitializeAsCurrentTracker(m_Tracker, trackerConfiguration, startTracking);
 		}
 
 		private void InitializeAsCurrentTracker(ITracker tracker, TrackerConfiguration trackerConfiguration, bool startTracking)
