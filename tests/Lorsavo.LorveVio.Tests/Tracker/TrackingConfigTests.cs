@@ -50,5 +50,18 @@ namespace Lorsavo.LorveVio.Tests.Tracker
             Assert.Equal(1, saved.Targets[0].TargetId);
             Assert.Equal("tracking/vuforia/other.xml_alignment.xml", saved.GetDataset("tracking/vuforia/other.xml").AlignmentFile);
         }
+
+        // A configured data set without an alignment file gets one at its first saved alignment.
+        [Fact]
+        public void SavingAnAlignmentGivesAConfiguredDatasetWithoutOneItsAlignmentFile()
+        {
+            TrackingConfigXml config = XmlUtils.DeserializeFromString<TrackingConfigXml>(ConfigXml.Replace("<AlignmentFile>tracking/vuforia/box_alignment.xml</AlignmentFile>", ""));
+            var access = new TrackerDatasetAccess("tracking/trackingconfig.xml", config, repository);
+            var pose = new PosRotScale { Pos = new Vector3(1, 2, 3), Rot = Quaternion.identity, Scale = Vector3.one };
+            access.SaveAlignment(TrackerType.Vuforia, "tracking/vuforia/box.xml", new AlignmentXml { TargetId = "Box", MapsToTarget = "Box", ReferencePose = pose });
+
+            Assert.Equal(new Vector3(1, 2, 3), access.GetAlignmentXml("tracking/vuforia/box.xml", "Box").ReferencePose.Pos);
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "tracking/vuforia/box.xml_alignment.xml")));
+        }
     }
 }

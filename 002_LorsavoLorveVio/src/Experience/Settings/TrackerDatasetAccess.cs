@@ -236,8 +236,13 @@ namespace Lorsavo.LorveVio.Experience.Settings
                 datasetXml.TrackerType = trackerType;
                 datasetXml.TrackerSubType = GetSubType(trackerType, datasetFile);
                 datasetXml.ConfigFile = datasetFile;
-                datasetXml.AlignmentFile = datasetFile + "_alignment.xml";
                 trackingConfigXml.Datasets.Add(datasetXml);
+            }
+
+            // ensure the dataset has an alignment file
+            if (string.IsNullOrEmpty(datasetXml.AlignmentFile))
+            {
+                datasetXml.AlignmentFile = datasetFile + "_alignment.xml";
             }
 
             AlignmentConfigXml alignmentConfigXml = GetAlignmentConfigXml(datasetXml.AlignmentFile);
@@ -407,8 +412,11 @@ namespace Lorsavo.LorveVio.Experience.Settings
                 List<string> targetIds = new List<string>();
                 foreach (XmlNode trackableNode in trackingSection.ChildNodes)
                 {
-                    XmlAttribute nameAttribute = trackableNode.Attributes.GetNamedItem("name") as XmlAttribute;
-                    targetIds.Add(nameAttribute.Value);
+                    XmlAttribute nameAttribute = trackableNode.Attributes == null ? null : trackableNode.Attributes.GetNamedItem("name") as XmlAttribute;
+                    if (nameAttribute != null)
+                    {
+                        targetIds.Add(nameAttribute.Value);
+                    }
                 }
                 return targetIds;
             }
