@@ -157,7 +157,7 @@ namespace Lorsavo.LorveVio.Experience.Scene
                     float sceneProgress = loadingProgress.progress * sceneLoadingTime;
                     LoadingProgress = currentLoadingProgress + sceneProgress;
 
-                    yield return loadingProgress;
+                    yield return null;
                 }
 
                 // wait until scene is registered
