@@ -38,7 +38,10 @@ namespace Lorsavo.LorveVio.Experience.Settings
 
 		public void HandleTouchDebugOutputChanged()
 		{
-			touchDebuggerOutput.gameObject.SetActive(touchDebugToggler.isOn);
+			if (touchDebuggerOutput != null)
+			{
+				touchDebuggerOutput.gameObject.SetActive(touchDebugToggler.isOn);
+			}
 		}
 
 		public void StartGarbageCollector()
