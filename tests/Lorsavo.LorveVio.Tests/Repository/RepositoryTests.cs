@@ -115,6 +115,9 @@ namespace Lorsavo.LorveVio.Tests.Repository
             var list = Wait(FileRepository.Create(unity, new LocalUrlBuilder()).GetResourceListAsync("notes", false));
             Assert.Contains(list, e => e.name == "n1.txt");
             Assert.True(WaitError(repository.GetResourceListAsync("notes", false)) == null);
+            Assert.Contains("Directory does not exist", WaitError(FileRepository.Create(unity, new LocalUrlBuilder()).GetResourceListAsync("none", true)).Message);
+            Assert.Contains("Can not list the remote folder: notes",
+                WaitError(FileRepository.Create(unity, new RemoteUrlBuilder("http://127.0.0.1:1")).GetResourceListAsync("notes", false)).Message);
 
             repository.DeleteResource("notes/n1.txt");
             Assert.False(File.Exists(Local("notes/n1.txt")));

@@ -235,23 +235,29 @@ namespace Lorsavo.LorveVio.Core.Repository
             IUrlBuilder urlBuilder = urlAndPathBuilder as IUrlBuilder;
 
             List<FileUtils.FileStatEntry> fileStatList = null;
+            bool listed;
             if (recursive) {
-              WebDAVUtils.WebDAVFileListRecursive(new System.Uri(urlBuilder.GetUrl(resourcePath)), ref fileStatList);
-              resolved(fileStatList);
+              listed = WebDAVUtils.WebDAVFileListRecursive(new System.Uri(urlBuilder.GetUrl(resourcePath)), ref fileStatList);
             }
             else {
-              WebDAVUtils.WebDAVFileList(new System.Uri(urlBuilder.GetUrl(resourcePath)), ref fileStatList);
+              listed = WebDAVUtils.WebDAVFileList(new System.Uri(urlBuilder.GetUrl(resourcePath)), ref fileStatList);
+            }
+            if (listed) {
               resolved(fileStatList);
+            } else {
+              rejected(new ResourceException("Can not list the remote folder: " + resourcePath));
             }
           }
           else {
             IPathBuilder pathBuilder = urlAndPathBuilder as IPathBuilder;
             if (pathBuilder == null) {
+              rejected(new ResourceException("Can not list the folder of a repository without local paths: " + resourcePath));
               return;
             }
 
             string normalPath = pathBuilder.GetFilePath(resourcePath);
             if (!Directory.Exists(normalPath)) {
+              rejected(new ResourceException("Directory does not exist: " + normalPath));
               return;
             }
 
