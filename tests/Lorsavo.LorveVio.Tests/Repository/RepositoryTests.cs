@@ -78,6 +78,12 @@ namespace Lorsavo.LorveVio.Tests.Repository
             Assert.Equal(1, Wait(repository.LoadSprite("slides.mls/inner/pic.png")).texture.height);
             using (var reader = new StreamReader(repository.LoadStream("slides.mls/inner/readme.txt", ResourceType.Any)))
                 Assert.Equal("zipped", reader.ReadToEnd());
+            using (var reader = new StreamReader(Wait(repository.LoadStreamAsync("slides.mls/inner/readme.txt", ResourceType.Any))))
+                Assert.Equal("zipped", reader.ReadToEnd());
+            // A file that is no archive fails alike each time.
+            Put(Bundled("bad.zip"), "no archive");
+            for (int i = 0; i < 2; i++)
+                Assert.Throws<ICSharpCode.SharpZipLib.Zip.ZipException>(() => repository.LoadStream("bad.zip/a.txt", ResourceType.Any));
 
             Assert.Contains("Can not find zipped resource with the id 'pack/content.zip/inner/none.txt'",
                 WaitError(repository.LoadText("pack/content.zip/inner/none.txt")).Message);

@@ -280,6 +280,11 @@ namespace Lorsavo.LorveVio.Core.Repository
 
     public IPromise<Stream> LoadStreamAsync(string resourceId, ResourceType resourceType)
     {
+      if (ZipResourceReader.IsZipResource(resourceId)) {
+        Stream stream = zipResourceReader.LoadStream(resourceId);
+        return stream != null ? Promise.Resolved(stream)
+            : Promise.Rejected<Stream>(new ResourceException(String.Format("Can not find zipped resource with the id '{0}'", resourceId)));
+      }
       return LoadStreamDefaultAsync(resourceId, resourceType);
     }
 

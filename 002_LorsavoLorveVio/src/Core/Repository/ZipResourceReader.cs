@@ -182,8 +182,10 @@ namespace Lorsavo.LorveVio.Core.Repository {
       var stream = repository.LoadStream(zipFileId, ResourceType.Any);
       if (stream == null) return false;
 
-      currentZipFileId = zipFileId;
+      // The archive is opened first: a stream that is no archive throws (ZipFile closes it) and
+      // leaves nothing cached.
       zipFile = new ZipFile(stream);
+      currentZipFileId = zipFileId;
 
       return true;
     }
