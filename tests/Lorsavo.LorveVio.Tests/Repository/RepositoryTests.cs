@@ -157,6 +157,7 @@ namespace Lorsavo.LorveVio.Tests.Repository
             Put(Local("film.mp4"), "x");
             foreach (var id in new[] { "film.movie", "film.video", "film.ogv", "film.mp4" })
                 Assert.EndsWith("/film.mp4", ((Unity56Video)Wait(repository.LoadVideo(id))).FilePath);
+            using (var s = nonLocalized.LoadStream("film.movie", ResourceType.Video)) Assert.Equal(1, s.Length);
             Assert.Equal("film.OGV", ExtensionReplacer.GetFor(ExtensionReplacer.DefaultVideoFrom, ".mp4")("film.OGV", ResourceType.Video));
         }
 

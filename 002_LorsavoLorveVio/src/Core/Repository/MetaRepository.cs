@@ -135,9 +135,10 @@ namespace Lorsavo.LorveVio.Core.Repository
 
         public Stream LoadStream(string resourceId, ResourceType resourceType)
         {
+            string filteredResourceId = FilterResourceId(resourceId, resourceType);
             foreach (var repository in subrepositories)
             {
-                var stream = repository.LoadStream(resourceId, resourceType);
+                var stream = repository.LoadStream(filteredResourceId, resourceType);
                 if (stream != null)
                     return stream;
             }
