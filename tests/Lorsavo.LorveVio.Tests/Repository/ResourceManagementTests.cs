@@ -53,9 +53,13 @@ namespace Lorsavo.LorveVio.Tests.Repository
             timed.ReleaseResource("2");
             timed.ReleaseResource("2");
             Assert.Equal("r3", timed.GetResource("3"));
+            timed.ReleaseResource("never added");
             timed.RemoveUnusedResources(5);
             Assert.Equal(new[] { "r1", "r2" }, destroyed);
             Assert.Equal(new[] { "3" }, timed.GetResources().ToArray());
+            timed.ReleaseResource("1");
+            timed.RemoveUnusedResources(5);
+            Assert.Equal(2, destroyed.Count);
 
             destroyed.Clear();
             var immediate = new DestroyImmediateCache<string>((id, r) => destroyed.Add(r));

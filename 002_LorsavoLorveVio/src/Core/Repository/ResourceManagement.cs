@@ -455,8 +455,9 @@ namespace Lorsavo.LorveVio.Core.Repository
         public void ReleaseResource(string id)
         {
             // A second release keeps the original timestamp, so the resource does not move later
-            // in the destroy order.
-            if (unusedResources.ContainsKey(id))
+            // in the destroy order; an id that is not stored (never added or already destroyed)
+            // is not marked.
+            if (unusedResources.ContainsKey(id) || !resources.ContainsKey(id))
             {
                 Log.ErrorFormat("The resource with the id '{0}' is already released.", id);
                 return;
