@@ -63,7 +63,10 @@ namespace Lorsavo.LorveVio.Tests.Serialization
             Assert.Equal("typed", holder.Typed.GetAsync().Data.Name);
             Assert.Equal("ref", holder.RefInline.ResolveValue().Data.Name);
             Assert.Null(holder.RefLinked.Element);
+            Assert.True(holder.RefLinked.needsResolve());
+            Assert.False(holder.RefInline.needsResolve());
             Assert.Equal("referenced", Wait(holder.RefLinked.ResolveValue()).Name);
+            Assert.False(holder.RefLinked.needsResolve());
             Assert.Equal("cfg/ref.xml", holder.RefLinked.Source);
 
             var parent = new GameObject("parent");

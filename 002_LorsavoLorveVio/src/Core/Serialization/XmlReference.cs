@@ -55,12 +55,11 @@ namespace Lorsavo.LorveVio.Core.Serialization
         }
 
         /// <summary>
-        /// True only when neither a source id nor an element is present; a src-only reference
-        /// returns false even though Element is still null.
+        /// True when a source id is present and its element is not loaded yet.
         /// </summary>
         public bool needsResolve()
         {
-            return string.IsNullOrEmpty(this.xmlResourceId) && this.Element == null;
+            return !string.IsNullOrEmpty(this.xmlResourceId) && this.Element == null;
         }
 
         public IPromise<T> ResolveValue()
