@@ -44,6 +44,7 @@ namespace Lorsavo.LorveVio.Tests.Settings
             typeof(ConfigureFromSettings).GetField("configEntries", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                 .SetValue(configure, new[]
                 {
+                    new ConfigureFromSettings.ConfigEntry { ComponentType = "Lamp", MethodName = "Missing", Key = "on" },
                     new ConfigureFromSettings.ConfigEntry { ComponentType = "Lamp", FieldOrPropertyName = "on", Key = "on" },
                     new ConfigureFromSettings.ConfigEntry { ComponentType = "Lamp", FieldOrPropertyName = "Level", Key = "level" },
                     new ConfigureFromSettings.ConfigEntry { ComponentType = "Lamp", MethodName = "Dim", Key = "dim" },
@@ -51,6 +52,10 @@ namespace Lorsavo.LorveVio.Tests.Settings
                 });
             Assert.Equal("3", settings.GetString("level", lamp));
             Assert.Null(settings.GetString("level", null));
+            // A context on a root object counts as well.
+            var top = new GameObject("hall");
+            top.AddComponent<SettingsContext>().contextType = SettingsContext.ContextType.GameObjectName;
+            Assert.Equal("3", settings.GetString("level", top));
 
             lamp.SetActive(true);
             var l = lamp.GetComponent<Lamp>();
@@ -68,6 +73,12 @@ namespace Lorsavo.LorveVio.Tests.Settings
             Assert.Contains("hall.level = 7", saved);
             Assert.Contains("name = 0", saved);
             Assert.Contains(new KeyValuePair<string, string>("hall.level", "7"), settings.GetAllSettings());
+
+            // A destroyed ConfigureFromSettings configures nothing any more.
+            Object.Destroy(configure);
+            Host.Step();
+            settings.SetString("hall.level", "9");
+            Assert.Equal(7, l.Level);
         }
 
         [Fact]

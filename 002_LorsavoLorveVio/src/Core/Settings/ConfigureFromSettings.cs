@@ -109,7 +109,14 @@ namespace Lorsavo.LorveVio.Core.Settings
                 if (!string.IsNullOrEmpty(entry.MethodName))
                 {
                     var methodInfo = target.GetType().GetMethod(entry.MethodName, (BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.FlattenHierarchy));
-                    methodInfo.Invoke(target, new object[] { ConvertString(value, methodInfo.GetParameters()[0].ParameterType) });
+                    if (methodInfo == null)
+                    {
+                        Log.Error("could not find method " + entry.MethodName + " on component " + entry.ComponentType + "/" + entry.Index);
+                    }
+                    else
+                    {
+                        methodInfo.Invoke(target, new object[] { ConvertString(value, methodInfo.GetParameters()[0].ParameterType) });
+                    }
                 }
             }
         }

@@ -90,6 +90,8 @@ namespace Lorsavo.LorveVio.Core.Settings
 		{
 			properties.SetProperty (key, value);
 
+			// a destroyed ConfigureFromSettings compares equal to null and is dropped
+			callbacks.RemoveWhere (callback => callback == null);
 			foreach (ConfigureFromSettings callback in callbacks) {
 				callback.KeyUpdated (key, value);
 			}
@@ -112,7 +114,7 @@ namespace Lorsavo.LorveVio.Core.Settings
 			if (go != null)
 			{
 				// go up the hierarchy to search for a settingsContext
-				for (Transform it = go.transform; it.parent != null; it = it.parent)
+				for (Transform it = go.transform; it != null; it = it.parent)
 				{
 					var settingsContext = it.GetComponent<SettingsContext>();
 					if (settingsContext != null)
