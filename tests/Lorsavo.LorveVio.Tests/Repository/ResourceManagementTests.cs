@@ -137,5 +137,20 @@ namespace Lorsavo.LorveVio.Tests.Repository
             Assert.False(bad.IsDone);
             Assert.Contains(logged, l => l.Contains("Loaded AssetBundle is null"));
         }
+
+        [Fact]
+        public void CollectedAssetBundleResourceUnloadsOnTheMainThread()
+        {
+            var bundle = AssetBundle.LoadFromMemory(System.Text.Encoding.UTF8.GetBytes("AssetBundle\nassets/a.prefab\n"));
+            // Made and dropped on another thread, so no stale slot of this stack holds it.
+            var maker = new System.Threading.Thread(() => new AssetBundleResource("a.bundle", bundle));
+            maker.Start();
+            maker.Join();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Assert.Single(bundle.GetAllAssetNames());
+            Host.Step();
+            Assert.Empty(bundle.GetAllAssetNames());
+        }
     }
 }

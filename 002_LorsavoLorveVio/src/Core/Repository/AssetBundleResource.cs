@@ -2,15 +2,17 @@
  * Wraps a loaded Unity AssetBundle and the path it came from, and lets callers list, check and
  * load its assets. The first time a GameObject is loaded under a given name, its renderers'
  * shaders are re-resolved by name, and then a fresh copy is returned. Destroy unloads everything
- * loaded from the bundle and then disposes, while Dispose and the finalizer unload only the bundle
- * itself.
+ * loaded from the bundle and then disposes, while Dispose and the finalizer (through the main
+ * thread's dispatcher) unload only the bundle itself.
  */
 namespace Lorsavo.LorveVio.Core.Repository
 {
     using System;
     using System.Collections.Generic;
     using UnityEngine;
+    using IoC;
     using Logger;
+    using UnityUtils;
     public class AssetBundleResource : IDisposable
     {
         private static readonly Lorsavo.LorveVio.Core.Logger.ILogger Log = LoggerFactory.GetLoggerForClass();
@@ -137,7 +139,13 @@ namespace Lorsavo.LorveVio.Core.Repository
 
         ~AssetBundleResource()
         {
-            Dispose(false);
+            // The finalizer runs on the collector's thread, and Unity's calls belong to the main
+            // thread: the release goes to the dispatcher that the Unity provider runs each frame.
+            IUnityProvider unityProvider;
+            if (IoCContainer.Instance.TryResolve(out unityProvider))
+            {
+                unityProvider.Dispatcher.Dispatch(() => Dispose(false));
+            }
         }
     }
 }
