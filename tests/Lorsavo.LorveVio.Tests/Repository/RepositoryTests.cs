@@ -78,6 +78,12 @@ namespace Lorsavo.LorveVio.Tests.Repository
             Assert.Equal(1, Wait(repository.LoadSprite("slides.mls/inner/pic.png")).texture.height);
             using (var reader = new StreamReader(repository.LoadStream("slides.mls/inner/readme.txt", ResourceType.Any)))
                 Assert.Equal("zipped", reader.ReadToEnd());
+            using (var reader = new StreamReader(Wait(repository.LoadStreamAsync("slides.mls/inner/readme.txt", ResourceType.Any))))
+                Assert.Equal("zipped", reader.ReadToEnd());
+            // A file that is no archive fails alike each time.
+            Put(Bundled("bad.zip"), "no archive");
+            for (int i = 0; i < 2; i++)
+                Assert.Throws<ICSharpCode.SharpZipLib.Zip.ZipException>(() => repository.LoadStream("bad.zip/a.txt", ResourceType.Any));
 
             Assert.Contains("Can not find zipped resource with the id 'pack/content.zip/inner/none.txt'",
                 WaitError(repository.LoadText("pack/content.zip/inner/none.txt")).Message);
@@ -115,6 +121,9 @@ namespace Lorsavo.LorveVio.Tests.Repository
             var list = Wait(FileRepository.Create(unity, new LocalUrlBuilder()).GetResourceListAsync("notes", false));
             Assert.Contains(list, e => e.name == "n1.txt");
             Assert.True(WaitError(repository.GetResourceListAsync("notes", false)) == null);
+            Assert.Contains("Directory does not exist", WaitError(FileRepository.Create(unity, new LocalUrlBuilder()).GetResourceListAsync("none", true)).Message);
+            Assert.Contains("Can not list the remote folder: notes",
+                WaitError(FileRepository.Create(unity, new RemoteUrlBuilder("http://127.0.0.1:1")).GetResourceListAsync("notes", false)).Message);
 
             repository.DeleteResource("notes/n1.txt");
             Assert.False(File.Exists(Local("notes/n1.txt")));
@@ -148,6 +157,7 @@ namespace Lorsavo.LorveVio.Tests.Repository
             Put(Local("film.mp4"), "x");
             foreach (var id in new[] { "film.movie", "film.video", "film.ogv", "film.mp4" })
                 Assert.EndsWith("/film.mp4", ((Unity56Video)Wait(repository.LoadVideo(id))).FilePath);
+            using (var s = nonLocalized.LoadStream("film.movie", ResourceType.Video)) Assert.Equal(1, s.Length);
             Assert.Equal("film.OGV", ExtensionReplacer.GetFor(ExtensionReplacer.DefaultVideoFrom, ".mp4")("film.OGV", ResourceType.Video));
         }
 

@@ -53,9 +53,13 @@ namespace Lorsavo.LorveVio.Tests.Repository
             timed.ReleaseResource("2");
             timed.ReleaseResource("2");
             Assert.Equal("r3", timed.GetResource("3"));
+            timed.ReleaseResource("never added");
             timed.RemoveUnusedResources(5);
             Assert.Equal(new[] { "r1", "r2" }, destroyed);
             Assert.Equal(new[] { "3" }, timed.GetResources().ToArray());
+            timed.ReleaseResource("1");
+            timed.RemoveUnusedResources(5);
+            Assert.Equal(2, destroyed.Count);
 
             destroyed.Clear();
             var immediate = new DestroyImmediateCache<string>((id, r) => destroyed.Add(r));
@@ -132,6 +136,21 @@ namespace Lorsavo.LorveVio.Tests.Repository
             Application.logMessageReceived -= log;
             Assert.False(bad.IsDone);
             Assert.Contains(logged, l => l.Contains("Loaded AssetBundle is null"));
+        }
+
+        [Fact]
+        public void CollectedAssetBundleResourceUnloadsOnTheMainThread()
+        {
+            var bundle = AssetBundle.LoadFromMemory(System.Text.Encoding.UTF8.GetBytes("AssetBundle\nassets/a.prefab\n"));
+            // Made and dropped on another thread, so no stale slot of this stack holds it.
+            var maker = new System.Threading.Thread(() => new AssetBundleResource("a.bundle", bundle));
+            maker.Start();
+            maker.Join();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Assert.Single(bundle.GetAllAssetNames());
+            Host.Step();
+            Assert.Empty(bundle.GetAllAssetNames());
         }
     }
 }

@@ -235,23 +235,29 @@ namespace Lorsavo.LorveVio.Core.Repository
             IUrlBuilder urlBuilder = urlAndPathBuilder as IUrlBuilder;
 
             List<FileUtils.FileStatEntry> fileStatList = null;
+            bool listed;
             if (recursive) {
-              WebDAVUtils.WebDAVFileListRecursive(new System.Uri(urlBuilder.GetUrl(resourcePath)), ref fileStatList);
-              resolved(fileStatList);
+              listed = WebDAVUtils.WebDAVFileListRecursive(new System.Uri(urlBuilder.GetUrl(resourcePath)), ref fileStatList);
             }
             else {
-              WebDAVUtils.WebDAVFileList(new System.Uri(urlBuilder.GetUrl(resourcePath)), ref fileStatList);
+              listed = WebDAVUtils.WebDAVFileList(new System.Uri(urlBuilder.GetUrl(resourcePath)), ref fileStatList);
+            }
+            if (listed) {
               resolved(fileStatList);
+            } else {
+              rejected(new ResourceException("Can not list the remote folder: " + resourcePath));
             }
           }
           else {
             IPathBuilder pathBuilder = urlAndPathBuilder as IPathBuilder;
             if (pathBuilder == null) {
+              rejected(new ResourceException("Can not list the folder of a repository without local paths: " + resourcePath));
               return;
             }
 
             string normalPath = pathBuilder.GetFilePath(resourcePath);
             if (!Directory.Exists(normalPath)) {
+              rejected(new ResourceException("Directory does not exist: " + normalPath));
               return;
             }
 
@@ -274,6 +280,11 @@ namespace Lorsavo.LorveVio.Core.Repository
 
     public IPromise<Stream> LoadStreamAsync(string resourceId, ResourceType resourceType)
     {
+      if (ZipResourceReader.IsZipResource(resourceId)) {
+        Stream stream = zipResourceReader.LoadStream(resourceId);
+        return stream != null ? Promise.Resolved(stream)
+            : Promise.Rejected<Stream>(new ResourceException(String.Format("Can not find zipped resource with the id '{0}'", resourceId)));
+      }
       return LoadStreamDefaultAsync(resourceId, resourceType);
     }
 
