@@ -70,6 +70,10 @@ namespace Lorsavo.LorveVio.Tests.Core
                 Assert.Equal(0.5f, ((Vector2)read.Size).x);
                 Assert.Equal(0.25f, ((Vector4)read.Area).x);
                 Assert.DoesNotContain(",", written.ToString());
+                var snapshot = new Lorsavo.LorveVio.Core.Tracker.Snapshot { __ProjMatStr = "1.5 0 0 0 0 1 0 0 0 0 1 0 0 0 0 1" };
+                Assert.Equal(1.5f, snapshot.ProjMat[0, 0]);
+                snapshot.ProjMat = snapshot.ProjMat;
+                Assert.DoesNotContain(",", snapshot.__ProjMatStr);
             }
             finally
             {

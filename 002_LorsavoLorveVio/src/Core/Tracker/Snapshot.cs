@@ -1,5 +1,6 @@
 using Lorsavo.LorveVio.Core.BasicTypes;
 using System;
+using System.Globalization;
 using System.Xml.Serialization;
 using UnityEngine;
 
@@ -39,7 +40,7 @@ namespace Lorsavo.LorveVio.Core.Tracker
                 {
                     for (int k = 0; k < 4; ++k)
                     {
-                        result[i, k] = Single.Parse(values[j]);
+                        result[i, k] = Single.Parse(values[j], CultureInfo.InvariantCulture);
                         j++;
                     }
                 }
@@ -48,11 +49,12 @@ namespace Lorsavo.LorveVio.Core.Tracker
             }
             set
             {
-                __ProjMatStr =
-                    value[0, 0] + " " + value[0, 1] + " " + value[0, 2] + " " + value[0, 3] + " " +
-                    value[1, 0] + " " + value[1, 1] + " " + value[1, 2] + " " + value[1, 3] + " " +
-                    value[2, 0] + " " + value[2, 1] + " " + value[2, 2] + " " + value[2, 3] + " " +
-                    value[3, 0] + " " + value[3, 1] + " " + value[3, 2] + " " + value[3, 3];
+                __ProjMatStr = String.Format(CultureInfo.InvariantCulture,
+                    "{0} {1} {2} {3} {4} {5} {6} {7} {8} {9} {10} {11} {12} {13} {14} {15}",
+                    value[0, 0], value[0, 1], value[0, 2], value[0, 3],
+                    value[1, 0], value[1, 1], value[1, 2], value[1, 3],
+                    value[2, 0], value[2, 1], value[2, 2], value[2, 3],
+                    value[3, 0], value[3, 1], value[3, 2], value[3, 3]);
             }
         }
 
