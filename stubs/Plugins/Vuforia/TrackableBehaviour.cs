@@ -11,6 +11,7 @@ namespace Vuforia
         {
             NO_POSE,
             LIMITED,
+            DETECTED,
             TRACKED,
             EXTENDED_TRACKED,
             UNKNOWN,

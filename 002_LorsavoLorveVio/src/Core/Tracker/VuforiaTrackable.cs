@@ -26,6 +26,7 @@ namespace Lorsavo.LorveVio.Core.Tracker
 		/// </summary>
 		private static readonly List<TrackableBehaviour.Status> targetFoundStatus = new List<TrackableBehaviour.Status>
 		{
+			TrackableBehaviour.Status.DETECTED,
 			TrackableBehaviour.Status.TRACKED,
 			TrackableBehaviour.Status.EXTENDED_TRACKED,
 		};
