@@ -84,6 +84,17 @@ public class EnableExtendedTrackingBehaviour : MonoBehaviour
     }
     private void OnDestroy()
     {
+        // Without a container nothing was subscribed; before the app loaded only its load event was.
+        if (mls == null)
+        {
+            return;
+        }
+        mls.LorveVioAppLoadedEvent -= LorveVioAppLoadedEvent;
+        if (mls.LorveVioApp == null)
+        {
+            return;
+        }
+
         foreach (var sceneId in sceneIds)
         {
             Scene scene = mls.LorveVioApp.Scenes.Get(sceneId);

@@ -71,6 +71,7 @@ namespace Lorsavo.LorveVio.Tests.Tracker
             public event EventHandler LorveVioAppLoadedEvent;
             public void LoadLorveVioApp(string configResourceId) { }
             public void SetupDeviceOrientations() { }
+            public void Load(LorveVioApp app) { LorveVioApp = app; LorveVioAppLoadedEvent?.Invoke(this, EventArgs.Empty); }
         }
 
         static TrackableBehaviour Target(string name)
@@ -102,6 +103,7 @@ namespace Lorsavo.LorveVio.Tests.Tracker
             var frame = new Texture2D(1024, 512);
             VuforiaRenderer.Instance.SetVideoBackground(frame, 640, 480);
             VuforiaBehaviour.Instance.transform.localPosition = new Vector3(0, 0, -5);
+            Target("Box").SetStatus(TrackableBehaviour.Status.DETECTED);
             Target("Box").SetStatus(TrackableBehaviour.Status.TRACKED);
             Target("Mark").GetComponent<VuMarkBehaviour>().VuMarkTarget = new VuMarkTarget(new InstanceId(BitConverter.GetBytes(7UL), InstanceIdType.NUMERIC));
             Target("Mark").SetStatus(TrackableBehaviour.Status.TRACKED);
@@ -204,6 +206,38 @@ namespace Lorsavo.LorveVio.Tests.Tracker
             Assert.False(vuforia.IsExtendedTracking);
             Host.Step();
             Assert.True(vuforia.IsExtendedTracking);
+        }
+
+        // Job 48: destroyed without a container, or before the app loaded, it throws nothing, and the app loaded later starts nothing.
+        [Fact]
+        public void ExtendedTrackingBehaviourDestroyedEarlyLeavesQuietly()
+        {
+            var errors = new List<string>();
+            Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) errors.Add(text); };
+            Application.logMessageReceived += log;
+            var setup = new Setup();
+            typeof(IoCContainer).GetProperty("IsInitialized").SetValue(null, false);
+            for (int i = 0; i < 2; i++)
+            {
+                var behaviourObject = new GameObject("extended tracking");
+                behaviourObject.SetActive(false);
+                SetField(behaviourObject.AddComponent<EnableExtendedTrackingBehaviour>(), "sceneIds", new[] { "workshop" });
+                behaviourObject.SetActive(true);
+                Host.Step();
+                UnityEngine.Object.Destroy(behaviourObject);
+                Host.Step();
+                IoCContainer.Initialize(c => { c.Register<ILorveVioSetup>(setup); c.Register<ITracker>(meta); });
+            }
+            Application.logMessageReceived -= log;
+            Assert.Empty(errors);
+
+            var sceneManager = new SceneManager();
+            var app = new LorveVioApp(sceneManager, null);
+            var scene = new ARScene("workshop", app, null);
+            app.Scenes.Add(scene);
+            sceneManager.ShowScene(scene);
+            setup.Load(app);
+            Assert.False(vuforia.IsExtendedTracking);
         }
     }
 }
