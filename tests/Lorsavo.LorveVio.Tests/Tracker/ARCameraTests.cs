@@ -1,3 +1,4 @@
+using Lorsavo.LorveVio.Core.UnityUtils.UnityExtensions;
 using Lorsavo.LorveVio.Experience.ARCameraManagement;
 using Lorsavo.LorveVio.Experience.ProjectBase;
 using Lorsavo.LorveVio.Project;
@@ -63,7 +64,7 @@ namespace Lorsavo.LorveVio.Tests.Tracker
             Assert.Equal(landscape, image.uvRect);
         }
 
-        // Job 53: changers multiplied in priority order into the camera, mirrored by CopyARCamera; RenderTest's globals.
+        // Job 53: changers multiplied in priority order into the camera (or onto its own matrix), mirrored by CopyARCamera; RenderTest's globals.
         [Fact]
         public void ProjectionMatrixManagerAppliesChangersInPriorityOrder()
         {
@@ -86,6 +87,9 @@ namespace Lorsavo.LorveVio.Tests.Tracker
             Assert.Equal(40f, copy.GetComponent<Camera>().fieldOfView, 3);
             manager.SetLocalPosition(new Vector3(0, 1, 0));
             Assert.Equal(new Vector3(0, 1, 0), copy.transform.position);
+            manager.multiplyDefaultCamMatrix = true;
+            Host.Step();
+            Assert.Equal(arCamera.GetComponent<Camera>().projectionMatrix.ComputeFieldOfView(), manager.Fov, 3);
 
             StartFakeTracker();
             Host.SetLayerName(9, "FadeLayer");

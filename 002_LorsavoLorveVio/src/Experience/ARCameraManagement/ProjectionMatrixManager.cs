@@ -93,7 +93,8 @@ namespace Lorsavo.LorveVio.Experience.ARCameraManagement
 
                 if (multiplyDefaultCamMatrix)
                 {
-                    newMatrix = effectMatrix * cam.projectionMatrix;
+                    // UpdateCameraMatrix has already multiplied the effect into the camera's matrix.
+                    newMatrix = cam.projectionMatrix;
                     newFov =  newMatrix.ComputeFieldOfView();
                 }
                 else
