@@ -32,7 +32,7 @@ namespace Lorsavo.LorveVio.Tests.Tracker
             Assert.True((expected - actual).magnitude < 1e-2f, "expected " + expected + " but was " + actual);
         }
 
-        // Job 52: drags on the axis, plane, rotate and scale handles move, turn and scale the target, with snapping.
+        // Job 52: drags on the axis, plane, rotate and scale handles move, turn and scale the target, with snapping (a drag back cancels).
         [Fact]
         public void GizmosTransformTargetFromDrags()
         {
@@ -74,6 +74,10 @@ namespace Lorsavo.LorveVio.Tests.Tracker
             target.position = Vector3.zero;
             Drag(plane, new Vector2(400, 300), new Vector2(440, 340));
             Near(new Vector3(0.5f, 0.5f, 0), target.position);
+            target.position = Vector3.zero;
+            Drag(axis, new Vector2(400, 300), new Vector2(416, 300));
+            Drag(axis, new Vector2(416, 300), new Vector2(400, 300));
+            Near(Vector3.zero, target.position);
 
             target.position = Vector3.zero;
             Drag(rotateHandle, new Vector2(480, 300), new Vector2(400, 380));

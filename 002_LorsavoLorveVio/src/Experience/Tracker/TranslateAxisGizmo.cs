@@ -53,14 +53,13 @@ namespace Lorsavo.LorveVio.Experience.Tracker
             if (SnapDistance == 0)
                 return true;
 
-            float dragMagnitude = dragDelta.magnitude;
-            snapDelta += dragMagnitude;
-            if (snapDelta >= SnapDistance)
+            Vector3 snapAxis = (parentTransform.rotation * translationAxis).normalized;
+            snapDelta += Vector3.Dot(snapAxis, dragDelta);
+            if (Mathf.Abs(snapDelta) >= SnapDistance)
             {
                 float units = (int)(snapDelta / SnapDistance);
                 snapDelta -= (SnapDistance * units);
-                Vector3 normalizedDrag = (dragDelta / dragMagnitude);
-                dragDelta = normalizedDrag * units * SnapDistance;
+                dragDelta = snapAxis * units * SnapDistance;
                 return true;
             }
             else
