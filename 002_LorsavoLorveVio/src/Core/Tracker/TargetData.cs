@@ -55,7 +55,7 @@ namespace Lorsavo.LorveVio.Core.Tracker
         {
             get
             {
-                return BitConverter.ToString(bytes, 0);
+                return type == DataType.String ? new string(Array.ConvertAll<byte, char>(bytes, (b) => (char)b)) : BitConverter.ToString(bytes, 0);
             }
         }
 
