@@ -100,7 +100,7 @@ namespace Lorsavo.LorveVio.Tests.Tracker
         public void TargetDataPrintsItsType()
         {
             Assert.Equal("7", new TargetData(7UL).ToString());
-            Assert.Equal("41-42", new TargetData("AB").ToString());
+            Assert.Equal("AB", new TargetData("AB").ToString());
             Assert.Equal("01-02", new TargetData(new byte[] { 1, 2 }).ToString());
         }
     }
