@@ -189,10 +189,12 @@ namespace Lorsavo.LorveVio.Tests.Core
             trigger.delegates = new List<GestureTrigger.Entry>
             {
                 new GestureTrigger.Entry { eventID = GestureTriggerType.Drag },
-                new GestureTrigger.Entry { eventID = GestureTriggerType.Swipe }
+                new GestureTrigger.Entry { eventID = GestureTriggerType.Swipe },
+                new GestureTrigger.Entry { eventID = GestureTriggerType.Zoom }
             };
             trigger.delegates[0].callback.AddListener(e => invoked.Add("Drag " + e.GetType().Name));
             trigger.delegates[1].callback.AddListener(e => invoked.Add("Swipe " + e.GetType().Name));
+            trigger.delegates[2].callback.AddListener(e => invoked.Add("Zoom " + e.GetType().Name));
 
             Touches(At(100f, 100f), At(150f, 100f), Lifted);
             Touches(At(100f, 80f), At(100f, 140f), Lifted);
@@ -203,7 +205,8 @@ namespace Lorsavo.LorveVio.Tests.Core
             Assert.Equal(new[] { new Vector2(50f, 0f) }, flicks);
             Assert.Equal(new[] { 2f, 1.25f, 1f }, scales);
             Assert.Equal(new[] { "Drag DragEventData", "Drag DragEventData", "Swipe SwipeEventData" }, invoked.Take(3));
-            Assert.Contains("Swipe ZoomEventData", invoked);
+            Assert.Contains("Zoom ZoomEventData", invoked);
+            Assert.DoesNotContain("Swipe ZoomEventData", invoked);
         }
 
         [Fact]

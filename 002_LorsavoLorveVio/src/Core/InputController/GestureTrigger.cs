@@ -39,7 +39,7 @@ namespace Lorsavo.LorveVio.Core.InputController
 
 		public virtual void OnZoom(ZoomEventData eventData)
 		{
-			Execute(GestureTriggerType.Swipe, eventData);
+			Execute(GestureTriggerType.Zoom, eventData);
 		}
 
 		protected GestureTrigger()

@@ -3,6 +3,7 @@ namespace Lorsavo.LorveVio.Core.InputController
 	public enum GestureTriggerType
 	{
 		Drag,
-		Swipe
+		Swipe,
+		Zoom
 	}
 }
