@@ -99,7 +99,7 @@ namespace Lorsavo.LorveVio.Tests.UI
         }
 
         // A gallery 200 wide of three pages of one text each; its touch controller gets the gestures.
-        HorizontalGallery Gallery(List<string> events)
+        HorizontalGallery Gallery(List<string> events, TouchInputController touchController = null)
         {
             Start("apps/one-scene.xml");
             Directory.CreateDirectory(Repo("texts"));
@@ -114,11 +114,11 @@ namespace Lorsavo.LorveVio.Tests.UI
             var go = new GameObject("Gallery", typeof(RectTransform));
             go.SetActive(false);
             ((RectTransform)go.transform).sizeDelta = new Vector2(200f, 100f);
-            go.AddComponent<TouchInputController>();
+            if (touchController == null) go.AddComponent<TouchInputController>();
             var provider = go.AddComponent<GalleryPageProvider>();
             Host.SetSerializedFields(provider, "pageLayoutBuilder", go.AddComponent<VerticalPageLayoutBuilder>());
             var gallery = go.AddComponent<HorizontalGallery>();
-            Host.SetSerializedFields(gallery, "transitionCurve", AnimationCurve.EaseInOut(0f, 0f, 1f, 1f), "transitionDuration", 0.3f, "pageSpacing", 10f);
+            Host.SetSerializedFields(gallery, "transitionCurve", AnimationCurve.EaseInOut(0f, 0f, 1f, 1f), "transitionDuration", 0.3f, "pageSpacing", 10f, "touchController", touchController);
             gallery.CurrentElementChange += (sender, e) => events.Add("change " + e.CurrentElementNumber);
             gallery.CurrentElementWasSet += (sender, e) => events.Add("set " + e.CurrentElementNumber);
             IoCContainer.Instance.Resolve<ConfigProvider>().RegisterConfig(go, config);
@@ -159,6 +159,19 @@ namespace Lorsavo.LorveVio.Tests.UI
             Pan(gallery, 70f);
             Assert.Equal(0, gallery.CurrentElementNumber);
             Assert.Equal(new[] { "set 0", "set 0", "change 1", "set 1", "change 0", "set 0" }, events);
+        }
+
+        [Fact]
+        public void TheGalleryKeepsATouchControllerSetOnAnotherObject()
+        {
+            var events = new List<string>();
+            var controller = new GameObject("Touch", typeof(RectTransform)).AddComponent<TouchInputController>();
+            var gallery = Gallery(events, controller);
+            Assert.Same(controller, gallery.TouchInputController);
+
+            controller.OnSwipe(new SwipeEventData(null) { Distance = new Vector2(-120f, 0f) });
+            Host.Step(60);
+            Assert.Equal(1, gallery.CurrentElementNumber);
         }
 
         [Fact]

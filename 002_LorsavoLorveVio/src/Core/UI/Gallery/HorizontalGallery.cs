@@ -151,7 +151,9 @@ namespace Lorsavo.LorveVio.Core.UI.Gallery {
                 this.gameObject.GetInitializedComponent<GalleryContentProvider>((initContentProvider) => {
                     this.contentProvider = initContentProvider;
 
-                    touchController = GetComponent<TouchInputController>();
+                    if(touchController == null) {
+                        touchController = GetComponent<TouchInputController>();
+                    }
 
                     var rectTransform = GetComponent<RectTransform>();
                     windowWidth = rectTransform.rect.width;
