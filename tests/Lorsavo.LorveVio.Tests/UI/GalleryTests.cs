@@ -98,6 +98,26 @@ namespace Lorsavo.LorveVio.Tests.UI
             Assert.Equal(2, snap.CurrentPageIndex);
         }
 
+        [Fact]
+        public void TheSnapViewStaysOnItsLastPageAtTheEndAndIgnoresASwipeWhileNotInteractive()
+        {
+            var events = new List<string>();
+            var snap = SnapView(events);
+
+            snap.SetPage(2);
+            snap.ScrollToNextPage();
+            Assert.Equal(2, snap.CurrentPageIndex);
+            snap.ScrollToPreviousPage();
+            Host.Step(120);
+            Assert.Equal(-100f, snap.content.localPosition.x);
+
+            snap.IsInteractive = false;
+            snap.OnSwipe(new SwipeEventData(null));
+            Host.Step(120);
+            Assert.Equal(1, snap.CurrentPageIndex);
+            Assert.Equal(-100f, snap.content.localPosition.x);
+        }
+
         // A gallery 200 wide of three pages of one text each; its touch controller gets the gestures.
         HorizontalGallery Gallery(List<string> events, TouchInputController touchController = null)
         {

@@ -97,10 +97,10 @@ namespace Lorsavo.LorveVio.Core.UI {
 
         public void ScrollToPage(int index) {
             var sendEvent = index != pageIndex;
-            this.pageIndex = index;
             if(index < 0 || index > this.pagePositions.Count - 1) {
                 return;
             }
+            this.pageIndex = index;
 
             this.isSnapToPage = true;
             this.targetPosition = this.pagePositions[this.pageIndex];
@@ -181,6 +181,10 @@ namespace Lorsavo.LorveVio.Core.UI {
         }
 
         public void OnSwipe(SwipeEventData eventData) {
+            if(isInteractive == false) {
+                return;
+            }
+
             isSwipe = true;
         }
 
