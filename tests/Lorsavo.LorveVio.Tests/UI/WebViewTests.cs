@@ -46,7 +46,8 @@ namespace Lorsavo.LorveVio.Tests.UI
 
             action.Invoke();
             var view = UnityEngine.Object.FindObjectOfType<UniWebView>();
-            Assert.EndsWith("/repo/docs/manual.pdf&pagenbr=3", view.url);
+            Assert.Equal("file:///android_asset/Lorsavo.LorveVio.Core/External3rdParty/pdfjs/index.html?file="
+                + Uri.EscapeDataString(LocalUrlBuilder.GetFileUrl(Repo("docs/manual.pdf"))) + "&pagenbr=3", view.url);
             web.SetInsets(10, 20, 30, 40);
             web.SetBackgroundColor(Color.red);
             UniWebView.HostJavaScript = script => script == "document.title" ? "Manual" : null;

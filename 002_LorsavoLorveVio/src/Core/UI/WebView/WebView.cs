@@ -271,8 +271,8 @@ namespace Lorsavo.LorveVio.Core.UI.WebView
 
                 sb.Append("file:///android_asset/");
                 sb.Append("Lorsavo.LorveVio.Core/External3rdParty/pdfjs/index.html");
-                sb.Append("?file=file://");
-                sb.Append(url);
+                sb.Append("?file=");
+                sb.Append(Uri.EscapeDataString(url));
                 sb.Append("&pagenbr=");
                 sb.Append(pageNumber);
 
