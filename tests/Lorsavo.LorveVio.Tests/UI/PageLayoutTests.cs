@@ -26,6 +26,7 @@ namespace Lorsavo.LorveVio.Tests.UI
     </Text>
     <Video><Scale>0.5</Scale><ResourceId>videos/intro.mp4</ResourceId><FirstFrameId>images/wide.png</FirstFrameId><Volume>0.3</Volume></Video>
     <Group>
+      <Padding left='10' right='10' top='0' bottom='0' />
       <Spacing>10</Spacing>
       <Elements><Image><ResourceId>images/square.png</ResourceId></Image><Text><TextId>texts/intro.txt</TextId></Text></Elements>
     </Group>
@@ -117,7 +118,7 @@ namespace Lorsavo.LorveVio.Tests.UI
 
             var group = Find<HorizontalLayoutGroup>(root, "Group");
             Assert.Equal(10f, group.spacing);
-            Assert.Equal(360f, Find<LayoutElement>(root, "Image (images/square.png)").minWidth);
+            Assert.Equal(170f, Find<LayoutElement>(root, "Image (images/square.png)").minWidth);
             Assert.Same(group.transform, Find<Text>(group.GetComponent<RectTransform>(), "Text (texts/intro.txt)").transform.parent);
         }
 

@@ -297,7 +297,7 @@ namespace Lorsavo.LorveVio.Experience.PageGallery
             horizontalLayout.childForceExpandHeight = false;
 
             Vector2 contentSize;
-            contentSize.x = contentWidth - groupElement.Spacing * (groupElement.Elements.Count - 1);
+            contentSize.x = (contentWidth - horizontalLayout.padding.horizontal - groupElement.Spacing * (groupElement.Elements.Count - 1)) / groupElement.Elements.Count;
             contentSize.y = 0;
 
             foreach (PageElement element in groupElement.Elements)
