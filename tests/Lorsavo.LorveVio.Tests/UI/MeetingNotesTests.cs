@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using Lorsavo.LorveVio.Core.IoC;
 using Lorsavo.LorveVio.MLC;
@@ -17,8 +19,10 @@ namespace Lorsavo.LorveVio.Tests.UI
         }
 
         [Fact]
-        public void ShowSendsTheTextWhenThePageIsReadyAndCloseStoresThePagesText()
+        public void ShowSendsTheEscapedTextAndPlaceholderWhenThePageIsReadyAndCloseStoresThePagesText()
         {
+            Directory.CreateDirectory(Repo("localization"));
+            File.WriteAllText(Repo("localization/" + CultureInfo.CurrentUICulture.TwoLetterISOLanguageName + ".properties"), "session_notes_firstentry=Tap for today's notes");
             Start("apps/one-scene.xml");
             var container = IoCContainer.Instance;
             var historyStack = container.Resolve<HistoryStack>();
@@ -35,7 +39,7 @@ namespace Lorsavo.LorveVio.Tests.UI
             Assert.Equal(new[] { "unityIsReady()" }, page.HostScripts);
 
             page.HostSendMessage("uniwebview://angularready");
-            Assert.Equal("initializeForm('it\\'s\\nnew', 'True', 'Tap to enter meeting notes...')", page.HostScripts.Last());
+            Assert.Equal("initializeForm('it\\'s\\nnew', 'True', 'Tap for today\\'s notes')", page.HostScripts.Last());
             Assert.False(notes.SelectAll);
 
             UniWebView.HostJavaScript = script => script == "getResultData()" ? "edited" : null;

@@ -149,7 +149,7 @@ namespace Lorsavo.LorveVio.MLC.Session {
  
 			// The bool prints as True or False inside quotes, e.g. initializeForm('hi', 'False',
 			// '...'), and the English placeholder is passed to GetText as its default.
-			webView.EvaluatingJavaScript(string.Format(InitializeFormFunctionJS, EscapeJavaScriptString(notesContent), meetingNotes.SelectAll, localizationManager.GetText(session_notes_firstentry, "Tap to enter meeting notes...")));
+			webView.EvaluatingJavaScript(string.Format(InitializeFormFunctionJS, EscapeJavaScriptString(notesContent), meetingNotes.SelectAll, EscapeJavaScriptString(localizationManager.GetText(session_notes_firstentry, "Tap to enter meeting notes..."))));
 			// Select-all therefore applies only to the next form initialization.
 			meetingNotes.SelectAll = false;
 		}
