@@ -4,7 +4,8 @@
  * first, because it sets the stack and behaviour references that Show uses. Show builds the
  * buttons, pushes the layer, and pushes an empty, hidden footer plus a view menu filled from the
  * scene's user menu. The header controller is acquired only when the fade-in ends and is released
- * at the fade-out no-return point. The footer is popped only when the fade-out ends.
+ * at the fade-out no-return point. The footer and the view menu are popped only when the fade-out
+ * ends.
  */
 using UnityEngine;
 
@@ -191,5 +192,6 @@ public class MainMenuLayer : MLFramework.MLLayerBase
 			setup.LorveVioApp.Footer.Pop(footerController);
 			footerController = null;
 		}
+		setup.LorveVioApp.ViewMenu.Pop(viewMenuController);
 	}
 }

@@ -105,7 +105,8 @@ namespace Lorsavo.LorveVio.Tests.Start
             Assert.False(menuHeader.TrackerButtonVisible);
             Assert.False(footer.IsVisible);
             Assert.Equal(FooterController.FooterMode.Empty, footer.Mode);
-            Assert.NotNull(App.ViewMenu.Current);
+            var viewMenu = (ViewMenuController)App.ViewMenu.Current;
+            Assert.True(viewMenu.IsVisible);
 
             Resolve<HistoryStack>().Back();
             Host.Step(15);
@@ -114,6 +115,8 @@ namespace Lorsavo.LorveVio.Tests.Start
             Host.Step(30);
 
             Assert.Null(App.Footer.Current);
+            Assert.Null(App.ViewMenu.Current);
+            Assert.False(viewMenu.IsVisible);
             Assert.False(Object.FindObjectOfType<MainMenuLayerBehaviour>() != null);
         }
 
