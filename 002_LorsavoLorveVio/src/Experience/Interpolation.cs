@@ -523,7 +523,7 @@ namespace Lorsavo.LorveVio.Experience {
         }
 
         public static SphericalCoordinates CreateFromLatitudeAndLongitude(float radius, float latitudeInRad, float longitudeInRad) {
-            float theta = latitudeInRad - Mathf.PI / 2;
+            float theta = Mathf.PI / 2 - latitudeInRad;
             float phi = longitudeInRad;
             return new SphericalCoordinates(radius, theta, phi);
         }

@@ -94,12 +94,17 @@ namespace Lorsavo.LorveVio.Tests.Curves
             while (forward.MoveNext()) seen.Add(forward.Current.Position);
             Near(new Vector3(20f / 7f, 0, 0), seen[0]);
             Near(new Vector3(10, 10, 0), seen[seen.Count - 1]);
+            Assert.Equal(7, seen.Count);
             Assert.Contains(seen, v => (v - new Vector3(10, 20f * 5 / 7 - 10, 0)).magnitude < 1e-3f);
 
             var back = curve.GetEnumerator(true);
             Near(new Vector3(10, 10, 0), back.Current.Position);
             Assert.True(back.MoveNext());
             Near(new Vector3(10, 9, 0), back.Current.Position);
+            int backSteps = 1;
+            while (back.MoveNext()) backSteps++;
+            Assert.Equal(20, backSteps);
+            Near(Vector3.zero, back.Current.Position);
 
             var segment = curve.GetEnumerator(1);
             Near(new Vector3(10, 0, 0), segment.Current.Position);
@@ -127,6 +132,16 @@ namespace Lorsavo.LorveVio.Tests.Curves
             for (int i = 5; i < 9; i++) Near(new Vector3(10, 2.5f * (i - 4), 0), line.GetPosition(i));
             Assert.Equal(0.2f, line.startWidth);
             Assert.Equal(0.1f, line.endWidth);
+        }
+
+        [Fact]
+        public void ClosedCurveBehaviourStaysClosedWhenItsPointsAreReplaced()
+        {
+            Host.Reset();
+            var behaviour = new GameObject("curve").AddComponent<BasicCurveBehaviour>();
+            Host.SetSerializedFields(behaviour, "closedCurve", true, "controlPoints", Corner());
+            behaviour.ControlPoints = Corner();
+            Assert.Equal(3, behaviour.Curve.SegmentCount);
         }
 
         [Fact]
@@ -168,6 +183,7 @@ namespace Lorsavo.LorveVio.Tests.Curves
             s.r = 3f;
             Near(new Vector3(0, 0, 3), s.xyz);
             Near(new Vector3(0, 5, 0), SphericalCoordinates.CreateFromLatitudeAndLongitude(5f, Mathf.PI / 2, 0f).xyz);
+            Near(new Vector3(2, 0, 0), SphericalCoordinates.CreateFromLatitudeAndLongitude(2f, 0f, 0f).xyz);
             Near(new Vector3(0, 0, 1), SphericalCoordinates.LerpXYZWithSpherical(new Vector3(1, 0, 0), new Vector3(0, 0, 1), 1f));
             Near(new Vector3(Mathf.Sqrt(0.5f), 0, Mathf.Sqrt(0.5f)), SphericalCoordinates.LerpXYZWithSpherical(new Vector3(1, 0, 0), new Vector3(0, 0, 1), 0.5f));
         }

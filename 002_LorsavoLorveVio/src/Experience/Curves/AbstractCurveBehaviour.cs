@@ -54,7 +54,7 @@ namespace Lorsavo.LorveVio.Experience.Curves
 					{
 						InitialiseCurve();		
 					} 
-					curve.SetControlPoints(controlPoints, false);
+					curve.SetControlPoints(controlPoints, closedCurve);
 				}
 			}
 		}

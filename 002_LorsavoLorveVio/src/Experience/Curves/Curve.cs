@@ -113,12 +113,13 @@ namespace Lorsavo.LorveVio.Experience.Curves
 			public bool HasNext()
 			{
 				// Multiplying by direction lets one comparison serve both walking directions. The
-				// test runs on the position before stepping and allows one delta of slack past
-				// each end.
+				// test runs on the position before stepping: a step is left while the position lies
+				// short of the end by more than a hundredth of a delta, so rounding in the summed
+				// steps adds no step past the end.
 				var v = (direction * this.position);
 				var len = (direction * this.startPosition) - this.delta;
-				var max = (direction * this.endPosition) + this.delta;
-				return (len <= v && v <= max);
+				var max = (direction * this.endPosition) - this.delta * 0.01f;
+				return (len <= v && v < max);
 			}
 
 			/// <summary>
