@@ -98,5 +98,26 @@ namespace Lorsavo.LorveVio.Tests.Faders
             Assert.True(called);
             Assert.Equal(FadeState.FadedIn, events[events.Count - 1].FadeState);
         }
+
+        [Fact]
+        public void AFadeStartedByAnEndCallbackCallsItsOwnCallbackAndCanBeStopped()
+        {
+            var events = new List<Ev>();
+            var fader = NewFader(events);
+            int outEnded = 0;
+            fader.FadeIn(0.5f, () => fader.FadeOut(0.5f, () => outEnded++));
+            Host.Step(15);
+            Assert.Equal(FadeState.FadedOut, fader.FadeState);
+            Assert.Equal(1, outEnded);
+
+            fader.FadeIn(0.5f, () => fader.FadeOut(1f));
+            Host.Step(8);
+            Assert.Equal(FadeState.FadingOut, fader.FadeState);
+            fader.SetFaderValue(FadeState.FadedIn, 1f);
+            int count = events.Count;
+            Host.Step(15);
+            Assert.Equal(count, events.Count);
+            Assert.Equal(FadeState.FadedIn, fader.FadeState);
+        }
     }
 }

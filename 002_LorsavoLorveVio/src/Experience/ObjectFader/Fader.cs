@@ -290,15 +290,17 @@ namespace Lorsavo.LorveVio.Experience.ObjectFader
 
             OnFadeIn(fadeArgs);
 
-            if (actionEndedCallback != null)
-            {
-                actionEndedCallback();
-                actionEndedCallback = null;
-            }
-
             fadeCoroutine = null;
 
             coroutineIsRunning = false;
+
+            // Cleared before the call, so a fade the callback starts keeps its own callback and coroutine
+            if (actionEndedCallback != null)
+            {
+                var callback = actionEndedCallback;
+                actionEndedCallback = null;
+                callback();
+            }
         }
 
         private IEnumerator FadeOutAsync(float startTime, float duration)
@@ -329,15 +331,17 @@ namespace Lorsavo.LorveVio.Experience.ObjectFader
 
             OnFadeOut(fadeArgs);
 
-            if (actionEndedCallback != null)
-            {
-                actionEndedCallback();
-                actionEndedCallback = null;
-            }
-
             fadeCoroutine = null;
 
             coroutineIsRunning = false;
+
+            // Cleared before the call, so a fade the callback starts keeps its own callback and coroutine
+            if (actionEndedCallback != null)
+            {
+                var callback = actionEndedCallback;
+                actionEndedCallback = null;
+                callback();
+            }
         }
 
         /// <summary>
