@@ -90,6 +90,27 @@ namespace Lorsavo.LorveVio.Tests.Faders
         }
 
         [Fact]
+        public void CullPlaneFaderTakesSharedMaterialsOnceAndHidesAnObjectAddedWhileFadedOut()
+        {
+            Setup();
+            Renderer renderer, added;
+            var box = Box(out renderer);
+            var lid = new GameObject("lid");
+            lid.transform.SetParent(box.transform);
+            lid.AddComponent<MeshRenderer>().sharedMaterials = new[] { renderer.sharedMaterials[0], null };
+            var fader = AddFader<CullPlaneFader>("objectsToFade", new List<GameObject> { box }, "useSharedMaterial", true);
+            fader.FadeIn();
+            Host.Step(12);
+            Assert.Equal("Legacy Shaders/Diffuse", renderer.sharedMaterials[0].shader.name);
+            fader.FadeOut();
+            Host.Step(12);
+            Assert.Equal(FaderShaders + "LegacyShaders/Normal-Diffuse-ObjectFader", renderer.sharedMaterials[0].shader.name);
+
+            fader.AddObjectToFader(Box(out added));
+            Assert.Equal(FaderShaders + "LegacyShaders/Normal-Diffuse-ObjectFader", added.sharedMaterials[0].shader.name);
+        }
+
+        [Fact]
         public void CullPlaneFaderWarnsWhenItsObjectsHaveNoBounds()
         {
             Setup();

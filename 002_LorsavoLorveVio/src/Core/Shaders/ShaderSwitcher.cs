@@ -81,6 +81,10 @@ namespace Lorsavo.LorveVio.Core.Shaders
 			foreach (var renderer in renderers) {
 				var materials = useSharedMaterial ? renderer.sharedMaterials : renderer.materials;
 				foreach (var material in materials) {
+					// an empty slot is skipped, a material shared by several renderers or slots taken once
+					if (material == null || switchableMaterials.Contains (material)) {
+						continue;
+					}
 					var isStandardShader = IsStandardShader(material);
 					var isSucceed = Initialize (material, isStandardShader);
 					if (isSucceed) {

@@ -407,7 +407,7 @@ namespace Lorsavo.LorveVio.Experience.ObjectFader
 
             objectsToFade.Add(fadeObject);
 
-            if (fader.FadeState == FadeState.FadedOut && (!isAlwaysUseCullShader))
+            if (fader.FadeState == (objectFaderBehaviour.IsInvertCulling ? FadeState.FadedOut : FadeState.FadedIn) && (!isAlwaysUseCullShader))
             {
                 objectFaderBehaviour.EnableDefaultMaterial();
             }
