@@ -94,6 +94,12 @@ public class AnimateableCullPlaneFader : MonoBehaviour
                 var sourceMaterial = sharedMaterials[i];
                 Material material;
 
+                // An empty slot has nothing to fade and stays empty
+                if (sourceMaterial == null)
+                {
+                    continue;
+                }
+
                 if (!materialDictionary.TryGetValue(sourceMaterial, out material))
                 {
                     material = this.useSharedMaterial ? sourceMaterial : new Material(sourceMaterial);
@@ -162,7 +168,10 @@ public class AnimateableCullPlaneFader : MonoBehaviour
             materials[i].EnableKeyword(ICS_PLANE_FADER);
         }
 
-        UpdateMaterials();
+        if (start && end)
+        {
+            UpdateMaterials();
+        }
     }
 
     private void OnDisable()

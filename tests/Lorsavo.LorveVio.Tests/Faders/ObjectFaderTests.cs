@@ -223,6 +223,9 @@ namespace Lorsavo.LorveVio.Tests.Faders
             Renderer renderer;
             var box = Box(out renderer);
             var original = renderer.sharedMaterials[0];
+            var empty = new GameObject("empty slot");
+            empty.transform.SetParent(box.transform);
+            empty.AddComponent<MeshRenderer>().sharedMaterials = new Material[1];
             var start = new GameObject("start").transform;
             var end = new GameObject("end").transform;
             end.position = new Vector3(0, 4, 0);
