@@ -78,6 +78,7 @@ namespace Lorsavo.LorveVio.Tests.Rotation
             Assert.Equal(60f, Vector3.Angle(Vector3.up, up), 1);
             Drag(Line(new Vector2(500, 400), new Vector2(0, -20), 4));
             Assert.Equal(40f, Vector3.Angle(Vector3.up, go.transform.rotation * Vector3.up), 1);
+            Assert.Equal(Vector3.right, rotator.VerticalRotationAxis);
         }
 
         [Fact]
@@ -123,6 +124,19 @@ namespace Lorsavo.LorveVio.Tests.Rotation
             var settled = go.transform.rotation;
             Host.Step(10);
             Assert.Equal(0f, Quaternion.Angle(settled, go.transform.rotation), 3);
+        }
+
+        [Fact]
+        public void ArcBallRotatorSpinsOnAfterAFastSwipeOnlyUpToItsRange()
+        {
+            var go = Model();
+            var arcBall = go.AddComponent<ArcBallRotator>();
+            Host.SetSerializedFields(arcBall, "hasAxisConstraint", true, "axisConstraint", Vector3.up, "hasRangeConstraint", true, "rangeConstraint", new Vector2(-360f, 2.5f));
+            go.SetActive(true);
+            // the drag turns the model about 1.8 degrees, its swipe as much again
+            Drag(Line(new Vector2(500, 400), new Vector2(8, 0), 5));
+            Host.Step(5);
+            Assert.Equal(2.5f, Quaternion.Angle(Quaternion.identity, go.transform.rotation), 2);
         }
 
         [Fact]

@@ -121,6 +121,7 @@ namespace Lorsavo.LorveVio.Experience.ObjectRotation
                 case GestureState.Ended:
                     this.isRotating = false;
                     ComputeSwipeAxisAngle(ref this.rotationAxis, ref this.rotationAngle);
+                    this.rotationAngle = GetRotationAngle(this.rotationAngle);
 
                     OnRotationEnd();
                     break;

@@ -376,6 +376,10 @@ namespace Lorsavo.LorveVio.Experience.ObjectRotation
             {
                 transform = this.transform;
             }
+            else if (transform == null)
+            {
+                return rotationAxis.Axis;
+            }
 
             return transform.TransformDirection(rotationAxis.Axis);
         }
