@@ -118,6 +118,7 @@ public class OceanDisplacementMap : MonoBehaviourWithLogger {
 
 			// Add our transform matrix
 			this.material.SetMatrix("_UV2World", uv2World);
+			this.material.SetMatrix("_World2UV", world2UV);
 		}
 	}
 

@@ -32,11 +32,13 @@ namespace Lorsavo.LorveVio.Tests.Rendering
             go.SetActive(false);
             var ocean = go.AddComponent<OceanDisplacementMap>();
             var patch = go.AddComponent<UVWToWorldXYZTransform>();
+            var ship = new GameObject("ship").AddComponent<UVWToWorldXYZTransform>();
+            ship.transform.position = new Vector3(3, 0, 1);
             Set(Get(ocean, "wave1"), "direction", 90f);
             Set(Get(ocean, "wave1"), "length", 2f);
             Set(Get(ocean, "wave1"), "amplitude", 0.5f);
             Set(Get(ocean, "wave2"), "length", 0f);
-            Host.SetSerializedFields(ocean, "displacementMap", map, "worldPatchPosition", patch, "wavePower", 3f, "uvScale", new Vector2(2, 4));
+            Host.SetSerializedFields(ocean, "displacementMap", map, "worldPatchPosition", patch, "shipPosition", ship, "wavePower", 3f, "uvScale", new Vector2(2, 4));
             go.SetActive(true);
 
             var material = UnityEngine.Object.FindObjectsOfType<Material>().Single(m => m.shader.name == "Hidden/OceanDisplacement");
@@ -54,6 +56,8 @@ namespace Lorsavo.LorveVio.Tests.Rendering
             Host.Step();
             Assert.Equal(patch.UV2World, material.GetMatrix("_UV2World"));
             Assert.NotEqual(Matrix4x4.identity, patch.UV2World);
+            Assert.Equal(ship.World2UV, material.GetMatrix("_World2UV"));
+            Assert.NotEqual(Matrix4x4.identity, ship.World2UV);
         }
 
         [Fact]
