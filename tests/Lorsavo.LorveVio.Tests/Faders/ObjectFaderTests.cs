@@ -90,6 +90,27 @@ namespace Lorsavo.LorveVio.Tests.Faders
         }
 
         [Fact]
+        public void CullPlaneFaderTakesSharedMaterialsOnceAndHidesAnObjectAddedWhileFadedOut()
+        {
+            Setup();
+            Renderer renderer, added;
+            var box = Box(out renderer);
+            var lid = new GameObject("lid");
+            lid.transform.SetParent(box.transform);
+            lid.AddComponent<MeshRenderer>().sharedMaterials = new[] { renderer.sharedMaterials[0], null };
+            var fader = AddFader<CullPlaneFader>("objectsToFade", new List<GameObject> { box }, "useSharedMaterial", true);
+            fader.FadeIn();
+            Host.Step(12);
+            Assert.Equal("Legacy Shaders/Diffuse", renderer.sharedMaterials[0].shader.name);
+            fader.FadeOut();
+            Host.Step(12);
+            Assert.Equal(FaderShaders + "LegacyShaders/Normal-Diffuse-ObjectFader", renderer.sharedMaterials[0].shader.name);
+
+            fader.AddObjectToFader(Box(out added));
+            Assert.Equal(FaderShaders + "LegacyShaders/Normal-Diffuse-ObjectFader", added.sharedMaterials[0].shader.name);
+        }
+
+        [Fact]
         public void CullPlaneFaderWarnsWhenItsObjectsHaveNoBounds()
         {
             Setup();
@@ -202,6 +223,9 @@ namespace Lorsavo.LorveVio.Tests.Faders
             Renderer renderer;
             var box = Box(out renderer);
             var original = renderer.sharedMaterials[0];
+            var empty = new GameObject("empty slot");
+            empty.transform.SetParent(box.transform);
+            empty.AddComponent<MeshRenderer>().sharedMaterials = new Material[1];
             var start = new GameObject("start").transform;
             var end = new GameObject("end").transform;
             end.position = new Vector3(0, 4, 0);
