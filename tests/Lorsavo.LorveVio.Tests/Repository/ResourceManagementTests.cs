@@ -127,15 +127,8 @@ namespace Lorsavo.LorveVio.Tests.Repository
             Assert.True(bundle.IsDisposed);
             Assert.True(asset == null);
             Assert.NotSame(bundle, Wait(repository.LoadAssetBundle("b.bundle")));
-            // The converter throws inside the loader's coroutine: Unity logs it and the promise stays pending.
-            var logged = new List<string>();
-            Application.LogCallback log = (text, trace, type) => logged.Add(text);
-            Application.logMessageReceived += log;
-            var bad = repository.LoadAssetBundle("bad.bundle");
-            Host.Step();
-            Application.logMessageReceived -= log;
-            Assert.False(bad.IsDone);
-            Assert.Contains(logged, l => l.Contains("Loaded AssetBundle is null"));
+            // The converter's error rejects the load.
+            Assert.Contains("Loaded AssetBundle is null", WaitError(repository.LoadAssetBundle("bad.bundle")).Message);
         }
 
         [Fact]

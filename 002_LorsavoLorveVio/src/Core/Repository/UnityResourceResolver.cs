@@ -119,10 +119,28 @@ namespace Lorsavo.LorveVio.Core.Repository
         {
             yield return wwwResourceLoader;
             // An empty error string means the download succeeded, and only then is the converter
-            // called.
+            // called; a converter's ResourceException rejects the load.
             if (string.IsNullOrEmpty(wwwResourceLoader.error))
             {
-                resolve(resourceFromLoadedWWW(wwwResourceLoader, resourceUrl));
+                TResource resource = default(TResource);
+                ResourceException conversionError = null;
+                try
+                {
+                    resource = resourceFromLoadedWWW(wwwResourceLoader, resourceUrl);
+                }
+                catch (ResourceException ex)
+                {
+                    conversionError = ex;
+                }
+
+                if (conversionError == null)
+                {
+                    resolve(resource);
+                }
+                else
+                {
+                    reject(conversionError);
+                }
             }
             else
             {
