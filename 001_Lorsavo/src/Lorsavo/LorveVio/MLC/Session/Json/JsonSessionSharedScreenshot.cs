@@ -19,8 +19,7 @@ namespace Lorsavo.LorveVio.MLC.Session.Json
 		}
 
 		public static SessionSharedScreenshot ConvertFromJson(JsonSessionSharedScreenshot jsonSharedScreenshot) {
-			SessionSharedScreenshot sharedScreenshot = new SessionSharedScreenshot(jsonSharedScreenshot.Uri);
-			return sharedScreenshot;
+			return new SessionSharedScreenshot(jsonSharedScreenshot.Uri);
 		}
 	}
 }
