@@ -7,6 +7,6 @@ namespace Lorsavo.LorveVio.MLC
         ISlideshowPageItemBuilder CreateItemBuilder(SlideshowPageItem item);
         SlideshowPageItemImageBuilder CreateImageBuilder(SlideshowPageItemImage imageItem);
         SlideshowPageItemVideoBuilder CreateVideoBuilder(SlideshowPageItemVideo videoItem);
-        SlideshowPageItemTextBuilder CreateTextBuilder(SlideshowPageItemText imageItem);
+        SlideshowPageItemTextBuilder CreateTextBuilder(SlideshowPageItemText textItem);
     }
 }
