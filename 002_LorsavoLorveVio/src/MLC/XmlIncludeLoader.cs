@@ -74,7 +74,7 @@ namespace Lorsavo.LorveVio.MLC
                 }
                 else
                 {
-                    var s = xmlFileStack.Pop();
+                    xmlFileStack.Pop();
                     xmlPromiseResolver(resolve, reject);
                 }
             }
