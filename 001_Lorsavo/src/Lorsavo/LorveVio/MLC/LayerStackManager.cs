@@ -35,7 +35,7 @@ namespace Lorsavo.LorveVio.MLC
                 return null;
             }
 
-            var behaviour = (MLLayerBaseBehaviour)UnityEngine.Object.Instantiate(prefab);
+            var behaviour = UnityEngine.Object.Instantiate(prefab);
             behaviour.name = layerName;
 
             var layer = new T();
