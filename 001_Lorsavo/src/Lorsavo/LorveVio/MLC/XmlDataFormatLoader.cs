@@ -66,7 +66,7 @@ namespace Lorsavo.LorveVio.MLC
             {
                 var arScene = scene as ARScene;
                 scene.Controller = arScene != null
-                    ? (SceneController)controllerFactory.CreateARSceneController(arScene)
+                    ? controllerFactory.CreateARSceneController(arScene)
                     : controllerFactory.CreateVRSceneController((VRScene)scene);
                 scene.Initialize();
             }
