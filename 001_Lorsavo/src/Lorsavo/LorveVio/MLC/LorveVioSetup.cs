@@ -29,7 +29,6 @@ using Lorsavo.LorveVio.MLC.Authorization;
 using Lorsavo.LorveVio.MLC.Parameters;
 using Lorsavo.LorveVio.MLC.Session;
 using Lorsavo.LorveVio.MLC.Session.Json;
-using Lorsavo.LorveVio.Experience.Project;
 using UnityEngine;
 
 namespace Lorsavo.LorveVio.MLC
