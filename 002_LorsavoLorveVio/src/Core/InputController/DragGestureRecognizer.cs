@@ -51,8 +51,7 @@ namespace Lorsavo.LorveVio.Core.InputController
 					pressPosition = dragData.PointerEvent.pressPosition;
 				}
 
-				var shouldStartDrag = ShouldStartDrag(dragData, this.pressPosition);
-				IsGestureActive = shouldStartDrag;
+				IsGestureActive = ShouldStartDrag(dragData, this.pressPosition);
 				if (IsGestureActive)
 				{
 					UpdateDragEvent(GestureState.Began, dragData);
@@ -60,8 +59,7 @@ namespace Lorsavo.LorveVio.Core.InputController
 			}
 			else
 			{
-				var movingPointer = dragData.PointerEvent.IsPointerMoving();
-				if (movingPointer)
+				if (dragData.PointerEvent.IsPointerMoving())
 				{
 					UpdateDragEvent(GestureState.Updated, dragData);
 				}
@@ -125,8 +123,7 @@ namespace Lorsavo.LorveVio.Core.InputController
 				return true;
 			}
 
-			var threshold = (pressPosition - dragData.PointerEvent.position).sqrMagnitude;
-			return threshold >= DragThreshold * DragThreshold;
+			return (pressPosition - dragData.PointerEvent.position).sqrMagnitude >= DragThreshold * DragThreshold;
 		}
 
 		/// <summary>
