@@ -105,8 +105,7 @@ namespace Lorsavo.LorveVio.Core.Serialization
                         // so T needs no XmlRoot matching the file's tag; text starting with
                         // <DatabaseConfig> deserializes into T under root name DatabaseConfig.
                         var xmlSerializer = new XmlSerializer(typeof (T), new XmlRootAttribute(reader.LocalName));
-                        var obj = xmlSerializer.Deserialize(reader) as T;
-                        return obj;
+                        return xmlSerializer.Deserialize(reader) as T;
                     }
                 });
         }
