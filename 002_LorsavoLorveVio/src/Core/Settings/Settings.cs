@@ -99,14 +99,12 @@ namespace Lorsavo.LorveVio.Core.Settings
 
 		public int GetInt (string key, GameObject go = null)
 		{
-			string propertyValue = GetString (key, go);
-			return int.Parse (propertyValue);
+			return int.Parse (GetString (key, go));
 		}
 
 		public float GetFloat (string key, GameObject go = null)
 		{
-			string propertyValue = GetString (key, go);
-			return float.Parse (propertyValue);
+			return float.Parse (GetString (key, go));
 		}
 
 		private string GetContextualizedKey (string key, GameObject go)
