@@ -86,8 +86,7 @@ namespace Lorsavo.LorveVio.Core.Shaders
 						continue;
 					}
 					var isStandardShader = IsStandardShader(material);
-					var isSucceed = Initialize (material, isStandardShader);
-					if (isSucceed) {
+					if (Initialize (material, isStandardShader)) {
 						switchableMaterials.Add (material);
 						if (isStandardShader) {
 							standardMaterials.Add (material);
@@ -156,13 +155,11 @@ namespace Lorsavo.LorveVio.Core.Shaders
 
 			if (isEnable) {
 				foreach (var keyValuePair in materialShaders) {
-					var material = keyValuePair.Key;
-					material.EnableKeyword(shaderKeyword);
+					keyValuePair.Key.EnableKeyword(shaderKeyword);
 				}
 			} else {
 				foreach (var keyValuePair in materialShaders) {
-					var material = keyValuePair.Key;
-					material.DisableKeyword (shaderKeyword);
+					keyValuePair.Key.DisableKeyword (shaderKeyword);
 				}
 			}
 		}
