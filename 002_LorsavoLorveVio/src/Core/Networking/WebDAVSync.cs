@@ -353,7 +353,7 @@ namespace Lorsavo.LorveVio.Core.Networking
 			{
 				// Gives the downloaded share of the total; for example, 2048 of 8192 bytes gives
 				// 0.25.
-				return (float)((double)ProgressBytes / (double)BytesToDownload);
+				return (float)((double)ProgressBytes / BytesToDownload);
 			}
 		}
 
