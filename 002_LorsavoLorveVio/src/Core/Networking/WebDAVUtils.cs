@@ -91,7 +91,7 @@ namespace Lorsavo.LorveVio.Core.Networking
 				stream.Write(buffer, 0, buffer.Length);
 				stream.Close();
 
-				resp = (HttpWebResponse)req.GetResponse();
+				resp = req.GetResponse();
 				respStream = resp.GetResponseStream();
 
 				StreamReader streamReader = new StreamReader(respStream);
