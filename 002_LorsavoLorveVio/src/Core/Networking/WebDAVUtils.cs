@@ -95,8 +95,7 @@ namespace Lorsavo.LorveVio.Core.Networking
 				respStream = resp.GetResponseStream();
 
 				StreamReader streamReader = new StreamReader(respStream);
-				string s = streamReader.ReadToEnd();
-				XDocument linqdoc = XDocument.Parse(s);
+				XDocument linqdoc = XDocument.Parse(streamReader.ReadToEnd());
 
 				// Each DAV response element but the folder's own becomes one entry. Elements are
 				// matched in the DAV: namespace, so elements without that namespace are ignored.
