@@ -267,10 +267,10 @@ namespace Lorsavo.LorveVio.Core.Threading
 
 		void OnPoolItemFailedEvent(SimpleThreadPoolItem poolItem)
 		{
-			Action<object, SimpleThreadPoolItem> poolItemFinishedEventLocal = PoolItemFailedEvent;
+			Action<object, SimpleThreadPoolItem> poolItemFailedEventLocal = PoolItemFailedEvent;
 
-			if (poolItemFinishedEventLocal != null)
-				poolItemFinishedEventLocal (this, poolItem);
+			if (poolItemFailedEventLocal != null)
+				poolItemFailedEventLocal (this, poolItem);
 		}
 	}
 
