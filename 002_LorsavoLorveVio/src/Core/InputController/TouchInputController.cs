@@ -44,7 +44,7 @@ namespace Lorsavo.LorveVio.Core.InputController
 
 		public float FlickTime
 		{
-			get { return 0.3f; }
+			get { return SwipeGestureRecognizer.MaxDuration; }
 		}
 
 		private void Awake()
