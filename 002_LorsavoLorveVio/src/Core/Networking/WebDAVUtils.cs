@@ -91,12 +91,11 @@ namespace Lorsavo.LorveVio.Core.Networking
 				stream.Write(buffer, 0, buffer.Length);
 				stream.Close();
 
-				resp = (HttpWebResponse)req.GetResponse();
+				resp = req.GetResponse();
 				respStream = resp.GetResponseStream();
 
 				StreamReader streamReader = new StreamReader(respStream);
-				string s = streamReader.ReadToEnd();
-				XDocument linqdoc = XDocument.Parse(s);
+				XDocument linqdoc = XDocument.Parse(streamReader.ReadToEnd());
 
 				// Each DAV response element but the folder's own becomes one entry. Elements are
 				// matched in the DAV: namespace, so elements without that namespace are ignored.
