@@ -1085,14 +1085,14 @@ namespace Lorsavo.LorveVio.Core.Tracker
         {
             // Subscribers get a fresh args object, never the shared update args or the wrapper's
             // own args.
-            EventHandler<TrackerTargetEventArgs> foundHandler = TargetLostEvent;
-            if (foundHandler != null)
+            EventHandler<TrackerTargetEventArgs> lostHandler = TargetLostEvent;
+            if (lostHandler != null)
             {
                 TrackerTargetEventArgs args = new TrackerTargetEventArgs();
                 args.TargetId = e.TargetId;
                 args.TargetName = e.TargetName;
                 args.Data = e.Data;
-                foundHandler(this, args);
+                lostHandler(this, args);
             }
         }
 
