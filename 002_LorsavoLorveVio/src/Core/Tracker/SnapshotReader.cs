@@ -59,7 +59,7 @@ namespace Lorsavo.LorveVio.Core.Tracker
 
         IPromise<bool> InitializeAsync()
         {
-            IPromise<bool> p = Promise<bool>.Create((resolveFunc, rejectFunc) => {
+            return Promise<bool>.Create((resolveFunc, rejectFunc) => {
                 repository.LoadText(config.ConfigurationFile, false, true)
                           .Catch((errorException) =>
                           {
@@ -82,8 +82,6 @@ namespace Lorsavo.LorveVio.Core.Tracker
                               }
                           });
             });
-
-            return p;
         }
 
 		/// <Summary>
