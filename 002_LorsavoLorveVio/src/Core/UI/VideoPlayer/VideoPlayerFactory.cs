@@ -30,8 +30,7 @@ namespace Lorsavo.LorveVio.Core.UI.VideoPlayer
 		}
 
 		public IVideoPlayer GetVideoPlayer() {
-			IVideoPlayerInternal videoPlayer = videoPlayers.GetObject ();
-			return videoPlayer;
+			return videoPlayers.GetObject ();
 		}
 
 		public void ReleaseVideoPlayer(IVideoPlayer videoPlayer)
