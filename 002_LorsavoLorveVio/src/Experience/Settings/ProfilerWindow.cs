@@ -84,8 +84,7 @@ namespace Lorsavo.LorveVio.Experience.Settings
 			}
 
 			
-			var result = string.Format("{0:#####0.##} (Count: {1})", ConvertToMegaByte(textureSize), textures.Length);
-			return result;
+			return string.Format("{0:#####0.##} (Count: {1})", ConvertToMegaByte(textureSize), textures.Length);
 		}
 
 		private string ConvertToMegaByte(long sizeInBytes)
