@@ -361,8 +361,7 @@ namespace Lorsavo.LorveVio.Experience.Settings
                         return null;
                     }
 
-                    XmlDocument xmlDocument = XmlUtils.LoadXmlDocument(stream);
-                    return xmlDocument;
+                    return XmlUtils.LoadXmlDocument(stream);
                 }
             }
             catch (Exception e)
