@@ -9,8 +9,8 @@ namespace Lorsavo.LorveVio.Experience.UI
 		public int sections = 20;
 
 		protected override void OnPopulateMesh(VertexHelper vh) {
-			float h = rectTransform.rect.width;
-			float w = rectTransform.rect.height;
+			float w = rectTransform.rect.width;
+			float h = rectTransform.rect.height;
 			
 			vh.Clear();
 
@@ -19,8 +19,8 @@ namespace Lorsavo.LorveVio.Experience.UI
 				currentVertex.color = color;
 
 				for (int j = 0; j < 2; j++) {
-					float x = Mathf.Cos((float)(i + j) / sections * 2 * Mathf.PI) * h / 2;
-					float y = Mathf.Sin((float)(i + j ) / sections * 2 * Mathf.PI) * w / 2;
+					float x = Mathf.Cos((float)(i + j) / sections * 2 * Mathf.PI) * w / 2;
+					float y = Mathf.Sin((float)(i + j ) / sections * 2 * Mathf.PI) * h / 2;
 
 					currentVertex.position = new Vector2(x, y);
 					currentVertex.uv0 = new Vector2(0, 0);
