@@ -28,8 +28,7 @@ namespace Lorsavo.LorveVio.Experience.Settings
         {
             backgroundImage = GetComponent<Image>();
 
-            var reactTransform = GetComponent<RectTransform>();
-            initialAnchorPosition = reactTransform.anchoredPosition;
+            initialAnchorPosition = GetComponent<RectTransform>().anchoredPosition;
         }
 
         public virtual void OpenWindow()
