@@ -14,7 +14,7 @@ namespace Lorsavo.LorveVio.Experience.StateManagement
         [Inject]
         protected MatchMaker matchMaker;
 
-        private FocusManager wsstm;
+        private FocusManager focusManager;
         private GlobalStateManager moduleStates;
         private FocusPoint focusPoint;
         private float time;
@@ -42,8 +42,8 @@ namespace Lorsavo.LorveVio.Experience.StateManagement
 
         private void HandleModuleFocusAppeared(object sender, MatchMakerArgs args)
         {
-            wsstm = (FocusManager)args.Object;
-            time = wsstm.GetFocusTransitionTime(focusPoint);
+            focusManager = (FocusManager)args.Object;
+            time = focusManager.GetFocusTransitionTime(focusPoint);
             
             for (var i = 0; i < needs.Count; i++)
             {
@@ -67,15 +67,15 @@ namespace Lorsavo.LorveVio.Experience.StateManagement
         void HandleTransitionStarted(float maxTime, float normalizedCurrentTime,
             GlobalStateManager.TransitionAnimationState animationState)
         {
-            if (animationState == GlobalStateManager.TransitionAnimationState.Start && wsstm!=null)
+            if (animationState == GlobalStateManager.TransitionAnimationState.Start && focusManager!=null)
             {
                 if (focusPoint != null)
                 {
-                    wsstm.Focus(focusPoint);
+                    focusManager.Focus(focusPoint);
                 }
                 else
                 {
-                    wsstm.UnFocus();
+                    focusManager.UnFocus();
                 }
             }
         }
