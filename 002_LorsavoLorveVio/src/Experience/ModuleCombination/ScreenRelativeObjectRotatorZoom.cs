@@ -38,7 +38,7 @@ namespace Lorsavo.LorveVio.Experience.ModuleCombination {
         [Inject]
         protected MatchMaker matchMaker;
 
-        FocusManager fpm;
+        FocusManager focusManager;
 
         /// <summary>
         /// The rotation target is the view rotation from create (start) on.
@@ -77,24 +77,24 @@ namespace Lorsavo.LorveVio.Experience.ModuleCombination {
         }
 
         void OnDestroy() {
-            if (fpm != null) {
-                fpm.EventTransitionStateChanged -= HandlerWsstmTransitionStateChanged;
-                fpm.EventTransitionUpdate -= HandleEventTransitionAnimation;
+            if (focusManager != null) {
+                focusManager.EventTransitionStateChanged -= HandlerWsstmTransitionStateChanged;
+                focusManager.EventTransitionUpdate -= HandleEventTransitionAnimation;
             }
         }
 
         void UpdateCollider() {
-            if (fpm != null) {
+            if (focusManager != null) {
                 if (deactivateColliderOnNotRotate) {
-                    GetComponent<Collider>().enabled = fpm.GetCurrentFocusPointReference() == focusPoint && fpm.GetTransitionState() == FocusManager.TransitionState.Active;
+                    GetComponent<Collider>().enabled = focusManager.GetCurrentFocusPointReference() == focusPoint && focusManager.GetTransitionState() == FocusManager.TransitionState.Active;
                 }
             }
         }
 
         void HandleModuleWSSTMAppeard(System.Object sender, MatchMakerArgs args) {
-            fpm = (FocusManager)args.Object;
-            fpm.EventTransitionStateChanged += HandlerWsstmTransitionStateChanged;
-            fpm.EventTransitionUpdate += HandleEventTransitionAnimation;
+            focusManager = (FocusManager)args.Object;
+            focusManager.EventTransitionStateChanged += HandlerWsstmTransitionStateChanged;
+            focusManager.EventTransitionUpdate += HandleEventTransitionAnimation;
             UpdateCollider();
         }
 
@@ -104,7 +104,7 @@ namespace Lorsavo.LorveVio.Experience.ModuleCombination {
         /// BeginTransition, Transitioning and EndTransition.
         /// </summary>
         void HandlerWsstmTransitionStateChanged(System.Object sender, FocusManager.TransitionState transitionState) {
-            if (fpm.GetCurrentFocusPointReference() == focusPoint && transitionState == FocusManager.TransitionState.Active) {
+            if (focusManager.GetCurrentFocusPointReference() == focusPoint && transitionState == FocusManager.TransitionState.Active) {
                 EnableRotator(true);
             }
             else {
@@ -113,7 +113,7 @@ namespace Lorsavo.LorveVio.Experience.ModuleCombination {
                 axisSet = false;
             }
             UpdateCollider();
-            if (fpm.GetLastFocusPointReference() == focusPoint && transitionState == FocusManager.TransitionState.Transitioning) {
+            if (focusManager.GetLastFocusPointReference() == focusPoint && transitionState == FocusManager.TransitionState.Transitioning) {
                 rotationCurrent = objectRotator.RotationCurrentLocal;
             }
         }
@@ -128,13 +128,13 @@ namespace Lorsavo.LorveVio.Experience.ModuleCombination {
         /// correspond to the same Transition node, then this method will not be called.
         /// </summary>
         void HandleEventTransitionAnimation(System.Object sender, float percentage) {
-            if (fpm.GetLastFocusPointReference() == focusPoint) {
+            if (focusManager.GetLastFocusPointReference() == focusPoint) {
 
                 // rotate back to origin view during unfocus transition.
                 objectRotator.RotationCurrentLocal = Quaternion.Lerp(rotationCurrent,
                         rotationStart, percentage);
             }
-            else if (fpm.GetCurrentFocusPointReference() == focusPoint) {
+            else if (focusManager.GetCurrentFocusPointReference() == focusPoint) {
                 if (percentage >= rotationAnimationZoomIn) {
                     if (!axisSet) {
                         axisSet = true;
