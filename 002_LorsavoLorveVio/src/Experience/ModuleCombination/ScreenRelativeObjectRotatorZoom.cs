@@ -64,7 +64,7 @@ namespace Lorsavo.LorveVio.Experience.ModuleCombination {
         /// </summary>
         void Awake() {
             IoCContainer.Instance.BuildUp(this);
-            matchMaker.AddModuleChecker<FocusManager>(HandleModuleWSSTMAppeard);
+            matchMaker.AddModuleChecker<FocusManager>(HandleFocusManagerAppeared);
 
             objectRotator = GetComponent<ScreenRelativeObjectRotator>();
             rotationStart = objectRotator.RotationCurrentLocal;
@@ -78,7 +78,7 @@ namespace Lorsavo.LorveVio.Experience.ModuleCombination {
 
         void OnDestroy() {
             if (focusManager != null) {
-                focusManager.EventTransitionStateChanged -= HandlerWsstmTransitionStateChanged;
+                focusManager.EventTransitionStateChanged -= HandleFocusManagerTransitionStateChanged;
                 focusManager.EventTransitionUpdate -= HandleEventTransitionAnimation;
             }
         }
@@ -91,19 +91,19 @@ namespace Lorsavo.LorveVio.Experience.ModuleCombination {
             }
         }
 
-        void HandleModuleWSSTMAppeard(System.Object sender, MatchMakerArgs args) {
+        void HandleFocusManagerAppeared(System.Object sender, MatchMakerArgs args) {
             focusManager = (FocusManager)args.Object;
-            focusManager.EventTransitionStateChanged += HandlerWsstmTransitionStateChanged;
+            focusManager.EventTransitionStateChanged += HandleFocusManagerTransitionStateChanged;
             focusManager.EventTransitionUpdate += HandleEventTransitionAnimation;
             UpdateCollider();
         }
 
         /// <summary>
-        /// Handles the WSSTM event transition state.
+        /// Handles the FocusManager event transition state.
         /// It is sent three times each transition:
         /// BeginTransition, Transitioning and EndTransition.
         /// </summary>
-        void HandlerWsstmTransitionStateChanged(System.Object sender, FocusManager.TransitionState transitionState) {
+        void HandleFocusManagerTransitionStateChanged(System.Object sender, FocusManager.TransitionState transitionState) {
             if (focusManager.GetCurrentFocusPointReference() == focusPoint && transitionState == FocusManager.TransitionState.Active) {
                 EnableRotator(true);
             }
@@ -121,10 +121,10 @@ namespace Lorsavo.LorveVio.Experience.ModuleCombination {
         bool axisSet;
 
         /// <summary>
-        /// Handles the WSSTM transition animation.
+        /// Handles the FocusManager transition animation.
         /// This method is only called when transition state machine transitions
         /// from one Transition node to the other Transition node.
-        /// If f.e. during a transition, the FocusPointManager and the DetailView
+        /// If f.e. during a transition, the FocusManager and the DetailView
         /// correspond to the same Transition node, then this method will not be called.
         /// </summary>
         void HandleEventTransitionAnimation(System.Object sender, float percentage) {
