@@ -115,10 +115,11 @@ namespace Lorsavo.LorveVio.Experience.StateManagement
         private float GetDirectTransitionTime(StateRef stateFrom,
             StateRef stateTo)
         {
-            var x = new List<Need>();
-            var y = new List<int>();
-            var yy = new Dictionary<int, float>();
-            return GetDirectTransitionTime(stateFrom, stateTo, ref x, ref y, ref yy);
+            var listCurrentTransitionLocal = new List<Need>();
+            var listPriosInTransitionLocal = new List<int>();
+            var dictMaxTimesLocal = new Dictionary<int, float>();
+            return GetDirectTransitionTime(stateFrom, stateTo, ref listCurrentTransitionLocal,
+                ref listPriosInTransitionLocal, ref dictMaxTimesLocal);
         }
 
         private BruteForceNodePathFinding pathFinding = new BruteForceNodePathFinding();
