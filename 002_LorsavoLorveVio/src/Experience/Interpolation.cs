@@ -28,19 +28,17 @@ namespace Lorsavo.LorveVio.Experience {
         }
 
         public static Vector2 ComputePointOnCatmullRomCurve(Vector2 p0, Vector2 p1, Vector2 p2, Vector2 p3, float t) {
-            Vector2 res = (-0.5f * p0 + 1.5f * p1 - 1.5f * p2 + 0.5f * p3) * (t * t * t) +
+            return (-0.5f * p0 + 1.5f * p1 - 1.5f * p2 + 0.5f * p3) * (t * t * t) +
                 (1f * p0 - 2.5f * p1 + 2f * p2 - 0.5f * p3) * (t * t) +
                 (-0.5f * p0 + 0.5f * p2) * t +
                 1f * p1;
-            return res;
         }
 
         public static Vector3 ComputePointOnCatmullRomCurve(Vector3 p0, Vector3 p1, Vector3 p2, Vector3 p3, float t) {
-            Vector3 res = (-0.5f * p0 + 1.5f * p1 - 1.5f * p2 + 0.5f * p3) * (t * t * t) +
+            return (-0.5f * p0 + 1.5f * p1 - 1.5f * p2 + 0.5f * p3) * (t * t * t) +
                 (1f * p0 - 2.5f * p1 + 2f * p2 - 0.5f * p3) * (t * t) +
                 (-0.5f * p0 + 0.5f * p2) * t +
                 1f * p1;
-            return res;
         }
 
         /// <summary>

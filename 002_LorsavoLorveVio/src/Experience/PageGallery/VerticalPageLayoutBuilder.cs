@@ -362,8 +362,7 @@ namespace Lorsavo.LorveVio.Experience.PageGallery
         private T CreateGameObjectWithComponent<T>() where T : Component
         {
             var newObject = new GameObject();
-            var component = newObject.AddComponent<T>();
-            return component;
+            return newObject.AddComponent<T>();
         }
 
         private Font GetFontType(TextElement textElement)

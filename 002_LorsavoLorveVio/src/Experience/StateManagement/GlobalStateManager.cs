@@ -174,9 +174,7 @@ namespace Lorsavo.LorveVio.Experience.StateManagement
 
         private bool CheckTransitionLegal(StateRef stateFrom, StateRef stateTo)
         {
-            var z = pathFinding.GetPaths(stateFrom.stateID, stateTo.stateID);
-
-            return z.Count > 0;
+            return pathFinding.GetPaths(stateFrom.stateID, stateTo.stateID).Count > 0;
         }
 
         private List<Need> listNeeds = new List<Need>();
@@ -305,8 +303,7 @@ namespace Lorsavo.LorveVio.Experience.StateManagement
 
         public LegalTransition[] GetTransitions()
         {
-            var settings = GetCurrentSettings();
-            return settings.legalTransitions;
+            return GetCurrentSettings().legalTransitions;
         }
 
         public string GetStateName(StateRef state)
