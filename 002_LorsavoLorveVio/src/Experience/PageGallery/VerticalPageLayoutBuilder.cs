@@ -262,7 +262,7 @@ namespace Lorsavo.LorveVio.Experience.PageGallery
             // Put the content into a layout group with padding
             // This is to avoid that the content size will change when the padding changed
 
-            var videoPlayer = PrefabUtils.Instantiate(videoPrefab, (IPromise)null, parentTransform, false);
+            var videoPlayer = PrefabUtils.Instantiate(videoPrefab, null, parentTransform, false);
             var videoPlayerBase = videoPlayer.GetComponent<VideoPlayerBase>();
             videoPlayerBase.SetVideo(resourceLoader.GetVideo(videoElement.ResourceId));
             videoPlayerBase.SetSize(new Vector2(parentWidth * videoElement.Scale, 0));
