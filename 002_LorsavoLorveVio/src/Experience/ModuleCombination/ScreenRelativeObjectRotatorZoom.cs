@@ -38,7 +38,7 @@ namespace Lorsavo.LorveVio.Experience.ModuleCombination {
         [Inject]
         protected MatchMaker matchMaker;
 
-        FocusManager fpm;
+        FocusManager focusManager;
 
         /// <summary>
         /// The rotation target is the view rotation from create (start) on.
@@ -64,7 +64,7 @@ namespace Lorsavo.LorveVio.Experience.ModuleCombination {
         /// </summary>
         void Awake() {
             IoCContainer.Instance.BuildUp(this);
-            matchMaker.AddModuleChecker<FocusManager>(HandleModuleWSSTMAppeard);
+            matchMaker.AddModuleChecker<FocusManager>(HandleFocusManagerAppeared);
 
             objectRotator = GetComponent<ScreenRelativeObjectRotator>();
             rotationStart = objectRotator.RotationCurrentLocal;
@@ -77,34 +77,34 @@ namespace Lorsavo.LorveVio.Experience.ModuleCombination {
         }
 
         void OnDestroy() {
-            if (fpm != null) {
-                fpm.EventTransitionStateChanged -= HandlerWsstmTransitionStateChanged;
-                fpm.EventTransitionUpdate -= HandleEventTransitionAnimation;
+            if (focusManager != null) {
+                focusManager.EventTransitionStateChanged -= HandleFocusManagerTransitionStateChanged;
+                focusManager.EventTransitionUpdate -= HandleEventTransitionAnimation;
             }
         }
 
         void UpdateCollider() {
-            if (fpm != null) {
+            if (focusManager != null) {
                 if (deactivateColliderOnNotRotate) {
-                    GetComponent<Collider>().enabled = fpm.GetCurrentFocusPointReference() == focusPoint && fpm.GetTransitionState() == FocusManager.TransitionState.Active;
+                    GetComponent<Collider>().enabled = focusManager.GetCurrentFocusPointReference() == focusPoint && focusManager.GetTransitionState() == FocusManager.TransitionState.Active;
                 }
             }
         }
 
-        void HandleModuleWSSTMAppeard(System.Object sender, MatchMakerArgs args) {
-            fpm = (FocusManager)args.Object;
-            fpm.EventTransitionStateChanged += HandlerWsstmTransitionStateChanged;
-            fpm.EventTransitionUpdate += HandleEventTransitionAnimation;
+        void HandleFocusManagerAppeared(System.Object sender, MatchMakerArgs args) {
+            focusManager = (FocusManager)args.Object;
+            focusManager.EventTransitionStateChanged += HandleFocusManagerTransitionStateChanged;
+            focusManager.EventTransitionUpdate += HandleEventTransitionAnimation;
             UpdateCollider();
         }
 
         /// <summary>
-        /// Handles the WSSTM event transition state.
+        /// Handles the FocusManager event transition state.
         /// It is sent three times each transition:
         /// BeginTransition, Transitioning and EndTransition.
         /// </summary>
-        void HandlerWsstmTransitionStateChanged(System.Object sender, FocusManager.TransitionState transitionState) {
-            if (fpm.GetCurrentFocusPointReference() == focusPoint && transitionState == FocusManager.TransitionState.Active) {
+        void HandleFocusManagerTransitionStateChanged(System.Object sender, FocusManager.TransitionState transitionState) {
+            if (focusManager.GetCurrentFocusPointReference() == focusPoint && transitionState == FocusManager.TransitionState.Active) {
                 EnableRotator(true);
             }
             else {
@@ -113,7 +113,7 @@ namespace Lorsavo.LorveVio.Experience.ModuleCombination {
                 axisSet = false;
             }
             UpdateCollider();
-            if (fpm.GetLastFocusPointReference() == focusPoint && transitionState == FocusManager.TransitionState.Transitioning) {
+            if (focusManager.GetLastFocusPointReference() == focusPoint && transitionState == FocusManager.TransitionState.Transitioning) {
                 rotationCurrent = objectRotator.RotationCurrentLocal;
             }
         }
@@ -121,20 +121,20 @@ namespace Lorsavo.LorveVio.Experience.ModuleCombination {
         bool axisSet;
 
         /// <summary>
-        /// Handles the WSSTM transition animation.
+        /// Handles the FocusManager transition animation.
         /// This method is only called when transition state machine transitions
         /// from one Transition node to the other Transition node.
-        /// If f.e. during a transition, the FocusPointManager and the DetailView
+        /// If f.e. during a transition, the FocusManager and the DetailView
         /// correspond to the same Transition node, then this method will not be called.
         /// </summary>
         void HandleEventTransitionAnimation(System.Object sender, float percentage) {
-            if (fpm.GetLastFocusPointReference() == focusPoint) {
+            if (focusManager.GetLastFocusPointReference() == focusPoint) {
 
                 // rotate back to origin view during unfocus transition.
                 objectRotator.RotationCurrentLocal = Quaternion.Lerp(rotationCurrent,
                         rotationStart, percentage);
             }
-            else if (fpm.GetCurrentFocusPointReference() == focusPoint) {
+            else if (focusManager.GetCurrentFocusPointReference() == focusPoint) {
                 if (percentage >= rotationAnimationZoomIn) {
                     if (!axisSet) {
                         axisSet = true;

@@ -115,10 +115,11 @@ namespace Lorsavo.LorveVio.Experience.StateManagement
         private float GetDirectTransitionTime(StateRef stateFrom,
             StateRef stateTo)
         {
-            var x = new List<Need>();
-            var y = new List<int>();
-            var yy = new Dictionary<int, float>();
-            return GetDirectTransitionTime(stateFrom, stateTo, ref x, ref y, ref yy);
+            var listCurrentTransitionLocal = new List<Need>();
+            var listPriosInTransitionLocal = new List<int>();
+            var dictMaxTimesLocal = new Dictionary<int, float>();
+            return GetDirectTransitionTime(stateFrom, stateTo, ref listCurrentTransitionLocal,
+                ref listPriosInTransitionLocal, ref dictMaxTimesLocal);
         }
 
         private BruteForceNodePathFinding pathFinding = new BruteForceNodePathFinding();
@@ -173,9 +174,7 @@ namespace Lorsavo.LorveVio.Experience.StateManagement
 
         private bool CheckTransitionLegal(StateRef stateFrom, StateRef stateTo)
         {
-            var z = pathFinding.GetPaths(stateFrom.stateID, stateTo.stateID);
-
-            return z.Count > 0;
+            return pathFinding.GetPaths(stateFrom.stateID, stateTo.stateID).Count > 0;
         }
 
         private List<Need> listNeeds = new List<Need>();
@@ -304,8 +303,7 @@ namespace Lorsavo.LorveVio.Experience.StateManagement
 
         public LegalTransition[] GetTransitions()
         {
-            var settings = GetCurrentSettings();
-            return settings.legalTransitions;
+            return GetCurrentSettings().legalTransitions;
         }
 
         public string GetStateName(StateRef state)
