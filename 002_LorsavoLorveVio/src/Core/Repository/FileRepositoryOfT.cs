@@ -554,12 +554,12 @@ namespace Lorsavo.LorveVio.Core.Repository
       if (jarBuilder != null) {
         thisFolderContent = jarBuilder.ListDirectoryContent(parent.Path);
       } else {
-        List<string> fileList = new List<string>(Directory.GetDirectories(parent.Path));
-        List<string> directoryList = new List<string>(Directory.GetFiles(parent.Path));
+        List<string> directoryList = new List<string>(Directory.GetDirectories(parent.Path));
+        List<string> fileList = new List<string>(Directory.GetFiles(parent.Path));
 
-        thisFolderContent = new string[fileList.Count + directoryList.Count];
-        fileList.CopyTo(thisFolderContent);
-        directoryList.CopyTo(thisFolderContent, fileList.Count);
+        thisFolderContent = new string[directoryList.Count + fileList.Count];
+        directoryList.CopyTo(thisFolderContent);
+        fileList.CopyTo(thisFolderContent, directoryList.Count);
       }
 
       foreach (string entry in thisFolderContent) {
