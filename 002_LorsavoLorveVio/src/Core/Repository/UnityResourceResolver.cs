@@ -26,14 +26,14 @@ namespace Lorsavo.LorveVio.Core.Repository
         /// </summary>
         public Unity56VideoLoader(string fileSubpath, IUrlAndPathBuilder builder)
         {
-            var filePathBuilder = builder.GetFilePath(fileSubpath);
-            if (builder.FileExists(filePathBuilder))
+            var fullPath = builder.GetFilePath(fileSubpath);
+            if (builder.FileExists(fullPath))
             {
-                filePath = builder.GetUrl(filePathBuilder);
+                filePath = builder.GetUrl(fullPath);
             }
             else
             {
-                fileNotFoundMessage = "File not found: " + filePathBuilder;
+                fileNotFoundMessage = "File not found: " + fullPath;
             }
         }
 
@@ -74,14 +74,14 @@ namespace Lorsavo.LorveVio.Core.Repository
         public WWWLoader(IUnityProvider unityProvider, string fileSubpath, IUrlAndPathBuilder builder,
             ResourceFromLoadedWWW resourceFromLoadedWWW)
         {
-            var filePathBuilder = builder.GetFilePath(fileSubpath);
-            if (builder.FileExists(filePathBuilder))
+            var fullPath = builder.GetFilePath(fileSubpath);
+            if (builder.FileExists(fullPath))
             {
                 Start(unityProvider, fileSubpath, builder, resourceFromLoadedWWW);
             }
             else
             {
-                fileNotFoundMessage = "File not found: " + filePathBuilder;
+                fileNotFoundMessage = "File not found: " + fullPath;
             }
         }
 
