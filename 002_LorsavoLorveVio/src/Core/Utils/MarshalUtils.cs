@@ -25,9 +25,9 @@ namespace Lorsavo.LorveVio.Core.Utils
             IntPtr ptr = Marshal.AllocHGlobal(size);
 
             Marshal.Copy(data, 0, ptr, size);
-            T sysInfo = (T)Marshal.PtrToStructure(ptr, typeof(T));
+            T structure = (T)Marshal.PtrToStructure(ptr, typeof(T));
             Marshal.FreeHGlobal(ptr);
-            return sysInfo;
+            return structure;
         }
 
         /// <summary>
