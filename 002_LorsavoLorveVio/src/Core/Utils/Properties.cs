@@ -121,12 +121,12 @@ namespace Lorsavo.LorveVio.Core.Utils
             multiLine.Length = 0;
             multiLine.Append(currentLine.TrimEnd(MultiLineChar.ToCharArray()));
 
-            var currentLine2 = 0;
+            var linesRead = 0;
             String line;
             while ((line = reader.ReadLine()) != null)
             {
                 multiLine.Append(line.TrimStart().TrimEnd(MultiLineChar.ToCharArray()));
-                ++currentLine2;
+                ++linesRead;
 
                 if (!IsMultiLine(line))
                 {
@@ -134,7 +134,7 @@ namespace Lorsavo.LorveVio.Core.Utils
                 }
             }
 
-            return currentLine2;
+            return linesRead;
         }
 
         private void ProcessLine(String line, int lineNumber)
