@@ -59,9 +59,9 @@ namespace Lorsavo.LorveVio.Core.UnityUtils
         {
             var behaviours = go.GetComponents<AnimationHelper>();
 
-            foreach (var continuousAnimationBehaviour in behaviours)
+            foreach (var behaviour in behaviours)
             {
-                if (continuousAnimationBehaviour.method == method)
+                if (behaviour.method == method)
                 {
                     return true;
                 }
@@ -103,11 +103,11 @@ namespace Lorsavo.LorveVio.Core.UnityUtils
         public static void Stop(GameObject go, string method = null)
         {
             var components = go.GetComponents<AnimationHelper>();
-            foreach (var continuousAnimationBehaviour in components)
+            foreach (var behaviour in components)
             {
-                if (method == null || continuousAnimationBehaviour.method == method)
+                if (method == null || behaviour.method == method)
                 {
-                    continuousAnimationBehaviour.Stop();
+                    behaviour.Stop();
                 }
             }
         }
