@@ -101,8 +101,7 @@ namespace Lorsavo.LorveVio.Core.Repository
         /// <param name="absolutePath">Absolute path.</param>
         public string GetResourceId(string absolutePath)
         {
-            string resourceId = absolutePath.Substring(this.RepositoryRoot.Length + 1);
-            return resourceId;
+            return absolutePath.Substring(this.RepositoryRoot.Length + 1);
         }
 
         /// <summary>

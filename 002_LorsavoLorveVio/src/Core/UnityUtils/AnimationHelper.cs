@@ -51,8 +51,7 @@ namespace Lorsavo.LorveVio.Core.UnityUtils
 
         public static bool GetIsAnimationActive(GameObject go)
         {
-            var behaviour = go.GetComponent<AnimationHelper>();
-            return behaviour != null;
+            return go.GetComponent<AnimationHelper>() != null;
         }
 
         public static bool GetIsAnimationActive(GameObject go, string method)

@@ -27,8 +27,7 @@ namespace Lorsavo.LorveVio.Core.Utils
         {
             if (poolObjects.Count > 0)
             {
-                var poolObject = poolObjects.Pop();
-                return poolObject;
+                return poolObjects.Pop();
             }
 
             return factory.Invoke();

@@ -19,8 +19,7 @@ namespace Lorsavo.LorveVio.Core.Utils.Extensions
                 return stringValue;
             }
 
-            string result = stringValue.Substring(0, place) + newValue + stringValue.Substring(place + oldValue.Length);
-            return result;
+            return stringValue.Substring(0, place) + newValue + stringValue.Substring(place + oldValue.Length);
         }
 
         public static string TrimToLength(this string stringValue, int length, string appendPrefix = null)

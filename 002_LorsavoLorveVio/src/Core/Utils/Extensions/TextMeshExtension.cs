@@ -12,8 +12,7 @@ namespace Lorsavo.LorveVio.Core.Utils.Extensions
         {
             float width = 0f;
 
-            string strippedText = textMesh.text;
-            string[] lines = strippedText.Split('\n');
+            string[] lines = textMesh.text.Split('\n');
             int[] lineLengths = new int[lines.Length];
 
             for (int i = 0; i < lines.Length; i++)
