@@ -51,17 +51,16 @@ namespace Lorsavo.LorveVio.Core.UnityUtils
 
         public static bool GetIsAnimationActive(GameObject go)
         {
-            var behaviour = go.GetComponent<AnimationHelper>();
-            return behaviour != null;
+            return go.GetComponent<AnimationHelper>() != null;
         }
 
         public static bool GetIsAnimationActive(GameObject go, string method)
         {
             var behaviours = go.GetComponents<AnimationHelper>();
 
-            foreach (var continuousAnimationBehaviour in behaviours)
+            foreach (var behaviour in behaviours)
             {
-                if (continuousAnimationBehaviour.method == method)
+                if (behaviour.method == method)
                 {
                     return true;
                 }
@@ -103,11 +102,11 @@ namespace Lorsavo.LorveVio.Core.UnityUtils
         public static void Stop(GameObject go, string method = null)
         {
             var components = go.GetComponents<AnimationHelper>();
-            foreach (var continuousAnimationBehaviour in components)
+            foreach (var behaviour in components)
             {
-                if (method == null || continuousAnimationBehaviour.method == method)
+                if (method == null || behaviour.method == method)
                 {
-                    continuousAnimationBehaviour.Stop();
+                    behaviour.Stop();
                 }
             }
         }
