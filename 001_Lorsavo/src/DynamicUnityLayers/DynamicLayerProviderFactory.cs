@@ -9,7 +9,7 @@ namespace DynamicUnityLayers
 {
     public static class DynamicLayerProviderFactory
     {
-        public static IDynamicLayerProvider CrateProvider()
+        public static IDynamicLayerProvider CreateProvider()
         {
             if (IoCContainer.IsInitialized && IoCContainer.Instance.CanResolve<LayerStackManager>())
             {

@@ -36,7 +36,7 @@ namespace DynamicUnityLayers {
         {
             // The provider is fixed for the lifetime of the singleton, so every layer acquired and
             // released goes through the same allocator.
-            provider = DynamicLayerProviderFactory.CrateProvider();
+            provider = DynamicLayerProviderFactory.CreateProvider();
         }
 
         public static DynamicUnityLayerManager Instance {

@@ -34,7 +34,7 @@ namespace Lorsavo.LorveVio.Tests.Rendering
             Host.Reset();
             var provider = UnityProvider.Create(new GameObject("provider").AddComponent<MonoBehaviour>());
             IoCContainer.Initialize(c => c.Register(new LayerStackManager(new MLLayerStack(provider), null)));
-            var ml20 = DynamicLayerProviderFactory.CrateProvider();
+            var ml20 = DynamicLayerProviderFactory.CreateProvider();
             Assert.IsType<ML20DynamicLayerProvider>(ml20);
             int first = ml20.AcquireUnityLayer();
             int second = ml20.AcquireUnityLayer();
@@ -42,7 +42,7 @@ namespace Lorsavo.LorveVio.Tests.Rendering
             ml20.ReleaseUnityLayer(first);
             Assert.Equal(first, ml20.AcquireUnityLayer());
             IoCContainer.Initialize(c => { });
-            Assert.IsType<StandardDynamicLayerProvider>(DynamicLayerProviderFactory.CrateProvider());
+            Assert.IsType<StandardDynamicLayerProvider>(DynamicLayerProviderFactory.CreateProvider());
         }
 
         [Fact]
