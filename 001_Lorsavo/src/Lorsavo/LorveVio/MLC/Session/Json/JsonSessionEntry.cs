@@ -43,7 +43,7 @@ namespace Lorsavo.LorveVio.MLC.Session.Json {
 		}
 
 		public static SessionEntry ConvertFromJson(JsonSessionEntry jsonEntry) {
-			DateTime timestamp = ParseTimetamp(jsonEntry.Timestamp);
+			DateTime timestamp = ParseTimestamp(jsonEntry.Timestamp);
 			ActionType actionType = GetActionType(jsonEntry.ActionType);
 
 			return new SessionEntry(jsonEntry.SessionId, timestamp, jsonEntry.EntryType, jsonEntry.Id, actionType) { Message = jsonEntry.Message };
@@ -59,7 +59,7 @@ namespace Lorsavo.LorveVio.MLC.Session.Json {
 			return timestamp.ToString(TimestampFormat);
 		}
 
-		public static DateTime ParseTimetamp(string timestamp) {
+		public static DateTime ParseTimestamp(string timestamp) {
 			// ParseExact throws a FormatException when the text doesn't match the pattern exactly;
 			// the null provider means the current culture is used.
 			return DateTime.ParseExact(timestamp, TimestampFormat, null);
