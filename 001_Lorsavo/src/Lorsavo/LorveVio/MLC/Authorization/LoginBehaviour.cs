@@ -294,18 +294,18 @@ namespace Lorsavo.LorveVio.MLC.Authorization
 
             // Removing before adding keeps a single subscription when the button is clicked again
             // before a reply; the handler also removes itself after the first result.
-            authService.AuthRequestFinishedEvent -= HandleAuthRequestFinsished;
-            authService.AuthRequestFinishedEvent += HandleAuthRequestFinsished;
+            authService.AuthRequestFinishedEvent -= HandleAuthRequestFinished;
+            authService.AuthRequestFinishedEvent += HandleAuthRequestFinished;
             authService.Authorize(credentials);
         }
 
 
 
-        private void HandleAuthRequestFinsished(object sender, AuthRequestEventArgs e)
+        private void HandleAuthRequestFinished(object sender, AuthRequestEventArgs e)
         {
             // Unsubscribes at once, so each Authorize call is answered by exactly one run of this
             // handler.
-            authService.AuthRequestFinishedEvent -= HandleAuthRequestFinsished;
+            authService.AuthRequestFinishedEvent -= HandleAuthRequestFinished;
             HideConnectionOverlayForm();
 
             switch (e.Status)
