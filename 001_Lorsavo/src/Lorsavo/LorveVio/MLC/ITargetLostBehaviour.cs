@@ -15,9 +15,9 @@ namespace Lorsavo.LorveVio.MLC
         GameObject GameObject { get; }
 
         /// <summary>
-        /// Initalize this instance.
+        /// Initialize this instance.
         /// </summary>
-        void Initalize();
+        void Initialize();
 
         /// <summary>
         /// Shows the target lost.
