@@ -40,7 +40,7 @@ public class LineRendererCurve : AbstractCurveBehaviour<CurvePoint, BasicControl
         {
             // The segment length is split into segmentResolution - 1 steps, so 10 samples span 9
             // equal steps; the minimum of 2 keeps this from dividing by zero.
-            float stepSize = curve.SegmentLengt(i) / (segmentResolution - 1);
+            float stepSize = curve.SegmentLength(i) / (segmentResolution - 1);
             ICurveEnumerator<CurvePoint> enumerator = curve.GetEnumerator(i);
             int j = 0;
             // Later segments skip their first point, already written as the previous segment's

@@ -41,7 +41,7 @@ namespace Lorsavo.LorveVio.Tests.Curves
             Assert.Equal(2, curve.SegmentCount);
             Assert.Equal(3, curve.ControlPoints);
             Assert.Equal(20f, curve.Length, 3);
-            Assert.Equal(10f, curve.SegmentLengt(1), 3);
+            Assert.Equal(10f, curve.SegmentLength(1), 3);
             Assert.Equal(10f, curve.GetLengthAt(1), 3);
             Near(new Vector3(10, 0, 0), curve.GetPoint(1).Position);
             Near(new Vector3(10, 10, 0), curve.GetPoint(2).Position);

@@ -322,7 +322,7 @@ namespace Lorsavo.LorveVio.Experience.Curves
 		{
 			// Walks one segment's length range in steps of a tenth of its length, so about ten
 			// steps.
-			return this.GetEnumerator(this.segments[segment].lengthStart, this.segments[segment].lengthEnd, this.SegmentLengt(segment) * 0.1f);
+			return this.GetEnumerator(this.segments[segment].lengthStart, this.segments[segment].lengthEnd, this.SegmentLength(segment) * 0.1f);
 		}
 
 		/// <summary>
@@ -345,7 +345,7 @@ namespace Lorsavo.LorveVio.Experience.Curves
 		/// </summary>
 		/// <param name="index"></param>
 		/// <returns></returns>
-		public float SegmentLengt(int index)
+		public float SegmentLength(int index)
 		{
 			return segments[index].Length;
 		}
