@@ -458,14 +458,14 @@ namespace Lorsavo.LorveVio.Core.UI.Gallery {
                 nextElementObject = null;
             }
 
-            this.contentProvider.LoadElement(currentElementNumber, (lelementNumber, elementObject) => {
-                OnCurrentElementLoaded(lelementNumber, elementObject);
+            this.contentProvider.LoadElement(currentElementNumber, (loadedElementNumber, elementObject) => {
+                OnCurrentElementLoaded(loadedElementNumber, elementObject);
 
-                var previousElementNumber = lelementNumber - 1;
+                var previousElementNumber = loadedElementNumber - 1;
                 if(previousElementNumber >= 0) {
                     this.contentProvider.LoadElement(previousElementNumber, this.OnPreviousElementLoaded);
                 }
-                var nextElementNumber = lelementNumber + 1;
+                var nextElementNumber = loadedElementNumber + 1;
                 if(nextElementNumber < this.contentProvider.ElementCount) {
                     this.contentProvider.LoadElement(nextElementNumber, this.OnNextElementLoaded);
                 }
@@ -474,8 +474,8 @@ namespace Lorsavo.LorveVio.Core.UI.Gallery {
 
         private float HorizontalOffset {
             get {
-                var elementChenterWidth = Mathf.Max(currentElementObject.GetSizeDeltaScaled().x, this.windowWidth);
-                return (elementChenterWidth + windowWidth) * 0.5f + pageSpacing;
+                var elementCenterWidth = Mathf.Max(currentElementObject.GetSizeDeltaScaled().x, this.windowWidth);
+                return (elementCenterWidth + windowWidth) * 0.5f + pageSpacing;
             }
         }
 
