@@ -65,8 +65,8 @@ namespace Lorsavo.LorveVio.Core.Tracker
             currentTracker.TargetFoundEvent -= TrackerTargetFound;
             currentTracker.TargetLostEvent -= TrackerTargetLost;
             currentTracker.TargetUpdateEvent -= TrackerTargetUpdate;
-            currentTracker.TrackerStartedEvent -= HandlerTrackerStarted;
-            currentTracker.TrackerStoppedEvent -= HandlerTrackerStopped;
+            currentTracker.TrackerStartedEvent -= HandleTrackerStarted;
+            currentTracker.TrackerStoppedEvent -= HandleTrackerStopped;
         }
 
         /// <summary>
@@ -79,8 +79,8 @@ namespace Lorsavo.LorveVio.Core.Tracker
             currentTracker.TargetFoundEvent += TrackerTargetFound;
             currentTracker.TargetLostEvent += TrackerTargetLost;
             currentTracker.TargetUpdateEvent += TrackerTargetUpdate;
-            currentTracker.TrackerStartedEvent += HandlerTrackerStarted;
-            currentTracker.TrackerStoppedEvent += HandlerTrackerStopped;
+            currentTracker.TrackerStartedEvent += HandleTrackerStarted;
+            currentTracker.TrackerStoppedEvent += HandleTrackerStopped;
         }
 
         // Tracker Update Event Distribution: 
@@ -119,7 +119,7 @@ namespace Lorsavo.LorveVio.Core.Tracker
         }
         
 
-        void HandlerTrackerStarted(object sender, EventArgs args)
+        void HandleTrackerStarted(object sender, EventArgs args)
         {
             if (TrackerStartedEvent != null)
             {
@@ -127,7 +127,7 @@ namespace Lorsavo.LorveVio.Core.Tracker
             }
         }
 
-        void HandlerTrackerStopped(object sender, EventArgs args)
+        void HandleTrackerStopped(object sender, EventArgs args)
         {
             if (TrackerStoppedEvent != null)
             {
