@@ -62,7 +62,7 @@ namespace Lorsavo.LorveVio.Experience.ModuleCombination {
         StateRef[] disableZoomInStates = {};
 
         public override void ModuleAwake() {
-            matchMaker.AddModuleChecker<GlobalStateManager>(HandlerStateManagerAppeared);
+            matchMaker.AddModuleChecker<GlobalStateManager>(HandleStateManagerAppeared);
             matchMaker.AddModuleChecker<ScreenSpaceZoom>(HandleScreenSpaceZoomAppeared);
             
             foreach (var state in disableZoomInStates) {
@@ -140,7 +140,7 @@ namespace Lorsavo.LorveVio.Experience.ModuleCombination {
             }
         }
 
-        void HandlerStateManagerAppeared(System.Object sender, MatchMakerArgs e) {
+        void HandleStateManagerAppeared(System.Object sender, MatchMakerArgs e) {
             stateManager = (GlobalStateManager)e.Object;
 
             stateManager.StateChangeStartedEvent += HandleStateChangeStartedEvent;
