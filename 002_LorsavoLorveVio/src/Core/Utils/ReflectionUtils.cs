@@ -20,9 +20,9 @@ namespace Lorsavo.LorveVio.Core.Utils
         public static List<MethodInfo> GetMethodsWithAttribute(Type classAttribute, Type methodAttribute, bool returnFirstOnly)
         {
             List<MethodInfo> listMethod = null;
-            Assembly[] assemblys = AppDomain.CurrentDomain.GetAssemblies();
+            Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
 
-            foreach (Assembly asm in assemblys)
+            foreach (Assembly asm in assemblies)
             {
                 foreach (Type type in asm.GetTypes())
                 {
@@ -176,9 +176,9 @@ namespace Lorsavo.LorveVio.Core.Utils
 
 		public static void CallMethodsWithAttribute<T>() where T : System.Attribute
 		{
-			Assembly[] assemblys = AppDomain.CurrentDomain.GetAssemblies();
+			Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
 
-			foreach (Assembly asm in assemblys)
+			foreach (Assembly asm in assemblies)
 			{
 				if (asm != null)
 				{

@@ -22,12 +22,12 @@ namespace Lorsavo.LorveVio.Experience.StateManagement
             return false;
         }
 
-        public static string Join(string seperator, List<StateRef> list)
+        public static string Join(string separator, List<StateRef> list)
         {
             string result = string.Empty;
             for (int i = 0; i < list.Count; ++i)
             {
-                result += list[i].stateID + seperator;
+                result += list[i].stateID + separator;
             }
             return result;
         }

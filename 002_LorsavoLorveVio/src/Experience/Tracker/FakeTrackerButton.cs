@@ -11,7 +11,7 @@ namespace Lorsavo.LorveVio.Experience.Tracker
     {
 
         [Inject]
-        protected SnapshotReader snapshotreader;
+        protected SnapshotReader snapshotReader;
 
         [Inject]
         protected ITracker tracker;

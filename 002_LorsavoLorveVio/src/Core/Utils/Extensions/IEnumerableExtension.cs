@@ -9,9 +9,9 @@ namespace Lorsavo.LorveVio.Core.Utils.Extensions
 {
     public static class IEnumerableExtension
     {
-        public static T FirstItem<T>(this IEnumerable<T> enumberable)
+        public static T FirstItem<T>(this IEnumerable<T> enumerable)
         {
-            foreach (var item in enumberable)
+            foreach (var item in enumerable)
             {
                 return item;
             }
