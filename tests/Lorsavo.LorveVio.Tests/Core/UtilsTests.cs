@@ -127,7 +127,7 @@ namespace Lorsavo.LorveVio.Tests.Core
         {
             Assert.Equal("a/b/c", PathUtils.EnsureForwardSeparator("a\\b\\c"));
             Assert.Equal("a/b", PathUtils.CombinePathForward("a", "b"));
-            Assert.Equal("x.y.z2", "x.y.z1".ReplaceLastOccurence("1", "2"));
+            Assert.Equal("x.y.z2", "x.y.z1".ReplaceLastOccurrence("1", "2"));
             Assert.Equal("Hello", "hello".UppercaseFirst());
             Assert.Equal("ab1", "a-b 1!".SanitizeAlphaNum());
             Assert.Equal("a, b", ((IList)new[] { "a", "b" }).Join(", "));

@@ -8,7 +8,7 @@ namespace Lorsavo.LorveVio.Core.Utils.Extensions
 {
     public static class StringExtensions
     {
-        public static string ReplaceLastOccurence(this string stringValue, string oldValue, string newValue)
+        public static string ReplaceLastOccurrence(this string stringValue, string oldValue, string newValue)
         {
             // Only the final match is replaced. For example, "a.b.c" with "." replaced by "-"
             // gives "a.b-c".
