@@ -14,11 +14,11 @@ namespace Lorsavo.LorveVio.MLC
     {
 
         public event EventHandler<DragEventArgs> DragEvent;
-        private DragEventArgs dragEvent;
+        private DragEventArgs dragEventArgs;
         
         public SceneDragBehaviour()
         {
-            dragEvent = new DragEventArgs();
+            dragEventArgs = new DragEventArgs();
         }
 
 
@@ -30,8 +30,8 @@ namespace Lorsavo.LorveVio.MLC
             EventHandler<DragEventArgs> ev = DragEvent;
             if (ev != null)
             {
-                dragEvent.DragEventData = eventData;
-                ev(this, dragEvent);
+                dragEventArgs.DragEventData = eventData;
+                ev(this, dragEventArgs);
             }
         }
 
