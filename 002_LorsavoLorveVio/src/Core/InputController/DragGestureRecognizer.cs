@@ -6,9 +6,9 @@ namespace Lorsavo.LorveVio.Core.InputController
 	public class DragGestureRecognizer : GestureRecognizer
 	{
 		/// <summary>
-		/// Execute AGestureHandler interface function.
+		/// Execute IDragGestureHandler interface function.
 		/// </summary>
-		/// <param name="handler">Objects implementing the AGestureHandler interface.</param>
+		/// <param name="handler">Objects implementing the IDragGestureHandler interface.</param>
 		/// <param name="eventData">Information about gesture performed.</param>
 		private static void ExecuteDrag(IDragGestureHandler handler, BaseEventData eventData)
 		{
