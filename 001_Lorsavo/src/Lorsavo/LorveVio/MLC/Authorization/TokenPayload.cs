@@ -83,9 +83,9 @@ namespace Lorsavo.LorveVio.MLC.Authorization
 
             // When the user is not root, identities and both lists must be non-null, because they
             // are read without checks.
-            var customerIdentites = identities.Customers;
+            var customerIdentities = identities.Customers;
 
-            foreach (var identity in customerIdentites)
+            foreach (var identity in customerIdentities)
             {
                 if (identity.Id == customerId)
                 {
