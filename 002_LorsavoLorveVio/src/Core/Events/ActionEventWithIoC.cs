@@ -37,7 +37,7 @@ namespace Lorsavo.LorveVio.Core.Events
 
         #endregion
 
-        #region Utilties
+        #region Utilities
 
         protected virtual bool Initialize()
         {
